@@ -1,0 +1,60 @@
+using System;
+using System.Linq;
+using Microsoft.Extensions.DependencyInjection;
+using Sage.PL.FK.Api.ApplicationLayer.Factories;
+using Sage.PL.FK.Api.ApplicationLayer.Helpers;
+using Sage.PL.FK.Api.ApplicationLayer.Implementations;
+using Sage.PL.FK.Api.ApplicationLayer.Providers;
+using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.Interfaces.Factories;
+
+namespace Sage.PL.FK.Api.ApplicationLayer
+{
+	/// <summary>
+	/// The start of the module: registers its classes in the host's container and starts what works
+	/// only once created.
+	/// </summary>
+	public static class ApplicationLayerModule
+	{
+		public static IServiceCollection AddApplicationLayer(this IServiceCollection services)
+		{
+			services.AddService<InstancesRegistry>();
+			services.AddService<FKCloudDocumentRootNameProvider>();
+			services.AddService<FKFCardIndexFeaturesSwitch>();
+			services.AddService<FkApplicationRootUserSettings>();
+			services.AddService<FkModuleRightToCheck>();
+			services.AddService<AccountToStringHelper>();
+			services.AddService<QuarterOfTheYearService>();
+			services.AddService<FKCurrentFinancialYearProvider>();
+			services.AddService<JpkFinancialYearProvider>();
+			services.AddService<WorkParametersService>();
+			services.AddService<AutoPostingService>();
+			return services;
+		}
+
+		public static void Start(IServiceProvider provider)
+		{
+		}
+
+		/// <summary>
+		/// One instance of T under each of its module interfaces, and an IFactory of each interface
+		/// that looks the service up on every Get.
+		/// </summary>
+		private static IServiceCollection AddService<T>(this IServiceCollection services) where T : class
+		{
+			services.AddSingleton<T>();
+			foreach (var type in typeof(T).GetInterfaces().Where(i => !i.Namespace.StartsWith("System")))
+			{
+				services.AddSingleton(type, p => p.GetRequiredService<T>());
+				typeof(ApplicationLayerModule).GetMethod(nameof(AddFactory), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+					.MakeGenericMethod(type).Invoke(null, new object[] { services });
+			}
+			return services;
+		}
+
+		private static void AddFactory<T>(IServiceCollection services) where T : class
+		{
+			services.AddSingleton<IFactory<T>>(p => new Factory<T>(() => p.GetRequiredService<T>()));
+		}
+	}
+}

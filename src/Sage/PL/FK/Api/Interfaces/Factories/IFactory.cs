@@ -1,0 +1,7 @@
+namespace Sage.PL.FK.Api.Interfaces.Factories
+{
+    public interface IFactory<T>
+    {
+        T Get();
+    }
+}

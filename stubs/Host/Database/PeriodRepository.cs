@@ -1,0 +1,22 @@
+// Stand-in for the FK period repository, over the in-memory financial years.
+using System.Linq;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces.Repositories;
+
+namespace FK.Host.Database
+{
+    public class PeriodRepository : IPeriodRepository
+    {
+        private readonly InMemoryDatabase db;
+
+        public PeriodRepository(InMemoryDatabase db)
+        {
+            this.db = db;
+        }
+
+        public FinancialYear ReadCurrentFinancialYear()
+        {
+            return db.FinancialYears.FirstOrDefault(y => y.Id == db.CurrentYearId);
+        }
+    }
+}

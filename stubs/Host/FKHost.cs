@@ -1,0 +1,63 @@
+// The host stand-in: the container that the program's shell would build around the module.
+using System;
+using System.Linq;
+using Microsoft.Extensions.DependencyInjection;
+using FK.Host.Database;
+using Sage.PL.Common.Interfaces;
+using Sage.PL.FK.Api.ApplicationLayer;
+
+namespace FK.Host
+{
+    public static class FKHost
+    {
+        /// <summary>
+        /// Starts the module over the given database and hands back the started container.
+        /// </summary>
+        public static IServiceProvider Start(InMemoryDatabase database)
+        {
+            var provider = CreateServices(database).BuildServiceProvider();
+            ApplicationLayerModule.Start(provider);
+            return provider;
+        }
+
+        public static IServiceCollection CreateServices(InMemoryDatabase database)
+        {
+            var services = new ServiceCollection();
+            services.AddLogging();
+            services.AddSingleton(database);
+            AddPlatform(services);
+            AddDatabase(services);
+            services.AddApplicationLayer();
+            return services;
+        }
+
+        /// <summary>
+        /// The stand-ins of the program's other modules.
+        /// </summary>
+        private static void AddPlatform(IServiceCollection services)
+        {
+            services.AddSingleton<IServiceFactory, ServiceFactory>();
+        }
+
+        /// <summary>
+        /// Every class of the database folder, once, under each interface it implements.
+        /// </summary>
+        private static void AddDatabase(IServiceCollection services)
+        {
+            var types = typeof(InMemoryDatabase).Assembly.GetTypes()
+                .Where(t => t.Namespace == typeof(InMemoryDatabase).Namespace && t.IsClass && !t.IsAbstract && t.IsPublic && t != typeof(InMemoryDatabase));
+            foreach (var type in types)
+            {
+                if (type.IsGenericTypeDefinition)
+                {
+                    foreach (var i in type.GetInterfaces())
+                        services.AddSingleton(i.GetGenericTypeDefinition(), type);
+                    continue;
+                }
+                services.AddSingleton(type);
+                foreach (var i in type.GetInterfaces())
+                    services.AddSingleton(i, p => p.GetRequiredService(type));
+            }
+        }
+    }
+}
