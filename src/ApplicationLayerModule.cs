@@ -6,6 +6,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Helpers;
 using Sage.PL.FK.Api.ApplicationLayer.Implementations;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
 using Sage.PL.FK.Api.Interfaces.Factories;
 
 namespace Sage.PL.FK.Api.ApplicationLayer
@@ -29,6 +30,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<JpkFinancialYearProvider>();
 			services.AddService<WorkParametersService>();
 			services.AddService<AutoPostingService>();
+			services.AddService<KSeFCardIndexCloudSynchronizationService>();
+			services.AddService<KSeFDefaultLoadParameters>();
+			services.AddService<InvoiceStatusService>();
 			return services;
 		}
 

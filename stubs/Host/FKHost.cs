@@ -5,6 +5,9 @@ using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.FK.Api.ApplicationLayer;
+using Sage.PL.Users.Interfaces.Services;
+using Symfonia.Business.Cloud.Interfaces.Repositories;
+using Symfonia.PL.Common.eArchive.API.Interfaces;
 
 namespace FK.Host
 {
@@ -37,6 +40,9 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<IPermissionsManager, PermissionsManager>();
+            services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
+            services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
         }
 
         /// <summary>
