@@ -37,6 +37,8 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.IPermissionsManager>(p => p.GetRequiredService<Sage.PL.Users.Interfaces.Services.PermissionsManager>());
         }
 
         /// <summary>
