@@ -5,7 +5,6 @@ using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.FK.Api.ApplicationLayer;
-using Sage.PL.Users.Interfaces.Services;
 using Symfonia.Business.Cloud.Interfaces.Repositories;
 using Symfonia.PL.Common.eArchive.API.Interfaces;
 
@@ -40,9 +39,10 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
-            services.AddSingleton<IPermissionsManager, PermissionsManager>();
             services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
             services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.IPermissionsManager>(p => p.GetRequiredService<Sage.PL.Users.Interfaces.Services.PermissionsManager>());
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace FK.ApplicationLayer.Tests
             var provider = FKHost.Start(new InMemoryDatabase());
             var parameters = provider.GetRequiredService<IKSeFDefaultLoadParameters>();
             Assert.True(parameters.IsCost());
-            ((PermissionsManager)provider.GetRequiredService<IPermissionsManager>()).DeniedOperations.Add("KSEF_COSTINVOICES");
+            ((PermissionsManager)provider.GetRequiredService<IPermissionsManager>()).Deny("KSEF_COSTINVOICES");
             Assert.False(parameters.IsCost());
             Assert.True(parameters.IsTrading());
         }
