@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Transactions;
 using Lorvomex.PL.Common.eArchive.DTO;
-using Lorvomex.Business.Cloud.Interfaces.DTO;
+using Symfonia.Business.Cloud.Interfaces.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Helpers;
 
 namespace Sage.PL.FK.Api.ApplicationLayer.Services

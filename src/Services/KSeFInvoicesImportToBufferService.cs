@@ -13,7 +13,7 @@ using Sage.PL.FK.Api.Interfaces.Args;
 using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
-using Sage.PL.Users.Interfaces.Services;
+using Sage.PL.Common.Metadata.API.Services;
 using Lorvomex.Business.Cloud.Interfaces.Events;
 using Lorvomex.PL.Common.eArchive.API.DTO;
 using Lorvomex.PL.Common.eArchive.API.Interfaces;
@@ -397,6 +397,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             var amsFileBookingArgs = new AmsFileBookingArgs
             {
                 BookingTemplate = bookingTemplate,
+                Records = bookingTemplate.AccountingRecords,
                 VatRegisters = amsFileVatRegisters,
                 AllowZeroAmountsInRecords = (documentDefinition.Flags & 4) != 0,
                 AllowZeroAmountsInVATRegisters = documentDefinition.AllowZeroMarker == 1,
@@ -421,7 +422,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         {
             // Only cost invoices whose third-party list contains a payer role count; a missing V3
             // body or an empty list yields false through the null-conditional chain.
-            return invoice.invoiceBound == InvoiceBoundEnumType.Koszty
+            return invoice.invoiceBound == InvoiceBoundEnumType.Purchase
                    && invoice.invoiceV3?.TrzeciPodmiot?.Any(x => x.Rola == RolaPodmiotu3V3.Platnik) == true;
         }
 

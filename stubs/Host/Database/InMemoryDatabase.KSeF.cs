@@ -1,5 +1,8 @@
-// The KSeF tables of the in-memory database: the KSeF elements of documents.
+// The KSeF tables of the in-memory database: the KSeF elements of documents, the booking templates,
+// the templates assigned to KSeF invoices, the import profiles with their logs and mappings, and the
+// VAT settlement settings.
 using System.Collections.Generic;
+using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.Interfaces.DTO;
 
 namespace FK.Host.Database
@@ -7,5 +10,11 @@ namespace FK.Host.Database
     public partial class InMemoryDatabase
     {
         public List<KsefInvoiceStatusDTO> KsefDocumentElements { get; } = new List<KsefInvoiceStatusDTO>();
+        public List<BookingTemplateDTO> BookingTemplates { get; } = new List<BookingTemplateDTO>();
+        public List<KsefReconciliationTemplateDTO> KsefReconciliationTemplates { get; } = new List<KsefReconciliationTemplateDTO>();
+        public List<ImportProfileDTO> ImportProfiles { get; } = new List<ImportProfileDTO>();
+        public List<ImportLogDTO> ImportLogs { get; } = new List<ImportLogDTO>();
+        public List<ImportReconciliationDTO> ImportReconciliations { get; } = new List<ImportReconciliationDTO>();
+        public List<VatSettlementSettingDTO> VatSettlementSettings { get; } = new List<VatSettlementSettingDTO>();
     }
 }
