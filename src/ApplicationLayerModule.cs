@@ -29,6 +29,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<JpkFinancialYearProvider>();
 			services.AddService<WorkParametersService>();
 			services.AddService<AutoPostingService>();
+			services.AddService<PdfReportLayout>();
+			services.AddService<EDPEntriesExportService>();
 			return services;
 		}
 

@@ -3,6 +3,7 @@ using DevExpress.XtraReports.UI;
 using Sage.PL.App.Interfaces;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.Common.Tools;
+using Sage.PL.Company.Interfaces.Services;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Resources;

@@ -3,7 +3,9 @@ using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
+using Sage.PL.App.Interfaces;
 using Sage.PL.Common.Interfaces;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer;
 
 namespace FK.Host
@@ -37,6 +39,8 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<IApplicationInfo, ApplicationInfo>();
+            services.AddSingleton<ILoginService, LoginService>();
         }
 
         /// <summary>

@@ -1,0 +1,9 @@
+// Stand-in for the report engine's image sizing (DevExpress.XtraPrinting.ImageSizeMode).
+namespace DevExpress.XtraPrinting
+{
+    public enum ImageSizeMode
+    {
+        Normal,
+        ZoomImage
+    }
+}

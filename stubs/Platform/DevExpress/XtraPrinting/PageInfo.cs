@@ -1,0 +1,9 @@
+// Stand-in for the report engine's page information kinds (DevExpress.XtraPrinting.PageInfo).
+namespace DevExpress.XtraPrinting
+{
+    public enum PageInfo
+    {
+        None,
+        NumberOfTotal
+    }
+}
