@@ -7,6 +7,8 @@ using Sage.PL.App.Interfaces;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer;
+using Symfonia.Business.Cloud.Interfaces.Repositories;
+using Symfonia.PL.Common.eArchive.API.Interfaces;
 
 namespace FK.Host
 {
@@ -41,6 +43,10 @@ namespace FK.Host
             services.AddSingleton<IServiceFactory, ServiceFactory>();
             services.AddSingleton<IApplicationInfo, ApplicationInfo>();
             services.AddSingleton<ILoginService, LoginService>();
+            services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
+            services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.IPermissionsManager>(p => p.GetRequiredService<Sage.PL.Users.Interfaces.Services.PermissionsManager>());
         }
 
         /// <summary>

@@ -1,8 +1,10 @@
-// Stand-in for the FK EDP entries repository, over the in-memory tax exchange-rate differences.
+// Stand-in for the FK tax-register (EDP) entries repository, over the in-memory entries and exchange-rate differences.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.DTO;
+using Sage.PL.FK.Api.Interfaces.Enums;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 
 namespace FK.Host.Database
@@ -14,6 +16,11 @@ namespace FK.Host.Database
         public EDPEntriesRepository(InMemoryDatabase db)
         {
             this.db = db;
+        }
+
+        public IEnumerable<EDPEntry> ReadEDPEntriesForCategoryInPeriod(EDPCategory category, DateTime start, DateTime end)
+        {
+            return db.EDPEntries.Where(e => e.Category == category && e.Date >= start.Date && e.Date <= end.Date).ToList();
         }
 
         public List<ExchangeRateDifferenceEntryDTO> ReadEdpEntriesForExchangeRateDifferences(string periodFrom, string periodTo, bool includeBuffer)
