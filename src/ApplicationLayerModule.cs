@@ -30,9 +30,13 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<JpkFinancialYearProvider>();
 			services.AddService<WorkParametersService>();
 			services.AddService<AutoPostingService>();
+			services.AddService<PdfReportLayout>();
+			services.AddService<EDPEntriesExportService>();
 			services.AddService<KSeFCardIndexCloudSynchronizationService>();
 			services.AddService<KSeFDefaultLoadParameters>();
 			services.AddService<InvoiceStatusService>();
+			services.AddService<KSeFBookingTemplateService>();
+			services.AddService<KSeFInvoiceBookingTemplateAssignmentService>();
 			return services;
 		}
 

@@ -3,7 +3,9 @@ using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
+using Sage.PL.App.Interfaces;
 using Sage.PL.Common.Interfaces;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer;
 using Symfonia.Business.Cloud.Interfaces.Repositories;
 using Symfonia.PL.Common.eArchive.API.Interfaces;
@@ -39,6 +41,9 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<IApplicationInfo, ApplicationInfo>();
+            services.AddSingleton<ILoginService, LoginService>();
+            services.AddSingleton<Sage.PL.App.Interfaces.Services.IEventsDispatcher, Sage.PL.App.Interfaces.Services.EventsDispatcher>();
             services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
             services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
             services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();

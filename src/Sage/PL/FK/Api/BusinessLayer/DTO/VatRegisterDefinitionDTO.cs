@@ -8,5 +8,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.DTO
 		public int Id { get; set; }
 		public string Name { get; set; }
 		public bool Blocking { get; set; }
+		public int RegisterType { get; set; }
+		public Sage.PL.FK.Api.BusinessLayer.Enums.RegisterKind RegisterKind { get; set; }
 	}
 }
