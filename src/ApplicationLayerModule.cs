@@ -1,12 +1,16 @@
 using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
+using Sage.PL.App.Interfaces.BasUpdate;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Factories;
 using Sage.PL.FK.Api.ApplicationLayer.Helpers;
 using Sage.PL.FK.Api.ApplicationLayer.Implementations;
+using Sage.PL.FK.Api.ApplicationLayer.Metadata.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.Interfaces.Factories;
+using Sage.PL.FK.Api.Interfaces.Services;
 
 namespace Sage.PL.FK.Api.ApplicationLayer
 {
@@ -29,11 +33,26 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<JpkFinancialYearProvider>();
 			services.AddService<WorkParametersService>();
 			services.AddService<AutoPostingService>();
+			services.AddService<AccountsMarkersService>();
+			services.AddService<AccountsMarkersExtService>();
+			services.AddService<AccountsMarkersRPDService>();
+			services.AddService<JpkKrPdSettingsAndDataStateService>();
+			services.AddService<FinancialStatementsParametersService>();
+			services.AddSingleton<FKBasUpdateHandlers>();
+			// The mask check is served through its cache.
+			services.AddSingleton<AccountsMaskValidationService>();
+			services.AddSingleton<IAccountsMaskValidationService>(p => new AccountsMaskValidationServiceCache(
+				p.GetRequiredService<AccountsMaskValidationService>(), p.GetRequiredService<ILoginService>(), p.GetRequiredService<IBasUpdateSubscription>()));
+			foreach (var xpath in JPK_KR_PD_SettingsDataOperationsService.DataXPaths)
+			{
+				services.AddKeyedSingleton<IDataOperationsService, JPK_KR_PD_SettingsDataOperationsService>(xpath);
+			}
 			return services;
 		}
 
 		public static void Start(IServiceProvider provider)
 		{
+			provider.GetRequiredService<FKBasUpdateHandlers>();
 		}
 
 		/// <summary>

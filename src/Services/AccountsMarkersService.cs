@@ -246,10 +246,11 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                             {accountsToCopyBranchesRoot.AccountId}, accountsToCopyBranchesRoot.YearId, balanceArrangementId,
                         profitAndLossArrangementId);
 
-                    // The scope is disposed without Complete here. It has written nothing, so this
+                    // Nothing was written; Complete keeps an ambient transaction alive, so this
                     // only skips the root.
                     if (accountsWithBranches == null || accountsWithBranches.Count <= 0)
                     {
+                        transactionScope.Complete();
                         continue;
                     }
 

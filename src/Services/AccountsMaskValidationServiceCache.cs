@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sage.PL.FK.Api.Interfaces.Services;
-using Sage.PL.Users.Interfaces.Services;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.App.Interfaces.BasUpdate;
 
 namespace Sage.PL.FK.Api.ApplicationLayer.Services
@@ -54,7 +54,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 		{
 			// Only inserts and updates to the chart-of-accounts table invalidate; delete and
 			// unknown operations leave cached answers in place.
-			if (infoEx.TableName != Plankont || infoEx.Operation == OperationType.delete || infoEx.Operation == OperationType.unknown)
+			if (infoEx.TableName != Plankont || infoEx.Operation == OperationType.Delete || infoEx.Operation == OperationType.Unknown)
 			{
 				return;
 			}

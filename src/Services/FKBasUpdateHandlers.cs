@@ -22,9 +22,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 
         public void OnBasUpdateUklady(BasUpdateInfoEx infoEx)
         {
-            // Only inserts trigger the settings check. Updates and deletes of layouts are ignored
-            // here.
-            if (infoEx.Operation == OperationType.Insert)
+            // Only deletes trigger the settings check: it clears references to the deleted layout.
+            if (infoEx.Operation == OperationType.Delete)
             {
                 _jpkKrPdSettingsService.CheckAndUpdateJPKSettings(infoEx.YearId, infoEx.RecordId);
             }

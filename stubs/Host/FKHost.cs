@@ -3,7 +3,12 @@ using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
+using Sage.PL.App.Interfaces;
+using Sage.PL.App.Interfaces.BasUpdate;
+using Sage.PL.App.Interfaces.Services;
+using Sage.PL.Common.Application;
 using Sage.PL.Common.Interfaces;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer;
 
 namespace FK.Host
@@ -37,6 +42,16 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<ILoginService, LoginService>();
+            services.AddSingleton<IBasUpdateSubscription, BasUpdateSubscription>();
+            services.AddSingleton<IEventsDispatcher, EventsDispatcher>();
+            services.AddSingleton<IMetadataDTOFactory, MetadataDTOFactory>();
+            services.AddSingleton<IMetadataDTOGenericService, MetadataDTOGenericService>();
+            services.AddSingleton<IXmlCreationService, XmlCreationService>();
+            services.AddSingleton<ICommonUserSettingsRepository, CommonUserSettingsRepository>();
+            services.AddSingleton<ITelemetryLimitedService, TelemetryLimitedService>();
+            services.AddSingleton<IUserOperationsHistoryService, UserOperationsHistoryService>();
+            services.AddSingleton<IApplicationFolders, ApplicationFolders>();
         }
 
         /// <summary>

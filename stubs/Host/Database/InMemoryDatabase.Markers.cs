@@ -1,0 +1,51 @@
+// The accounts plan, the arrangements, the JPK KR/PD markers, the RPD rows and the postings the marker balances are summed from.
+using System.Collections.Generic;
+using Sage.PL.FK.Api.BusinessLayer.DTO;
+using Sage.PL.FK.Api.Interfaces;
+using Sage.PL.FK.Api.Interfaces.DTO;
+
+namespace FK.Host.Database
+{
+    public partial class InMemoryDatabase
+    {
+        /// <summary>
+        /// The accounts of every year (AccountsPlanDTO.rok is the year id).
+        /// </summary>
+        public List<AccountsPlanDTO> AccountsPlan { get; } = new List<AccountsPlanDTO>();
+
+        public List<AccountingArrangementDTO> AccountingArrangements { get; } = new List<AccountingArrangementDTO>();
+
+        /// <summary>
+        /// The position each account is tied to in an arrangement of its year.
+        /// </summary>
+        public List<ArrangementPosition> ArrangementPositions { get; } = new List<ArrangementPosition>();
+
+        public List<AccountMarkersDTO> AccountMarkers { get; } = new List<AccountMarkersDTO>();
+
+        public List<AccountMarkersExtDTO> AccountMarkersExt { get; } = new List<AccountMarkersExtDTO>();
+
+        public List<AccountMarkersRPDDTO> AccountMarkersRPD { get; } = new List<AccountMarkersRPDDTO>();
+
+        /// <summary>
+        /// Posted amounts per account; InBuffer marks postings of documents still in the buffer.
+        /// </summary>
+        public List<AccountPosting> AccountPostings { get; } = new List<AccountPosting>();
+
+        public class ArrangementPosition
+        {
+            public int YearId { get; set; }
+            public int ArrangementId { get; set; }
+            public int AccountId { get; set; }
+            public string Description { get; set; }
+        }
+
+        public class AccountPosting
+        {
+            public int YearId { get; set; }
+            public int AccountId { get; set; }
+            public decimal Wn { get; set; }
+            public decimal Ma { get; set; }
+            public bool InBuffer { get; set; }
+        }
+    }
+}
