@@ -9,6 +9,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Implementations;
 using Sage.PL.FK.Api.ApplicationLayer.Metadata.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
 using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.Services;
 
@@ -47,6 +48,11 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			{
 				services.AddKeyedSingleton<IDataOperationsService, JPK_KR_PD_SettingsDataOperationsService>(xpath);
 			}
+			services.AddService<PdfReportLayout>();
+			services.AddService<EDPEntriesExportService>();
+			services.AddService<KSeFCardIndexCloudSynchronizationService>();
+			services.AddService<KSeFDefaultLoadParameters>();
+			services.AddService<InvoiceStatusService>();
 			return services;
 		}
 

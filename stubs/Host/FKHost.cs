@@ -10,6 +10,8 @@ using Sage.PL.Common.Application;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer;
+using Symfonia.Business.Cloud.Interfaces.Repositories;
+using Symfonia.PL.Common.eArchive.API.Interfaces;
 
 namespace FK.Host
 {
@@ -52,6 +54,11 @@ namespace FK.Host
             services.AddSingleton<ITelemetryLimitedService, TelemetryLimitedService>();
             services.AddSingleton<IUserOperationsHistoryService, UserOperationsHistoryService>();
             services.AddSingleton<IApplicationFolders, ApplicationFolders>();
+            services.AddSingleton<IApplicationInfo, ApplicationInfo>();
+            services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
+            services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.IPermissionsManager>(p => p.GetRequiredService<Sage.PL.Users.Interfaces.Services.PermissionsManager>());
         }
 
         /// <summary>

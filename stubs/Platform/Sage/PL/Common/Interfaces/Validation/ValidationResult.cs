@@ -1,4 +1,4 @@
-// Stand-in for the platform's validation result: a list of error messages.
+// Stand-in for the platform's validation result: the error messages of one check.
 using System.Collections.Generic;
 
 namespace Sage.PL.Common.Interfaces.Validation

@@ -1,4 +1,4 @@
-// Stand-in for the platform's sign-in service: the logged-in user and the log-off event.
+// Stand-in for the users module's login service.
 using System;
 
 namespace Sage.PL.Common.Metadata.API.Services
@@ -13,20 +13,5 @@ namespace Sage.PL.Common.Metadata.API.Services
     public class LoggedUser
     {
         public string Login { get; set; }
-    }
-
-    /// <summary>
-    /// One logged-in user; LogOff raises UserLoggedOff.
-    /// </summary>
-    public class LoginService : ILoginService
-    {
-        public LoggedUser CurrentUser { get; set; } = new LoggedUser { Login = "ADMIN" };
-
-        public event EventHandler UserLoggedOff;
-
-        public void LogOff()
-        {
-            UserLoggedOff?.Invoke(this, EventArgs.Empty);
-        }
     }
 }
