@@ -7,6 +7,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Implementations;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.Interfaces.Factories;
+using Sage.PL.FK.Api.Interfaces.Services;
 
 namespace Sage.PL.FK.Api.ApplicationLayer
 {
@@ -29,11 +30,20 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<JpkFinancialYearProvider>();
 			services.AddService<WorkParametersService>();
 			services.AddService<AutoPostingService>();
+			services.AddService<KSeFInvoicesExportToAmsFileService>();
+			services.AddService<AmsFileValidationService>();
+			services.AddService<KSeFBookingTemplateService>();
+			services.AddService<KSeFImportSettingsProvider>();
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV2>("KSEF_V2");
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV3>("KSEF_V3");
+			services.AddTransient<IKSeFAmsExportContext, KSeFAmsExportContext>();
 			return services;
 		}
 
 		public static void Start(IServiceProvider provider)
 		{
+			// AMS files are written and read in code page 1250.
+			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 		}
 
 		/// <summary>

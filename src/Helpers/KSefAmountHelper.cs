@@ -12,7 +12,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Helpers
 		public decimal CurrencyAmount { get; set; }
 		public bool ContractorAccount { get; set; }
 
-		public KSefAmountHelper(AccountSide expectedSide, decimal amount, decimal currencyAmount, bool contractorAccount)
+		public KSefAmountHelper(AccountSide expectedSide, decimal amount, decimal currencyAmount, bool contractorAccount = false)
 		{
 			ExpectedSide = expectedSide;
 			Amount = amount;

@@ -67,7 +67,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Helpers
 						DateTime easter = new DateTime(date.Year, month, day);
 
 						//Niedziela Wielkanocna, Poniedziałek Wielkanocny, Zielone Świątki, Boże Ciało
-						if(date == easter || date == easter.AddDays(1) || date == easter.AddDays(49) || date == easter.AddDays(60))
+						if(date.Date == easter || date.Date == easter.AddDays(1) || date.Date == easter.AddDays(49) || date.Date == easter.AddDays(60))
 						{
 							return true;
 						}

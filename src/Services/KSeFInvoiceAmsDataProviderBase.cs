@@ -61,6 +61,32 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             return RozWithSurplusErrorMessage;
         }
 
+        /// <summary>
+        /// An invoice with charges or deductions needs a template position of surplus records marked
+        /// 'Obciążenie KSeF' or 'Odliczenie KSeF' for them; otherwise the message is returned.
+        /// </summary>
+        protected string ValidateChargesAndDeductions((KsefInvoice, AmsFileBookingArgs) invoiceWithBookingArgs)
+        {
+            var invoice = invoiceWithBookingArgs.Item1;
+            var charges = invoice.invoiceV2 != null ? GetChargesSum(invoice.invoiceV2) : GetChargesSum(invoice.invoiceV3);
+            if (charges.HasValue && !HasSurplusPositionWithMark(invoiceWithBookingArgs.Item2, RecordMark.Obciazenie))
+                return ChargesInInvoiceButNotInTemplateErrorMessage;
+
+            var deductions = invoice.invoiceV2 != null ? GetDeductionsSum(invoice.invoiceV2) : GetDeductionsSum(invoice.invoiceV3);
+            if (deductions.HasValue && !HasSurplusPositionWithMark(invoiceWithBookingArgs.Item2, RecordMark.Odliczenie))
+                return DeductionsInInvoiceButNotInTemplateErrorMessage;
+
+            return null;
+        }
+
+        private static bool HasSurplusPositionWithMark(AmsFileBookingArgs bookingArgs, RecordMark mark)
+        {
+            return bookingArgs?.Records?
+                .Where(r => r.ParallelPostingMarker.HasFlag(ParallelPostingMarkerType.Parallel))
+                .GroupBy(r => r.Position)
+                .Any(p => p.All(r => r.ParallelPostingMarker.HasFlag(ParallelPostingMarkerType.Surplus)) && p.Any(r => r.Mark == mark)) == true;
+        }
+
         protected static decimal? GetChargesSum(FakturaV2 invoice)
         {
             // Null means the invoice has no charges section. Zero means the section exists and

@@ -133,15 +133,15 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             var vatRegisterHelpers = RecomputeVatRegisterHelpersV2(invoice, bookingArgs);
 
             var mainRecords = GetMainRecords(invoice.invoiceBound, templates, currencyCode, isCurrencyInvoice, exchangeRate,
-                idForSettlement: null,
-                ignoreContractorAndAnalytics: isRozWithoutSummary, isZeroCorrectionInvoice, calculationResult, bookingArgs, exportContext, vatRegisterHelpers);
+                tableNumber: null,
+                isRozWithoutSummary: isRozWithoutSummary, isZeroCorrectionInvoice, calculationResult, bookingArgs, exportContext, vatRegisterHelpers);
 
-            var parallelRecords = GetParallelRecords(bookingArgs, mainRecords, currencyCode, isCurrencyInvoice, exchangeRate, idForSettlement: null);
+            var parallelRecords = GetParallelRecords(bookingArgs, mainRecords, currencyCode, isCurrencyInvoice, exchangeRate, tableNumber: null);
 
             var charges = GetChargesSum(invoice.invoiceV2);
             var deductions = GetDeductionsSum(invoice.invoiceV2);
             UpdateParallelsForSettlements(parallelRecords, bookingArgs, exportContext, currencyCode, isCurrencyInvoice,
-                exchangeRate, idForSettlement: null, charges, deductions);
+                exchangeRate, tableNumber: null, charges, deductions);
 
             if (IsRozWithSurplus(invoice))
             {
@@ -150,7 +150,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                 // own before the parallel records are adjusted. For example, 10.005 at a rate of 1
                 // becomes 10.01.
                 var convertedRozSurplus = Math.Round(rozSurplus * exchangeRate, 2, MidpointRounding.AwayFromZero);
-                UpdateParallelsForRozWithSurplus(parallelRecords, currencyCode, isCurrencyInvoice, exchangeRate, idForSettlement: null, rozSurplus, convertedRozSurplus);
+                UpdateParallelsForRozWithSurplus(parallelRecords, currencyCode, isCurrencyInvoice, exchangeRate, tableNumber: null, rozSurplus, convertedRozSurplus);
             }
 
             // Currency fields go into the parallel records only for currency invoices whose
@@ -585,7 +585,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             var commonSettings = _commonUserSettingsRepository.ReadSettings(null, "Common", "Naliczanie Odsetek");
             if (commonSettings != null)
             {
-                var interestType = commonSettings.Where(x => x.SettingKey.Equals(ChargingInterestSettings.SubjectInvoiceContractorResultFormula.GetDescription())).FirstOrDefault()?.Value;
+                var interestType = commonSettings.Where(x => x.SettingKey.Equals(ChargingInterestSettings.StatutoryInterestRate.GetDescription())).FirstOrDefault()?.Value;
 
                 switch (interestType)
                 {
@@ -603,7 +603,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                         }
                     case "2":
                         {
-                            var userInterestRate = commonSettings.Where(x => x.SettingKey.Equals(ChargingInterestSettings.FixedInterestRate.GetDescription())).FirstOrDefault()?.Value?.ToString();
+                            var userInterestRate = commonSettings.Where(x => x.SettingKey.Equals(ChargingInterestSettings.UserDefaultInterestRate.GetDescription())).FirstOrDefault()?.Value?.ToString();
                             return (2, userInterestRate);
                         }
                 }

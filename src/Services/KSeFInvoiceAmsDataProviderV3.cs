@@ -277,7 +277,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 
         /// <summary>
         /// Konstruuje dane kontrahenta z faktury KSeF V3.
-        /// Zależnie od kierunku faktury kontrahentem jest sprzedawca albo nabywca. Dla faktur IN, gdy na fakturze
+        /// Zależnie od kierunku faktury kontrahentem jest sprzedawca albo nabywca. Dla faktur zakupu, gdy na fakturze
         /// występuje podmiot trzeci o roli sprzedawcy, to on staje się kontrahentem głównym, a podmiot z faktury
         /// trafia do kontrahenta dodatkowego (Kontrahent2).
         /// Konstruuje obiekt AmsContractorData z NIPem, nazwą, adresem, e-mailem i telefonem.
@@ -285,15 +285,15 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         public AmsContractorData GetContractorData(KsefInvoice invoice, AmsFileBookingArgs bookingArgs)
         {
             var ksefInvoice = invoice.invoiceV3;
-            // For outgoing invoices the counterparty is the seller, for incoming ones the buyer.
-            var contractor = invoice.invoiceBound == InvoiceBoundEnumType.OUT
+            // On a purchase the counterparty is the seller, on a sale the buyer.
+            var contractor = invoice.invoiceBound == InvoiceBoundEnumType.Purchase
                 ? ksefInvoice.Sprzedawca
                 : ksefInvoice.Nabywca;
 
             bool hasOwnBankAccount = false;
             AmsContractorData mainCounterparty = null;
             AmsContractorData parallelCounterparty = null;
-            if (invoice.invoiceBound == InvoiceBoundEnumType.IN)
+            if (invoice.invoiceBound == InvoiceBoundEnumType.Purchase)
             {
                 // A third party with the seller role becomes the main counterparty; the party from
                 // the invoice moves to Kontrahent2.
@@ -350,7 +350,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         /// <summary>
         /// Konstruuje dane dodatkowe transakcji z faktury KSeF V3.
         /// Pobiera stopę i typ stopy odsetek z ustawień naliczania odsetek,
-        /// numer rachunku bankowego z sekcji Platnosc (dla faktur OUT),
+        /// numer rachunku bankowego z sekcji Platnosc (dla faktur zakupu),
         /// termin płatności i status zapłaty. Zwraca obiekt AmsTransactionData
         /// lub null gdy faktura nie zawiera informacji o płatności.
         /// </summary>
@@ -367,10 +367,10 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 
             string accountNumber = null;
 
-            if (invoice.invoiceBound == InvoiceBoundEnumType.OUT)
+            if (invoice.invoiceBound == InvoiceBoundEnumType.Purchase)
             {
-                // Only outgoing invoices carry a bank account; a missing account gives an empty
-                // string, while incoming invoices give null.
+                // Only purchases carry the seller's bank account; a missing account gives an empty
+                // string, while sales give null.
                 accountNumber = ksefInvoice.Platnosc?.RachunekBankowy?.FirstOrDefault()?.NrRBPL ?? string.Empty;
             }
 
@@ -1022,7 +1022,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             // The VAT record is taken as the debit record with the highest order whose last
             // account level is neither K nor X.
             var vatRecord = mainRecords
-                ?.Where(r => r.Position == 0 && r.Side == AccountSide.Debit)
+                ?.Where(r => r.Position == 0 && r.Side == AccountSide.Wn)
                 .OrderByDescending(r => r.Order)
                 .FirstOrDefault(r => r.AccountLastLevelValue != "K" && r.AccountLastLevelValue != "X");
 

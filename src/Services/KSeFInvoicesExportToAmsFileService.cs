@@ -143,8 +143,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             writer.WriteField("opis FK", opisFK);
             writer.WriteField("wzorzec", (short)bookingArgs.BookingTemplate.Pattern);
             
-            // Any direction other than Incoming is exported as a sales document.
-            var rodzajDok = ksefInvoice.invoiceBound == InvoiceBoundEnumType.Incoming ? "zakupu" : "sprzedaży";
+            // Any direction other than Purchase is exported as a sales document.
+            var rodzajDok = ksefInvoice.invoiceBound == InvoiceBoundEnumType.Purchase ? "zakupu" : "sprzedaży";
             writer.WriteField("rodzajDok", rodzajDok);
             writer.WriteField("pochodzenie", "KSeF");
             writer.WriteField("eArchiveId", ksefInvoice.eArchiveId.ToString());
@@ -376,13 +376,13 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         }
 
         private static string GetAccountSideText(Interfaces.Constants.AccountSide accountSide)
-            => accountSide == Interfaces.Constants.AccountSide.Debit ? "WN" : "MA";
+            => accountSide == Interfaces.Constants.AccountSide.Wn ? "WN" : "MA";
 
         private static string? CreateShortcutAdresses(string? adresL1, string? adresL2)
         {
             var addres = string.IsNullOrWhiteSpace(adresL1) ? adresL2 : adresL1;
             if (string.IsNullOrWhiteSpace(addres)) return string.Empty;
-            return addres.Trim().GetCrc32Hash();
+            return HashHelpers.GetCrc32Hash(addres.Trim());
         }
 
         private void WriteAccountingRecord(AmsStreamWriter writer, AmsFileRecordDTO record, bool writeCurrencyFields)
@@ -395,9 +395,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             if (record.IdForSettlement != null)
                 writer.WriteField("IdDlaRozliczen", record.IdForSettlement.Value);
             writer.WriteField("zapisRownolegly", (short)record.ParallelPostingMarker);
-            // Only Burden and Reduction marks produce a "cecha" field; other marks write nothing.
-            if (record.Mark == RecordMark.Burden) writer.WriteField("cecha", "Obciążenie KSeF");
-            else if (record.Mark == RecordMark.Reduction) writer.WriteField("cecha", "Odliczenie KSeF");
+            // Only Obciazenie and Odliczenie marks produce a "cecha" field; other marks write nothing.
+            if (record.Mark == RecordMark.Obciazenie) writer.WriteField("cecha", "Obciążenie KSeF");
+            else if (record.Mark == RecordMark.Odliczenie) writer.WriteField("cecha", "Odliczenie KSeF");
 
             if (writeCurrencyFields)
             {

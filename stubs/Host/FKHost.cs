@@ -37,6 +37,9 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<Sage.PL.App.Interfaces.IApplicationInfo, Sage.PL.App.Interfaces.ApplicationInfo>();
+            services.AddSingleton<Sage.PL.App.Interfaces.Services.IEventsDispatcher, Sage.PL.App.Interfaces.Services.EventsDispatcher>();
+            services.AddSingleton<Sage.PL.Common.Metadata.API.Services.IMetadataDTOFactory, Sage.PL.Common.Metadata.API.Services.MetadataDTOFactory>();
         }
 
         /// <summary>

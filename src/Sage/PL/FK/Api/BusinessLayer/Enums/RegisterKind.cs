@@ -1,0 +1,7 @@
+namespace Sage.PL.FK.Api.BusinessLayer.Enums
+{
+	public enum RegisterKind
+	{
+		VAT
+	}
+}
