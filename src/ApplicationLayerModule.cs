@@ -6,6 +6,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Helpers;
 using Sage.PL.FK.Api.ApplicationLayer.Implementations;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
 using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.Services;
 
@@ -37,6 +38,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV2>("KSEF_V2");
 			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV3>("KSEF_V3");
 			services.AddTransient<IKSeFAmsExportContext, KSeFAmsExportContext>();
+			services.AddService<KSeFCardIndexCloudSynchronizationService>();
+			services.AddService<KSeFDefaultLoadParameters>();
+			services.AddService<InvoiceStatusService>();
 			return services;
 		}
 

@@ -5,6 +5,8 @@ using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.FK.Api.ApplicationLayer;
+using Symfonia.Business.Cloud.Interfaces.Repositories;
+using Symfonia.PL.Common.eArchive.API.Interfaces;
 
 namespace FK.Host
 {
@@ -40,6 +42,10 @@ namespace FK.Host
             services.AddSingleton<Sage.PL.App.Interfaces.IApplicationInfo, Sage.PL.App.Interfaces.ApplicationInfo>();
             services.AddSingleton<Sage.PL.App.Interfaces.Services.IEventsDispatcher, Sage.PL.App.Interfaces.Services.EventsDispatcher>();
             services.AddSingleton<Sage.PL.Common.Metadata.API.Services.IMetadataDTOFactory, Sage.PL.Common.Metadata.API.Services.MetadataDTOFactory>();
+            services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
+            services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.IPermissionsManager>(p => p.GetRequiredService<Sage.PL.Users.Interfaces.Services.PermissionsManager>());
         }
 
         /// <summary>
