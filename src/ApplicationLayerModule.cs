@@ -38,6 +38,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV2>("KSEF_V2");
 			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV3>("KSEF_V3");
 			services.AddTransient<IKSeFAmsExportContext, KSeFAmsExportContext>();
+			services.AddService<PdfReportLayout>();
+			services.AddService<EDPEntriesExportService>();
 			services.AddService<KSeFCardIndexCloudSynchronizationService>();
 			services.AddService<KSeFDefaultLoadParameters>();
 			services.AddService<InvoiceStatusService>();
