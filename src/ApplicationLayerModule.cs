@@ -48,6 +48,13 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			{
 				services.AddKeyedSingleton<IDataOperationsService, JPK_KR_PD_SettingsDataOperationsService>(xpath);
 			}
+			services.AddService<KSeFInvoicesExportToAmsFileService>();
+			services.AddService<AmsFileValidationService>();
+			services.AddService<KSeFBookingTemplateService>();
+			services.AddService<KSeFImportSettingsProvider>();
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV2>("KSEF_V2");
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV3>("KSEF_V3");
+			services.AddTransient<IKSeFAmsExportContext, KSeFAmsExportContext>();
 			services.AddService<PdfReportLayout>();
 			services.AddService<EDPEntriesExportService>();
 			services.AddService<KSeFCardIndexCloudSynchronizationService>();
@@ -59,6 +66,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 		public static void Start(IServiceProvider provider)
 		{
 			provider.GetRequiredService<FKBasUpdateHandlers>();
+			// AMS files are written and read in code page 1250.
+			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 		}
 
 		/// <summary>

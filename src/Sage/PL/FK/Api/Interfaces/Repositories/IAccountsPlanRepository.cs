@@ -12,7 +12,7 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         List<AccountWithArrangementsDTO> GetAccountsWithBranches(IList<int> accountsIds, int yearId,
             int balanceArrangementId, int profitAndLossArrangementId);
 
-        List<AccountsPlanDTO> GetAccountsByYear(short yearId);
+        List<AccountsPlanDTO> GetAccountsByYear(int yearId);
 
         /// <summary>
         /// Whether any account number of the year matches the mask ('*' any text, '?' one character).
