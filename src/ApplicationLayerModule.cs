@@ -1,13 +1,17 @@
 using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
+using Sage.PL.App.Interfaces.BasUpdate;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Factories;
 using Sage.PL.FK.Api.ApplicationLayer.Helpers;
 using Sage.PL.FK.Api.ApplicationLayer.Implementations;
+using Sage.PL.FK.Api.ApplicationLayer.Metadata.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
 using Sage.PL.FK.Api.Interfaces.Factories;
+using Sage.PL.FK.Api.Interfaces.Services;
 
 namespace Sage.PL.FK.Api.ApplicationLayer
 {
@@ -30,18 +34,41 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<JpkFinancialYearProvider>();
 			services.AddService<WorkParametersService>();
 			services.AddService<AutoPostingService>();
+			services.AddService<AccountsMarkersService>();
+			services.AddService<AccountsMarkersExtService>();
+			services.AddService<AccountsMarkersRPDService>();
+			services.AddService<JpkKrPdSettingsAndDataStateService>();
+			services.AddService<FinancialStatementsParametersService>();
+			services.AddSingleton<FKBasUpdateHandlers>();
+			// The mask check is served through its cache.
+			services.AddSingleton<AccountsMaskValidationService>();
+			services.AddSingleton<IAccountsMaskValidationService>(p => new AccountsMaskValidationServiceCache(
+				p.GetRequiredService<AccountsMaskValidationService>(), p.GetRequiredService<ILoginService>(), p.GetRequiredService<IBasUpdateSubscription>()));
+			foreach (var xpath in JPK_KR_PD_SettingsDataOperationsService.DataXPaths)
+			{
+				services.AddKeyedSingleton<IDataOperationsService, JPK_KR_PD_SettingsDataOperationsService>(xpath);
+			}
+			services.AddService<KSeFInvoicesExportToAmsFileService>();
+			services.AddService<AmsFileValidationService>();
+			services.AddService<KSeFBookingTemplateService>();
+			services.AddService<KSeFImportSettingsProvider>();
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV2>("KSEF_V2");
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV3>("KSEF_V3");
+			services.AddTransient<IKSeFAmsExportContext, KSeFAmsExportContext>();
 			services.AddService<PdfReportLayout>();
 			services.AddService<EDPEntriesExportService>();
 			services.AddService<KSeFCardIndexCloudSynchronizationService>();
 			services.AddService<KSeFDefaultLoadParameters>();
 			services.AddService<InvoiceStatusService>();
-			services.AddService<KSeFBookingTemplateService>();
 			services.AddService<KSeFInvoiceBookingTemplateAssignmentService>();
 			return services;
 		}
 
 		public static void Start(IServiceProvider provider)
 		{
+			provider.GetRequiredService<FKBasUpdateHandlers>();
+			// AMS files are written and read in code page 1250.
+			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 		}
 
 		/// <summary>

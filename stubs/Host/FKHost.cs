@@ -4,6 +4,9 @@ using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
 using Sage.PL.App.Interfaces;
+using Sage.PL.App.Interfaces.BasUpdate;
+using Sage.PL.App.Interfaces.Services;
+using Sage.PL.Common.Application;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer;
@@ -41,9 +44,16 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<Sage.PL.App.Interfaces.Services.IEventsDispatcher, Sage.PL.App.Interfaces.Services.EventsDispatcher>();
+            services.AddSingleton<Sage.PL.Common.Metadata.API.Services.IMetadataDTOFactory, Sage.PL.Common.Metadata.API.Services.MetadataDTOFactory>();
             services.AddSingleton<IApplicationInfo, ApplicationInfo>();
             services.AddSingleton<ILoginService, LoginService>();
-            services.AddSingleton<Sage.PL.App.Interfaces.Services.IEventsDispatcher, Sage.PL.App.Interfaces.Services.EventsDispatcher>();
+            services.AddSingleton<IBasUpdateSubscription, BasUpdateSubscription>();
+            services.AddSingleton<IMetadataDTOGenericService, MetadataDTOGenericService>();
+            services.AddSingleton<IXmlCreationService, XmlCreationService>();
+            services.AddSingleton<ITelemetryLimitedService, TelemetryLimitedService>();
+            services.AddSingleton<IUserOperationsHistoryService, UserOperationsHistoryService>();
+            services.AddSingleton<IApplicationFolders, ApplicationFolders>();
             services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
             services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
             services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();
