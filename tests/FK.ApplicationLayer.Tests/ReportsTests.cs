@@ -22,12 +22,12 @@ namespace FK.ApplicationLayer.Tests
             var db = new InMemoryDatabase { CurrentYearId = 2 };
             db.FinancialYears.Add(new FinancialYear { Id = 1, Name = "2025", BeginDate = new DateTime(2025, 1, 1), EndDate = new DateTime(2025, 12, 31) });
             db.FinancialYears.Add(new FinancialYear { Id = 2, Name = "2026", BeginDate = new DateTime(2026, 1, 1), EndDate = new DateTime(2026, 12, 31) });
-            db.Company = new CompanyDataDTO
+            db.CompanyData.Add(new CompanyDataDTO
             {
                 Name = "Przedsiębiorstwo Żółw Sp. z o.o.",
                 Nip = "525-000-11-22",
                 Address = new AddressDTO { PostCode = "00-950", City = "Łódź", Street = "Śląska", HouseNo = "5", ApartmentNo = "7" }
-            };
+            });
             return db;
         }
 
@@ -173,7 +173,7 @@ namespace FK.ApplicationLayer.Tests
             var db = Database();
             var layout = FKHost.Start(db).GetRequiredService<IPdfReportLayout>();
             Assert.Throws<NullReferenceException>(() => layout.GetTopMarginBandPortrait(9));
-            db.Company = null;
+            db.CompanyData.Clear();
             Assert.Throws<NullReferenceException>(() => layout.GetTopMarginBandLandscape(1));
         }
     }

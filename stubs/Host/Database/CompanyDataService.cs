@@ -1,5 +1,6 @@
-// Stand-in for the company module's company data service, over the in-memory database's one company.
+// Stand-in for the company module's company-data service, over the in-memory company data.
 using System;
+using System.Linq;
 using Sage.PL.Company.Interfaces.DTO;
 using Sage.PL.Company.Interfaces.Services;
 
@@ -16,12 +17,15 @@ namespace FK.Host.Database
 
         public CompanyDataDTO GetCompanyData()
         {
-            return db.Company;
+            return GetCompanyData(DateTime.Today);
         }
 
+        /// <summary>
+        /// The version valid on the day: the latest one that starts on or before it.
+        /// </summary>
         public CompanyDataDTO GetCompanyData(DateTime date)
         {
-            return db.Company;
+            return db.CompanyData.Where(c => c.ValidFrom <= date.Date).OrderBy(c => c.ValidFrom).LastOrDefault();
         }
     }
 }

@@ -1,14 +1,11 @@
-// The in-memory database's tables of the reports: the company and the tax exchange-rate differences.
+// The in-memory database's table of the tax exchange-rate differences.
 using System;
 using System.Collections.Generic;
-using Sage.PL.Company.Interfaces.DTO;
 
 namespace FK.Host.Database
 {
     public partial class InMemoryDatabase
     {
-        public CompanyDataDTO Company { get; set; }
-
         public List<ExchangeRateDifferenceRow> ExchangeRateDifferences { get; } = new List<ExchangeRateDifferenceRow>();
 
         /// <summary>

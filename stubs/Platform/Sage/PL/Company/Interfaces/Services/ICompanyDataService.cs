@@ -1,4 +1,4 @@
-// Stand-in for the company module's service of the company's data.
+// Stand-in for the company module's company-data service.
 using System;
 using Sage.PL.Company.Interfaces.DTO;
 
