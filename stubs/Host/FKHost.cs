@@ -41,6 +41,8 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<Sage.PL.App.Interfaces.Services.IEventsDispatcher, Sage.PL.App.Interfaces.Services.EventsDispatcher>();
+            services.AddSingleton<Sage.PL.Common.Metadata.API.Services.IMetadataDTOFactory, Sage.PL.Common.Metadata.API.Services.MetadataDTOFactory>();
             services.AddSingleton<IApplicationInfo, ApplicationInfo>();
             services.AddSingleton<ILoginService, LoginService>();
             services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
