@@ -272,6 +272,27 @@ namespace FK.ApplicationLayer.Tests
         }
 
         [Fact]
+        public void RozSurplusOfAForeignCurrencySaleGoesToTheOnDemandPosition()
+        {
+            var invoice = SaleV2();
+            invoice.InvoiceType = invoice.invoiceV2.Naglowek.RodzajFaktury = "ROZ";
+            invoice.invoiceV2.Naglowek.KodWaluty = "EUR";
+            invoice.invoiceV2.PodsumowanieVat = new List<PodsumowanieVat> { new PodsumowanieVat { StawkaPodatku = "VAT_23", WartoscNetto = 900m, KwotaVat = 207m, KwotaVatKurs = 828m } };
+            invoice.invoiceV2.Wiersze[0].KursWaluty = 4m;
+            var args = SaleArgs();
+            args.Records.Add(Rec(1, 1, AccountSide.Wn, 840, 0, OnDemand));
+            args.Records.Add(Rec(1, 2, AccountSide.Ma, 700, 0, OnDemand));
+
+            var (results, text, _) = Export(Db(), (invoice, SaleArgs()), (invoice, args));
+
+            Assert.StartsWith("Dekretacja faktury ROZ z nadwyżką", results[0].Error);
+            Assert.Null(results[1].Error);
+            Assert.Equal(new[] { "0 WN 4428.00 201-K", "0 MA 3600.00 700", "0 MA 828.00 221", "1 WN 400.00 840", "1 MA 400.00 700" }, Postings(text));
+            Assert.Equal(new[] { "1107", "900", "207", "100", "100" }, Named(text, "Zapis").Select(z => z["wkwota"]));
+            Assert.All(Named(text, "Zapis"), z => Assert.Equal(("4", "EUR"), (z["kurs"], z["waluta"])));
+        }
+
+        [Fact]
         public void BreakdownRegisterSplitsTheVatAndThePurchasePostings()
         {
             var args = PurchaseArgs(Rec(0, 4, AccountSide.Wn, 221));
