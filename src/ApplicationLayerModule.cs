@@ -6,6 +6,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Helpers;
 using Sage.PL.FK.Api.ApplicationLayer.Implementations;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces.Factories;
 
 namespace Sage.PL.FK.Api.ApplicationLayer
@@ -29,6 +30,13 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<JpkFinancialYearProvider>();
 			services.AddService<WorkParametersService>();
 			services.AddService<AutoPostingService>();
+			services.AddService<CopyDocumentToAnotherYearService>();
+			services.AddService<CopyDocumentToAnotherYearValidationService>();
+			services.AddService<YearDefinitionValidationService>();
+			services.AddService<DocumentDefinitionValidationService>();
+			services.AddService<OneTimeContractorValidationService>();
+			services.AddService<OneTimeContractorDataService>();
+			services.AddService<AccountingDocumentExportImportService>();
 			return services;
 		}
 

@@ -26,7 +26,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         }
 
         /// <summary>
-        /// The enum value is added to the current year id, so Left and Right must stay -1 and +1
+        /// The enum value is added to the current year id, so PreviousYear and NextYear must stay -1 and +1
         /// style offsets. Any other value passes without a check and returns true. On failure,
         /// exactly one error message is returned.
         /// </summary>
@@ -35,9 +35,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             validationdMessages = new List<DataFieldMessage>();
             switch (yearIterator)
             {
-                case YearIterator.Left:
+                case YearIterator.PreviousYear:
                     {
-                        // The same checks as the Right branch, but with messages that speak of the
+                        // The same checks as the NextYear branch, but with messages that speak of the
                         // previous year.
                         var financialyear = periodRepository.ReadFinancialYear(dateProvider.GetCurrentYearId() + (int)yearIterator);
                         if (financialyear is null)
@@ -57,7 +57,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                         }
                         break;
                     }
-                case YearIterator.Right:
+                case YearIterator.NextYear:
                     {
                         var financialyear = periodRepository.ReadFinancialYear(dateProvider.GetCurrentYearId() + (int)yearIterator);
                         if (financialyear is null)

@@ -3,7 +3,9 @@ using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
+using Sage.PL.App.Interfaces.Transactions;
 using Sage.PL.Common.Interfaces;
+using Sage.PL.Users.Interfaces.Services;
 using Sage.PL.FK.Api.ApplicationLayer;
 
 namespace FK.Host
@@ -37,6 +39,11 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<PermissionsManager>();
+            services.AddSingleton<IPermissionsManager>(p => p.GetRequiredService<PermissionsManager>());
+            services.AddSingleton<TelemetryLimitedService>();
+            services.AddSingleton<ITelemetryLimitedService>(p => p.GetRequiredService<TelemetryLimitedService>());
+            services.AddSingleton<IDbTransactionFactory, DbTransactionFactory>();
         }
 
         /// <summary>

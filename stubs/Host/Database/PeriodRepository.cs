@@ -18,5 +18,10 @@ namespace FK.Host.Database
         {
             return db.FinancialYears.FirstOrDefault(y => y.Id == db.CurrentYearId);
         }
+
+        public FinancialYear ReadFinancialYear(int yearId)
+        {
+            return db.FinancialYears.FirstOrDefault(y => y.Id == yearId);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Sage.PL.FK.Api.Interfaces.Models;
 
 namespace Sage.PL.FK.Api.BusinessLayer.Entities
 {
@@ -11,6 +12,10 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
         public string Name { get; set; }
         public DateTime BeginDate { get; set; }
         public DateTime EndDate { get; set; }
-        public int Status { get; set; }
+        public FinancialYearStatus Status { get; set; }
+        /// <summary>
+        /// The number of months at the start of the year that are closed.
+        /// </summary>
+        public int ClosedPeriod { get; set; }
     }
 }

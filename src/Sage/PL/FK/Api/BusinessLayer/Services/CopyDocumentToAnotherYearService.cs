@@ -3,6 +3,7 @@ using Sage.PL.App.Interfaces.Transactions;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Metadata.API.DTO;
 using Sage.PL.FK.Api.BusinessLayer.DTO;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.Enums;
 using Sage.PL.FK.Api.Interfaces.Models;
 using Sage.PL.FK.Api.Interfaces.Repositories;
@@ -485,9 +486,9 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
 
         private int GetFiscalPeriodNumber(DateTime periodDate, DateTime yearBeginDate)
         {
-            // Month offset from the year start, one-based; a period month before the begin month
-            // gives zero or less, as years are not counted.
-            return periodDate.Month - yearBeginDate.Month + 1;
+            // Month offset from the year start, one-based; years are counted, so a fiscal year that
+            // does not start in January goes on numbering into the next calendar year.
+            return (periodDate.Year - yearBeginDate.Year) * 12 + periodDate.Month - yearBeginDate.Month + 1;
         }
     }
 }

@@ -5,5 +5,6 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     public interface IPeriodRepository
     {
         FinancialYear ReadCurrentFinancialYear();
+        FinancialYear ReadFinancialYear(int yearId);
     }
 }

@@ -1,0 +1,41 @@
+// The documents' tables of the in-memory database: documents (book, buffer, patterns) with their
+// ledger entries, VAT register lines and VAT service and exchange-rate rows, document definitions
+// and numbering per year, one-time contractors and the contractor data by year.
+using System.Collections.Generic;
+using System.Reflection;
+using Sage.PL.FK.Api.BusinessLayer.DTO;
+using Sage.PL.FK.Api.BusinessLayer.Enums;
+
+namespace FK.Host.Database
+{
+    public partial class InMemoryDatabase
+    {
+        public List<DocumentDTO> Documents { get; } = new List<DocumentDTO>();
+        public List<AccountingRecordDTO> AccountingRecords { get; } = new List<AccountingRecordDTO>();
+        public List<VatRegisterDTO> VatRegisters { get; } = new List<VatRegisterDTO>();
+        public List<VatRegisterServiceAndExchangeRateDTO> VatRegisterServicesAndExchangeRates { get; } = new List<VatRegisterServiceAndExchangeRateDTO>();
+        public List<DocumentFeaturesDTO> DocumentFeatures { get; } = new List<DocumentFeaturesDTO>();
+        public List<DocumentDefinitionDTO> DocumentDefinitions { get; } = new List<DocumentDefinitionDTO>();
+        public List<DocumentNumbering> DocumentNumberings { get; } = new List<DocumentNumbering>();
+        public List<OneTimeContractorDTO> OneTimeContractors { get; } = new List<OneTimeContractorDTO>();
+        public List<DocumentContractorDataDTO> DocumentContractorData { get; } = new List<DocumentContractorDataDTO>();
+
+        /// <summary>
+        /// How the documents of a type are numbered in a year.
+        /// </summary>
+        public class DocumentNumbering
+        {
+            public short YearId { get; set; }
+            public string Shortcut { get; set; }
+            public NumberingTemplateType Type { get; set; }
+        }
+
+        /// <summary>
+        /// A copy of a row, so that a reader may change what it read without changing the table.
+        /// </summary>
+        public static T Copy<T>(T row) where T : class
+        {
+            return (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(row, null);
+        }
+    }
+}

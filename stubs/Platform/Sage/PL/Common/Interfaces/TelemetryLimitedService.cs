@@ -1,0 +1,15 @@
+// Stand-in for the platform's limited telemetry service: keeps the page views it is sent.
+using System.Collections.Generic;
+
+namespace Sage.PL.Common.Interfaces
+{
+    public class TelemetryLimitedService : ITelemetryLimitedService
+    {
+        public List<(string Name, int Quantity, Dictionary<string, string> Properties)> PageViews { get; } = new List<(string, int, Dictionary<string, string>)>();
+
+        public void TrackLimitedQuantityPageView(string name, int quantity, Dictionary<string, string> properties, Dictionary<string, double> metrics = null)
+        {
+            PageViews.Add((name, quantity, properties));
+        }
+    }
+}
