@@ -7,6 +7,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Implementations;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.BusinessLayer.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
 using Sage.PL.FK.Api.Interfaces.Factories;
 
 namespace Sage.PL.FK.Api.ApplicationLayer
@@ -37,6 +38,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<OneTimeContractorValidationService>();
 			services.AddService<OneTimeContractorDataService>();
 			services.AddService<AccountingDocumentExportImportService>();
+			services.AddService<KSeFCardIndexCloudSynchronizationService>();
+			services.AddService<KSeFDefaultLoadParameters>();
+			services.AddService<InvoiceStatusService>();
 			return services;
 		}
 

@@ -5,8 +5,9 @@ using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
 using Sage.PL.App.Interfaces.Transactions;
 using Sage.PL.Common.Interfaces;
-using Sage.PL.Users.Interfaces.Services;
 using Sage.PL.FK.Api.ApplicationLayer;
+using Symfonia.Business.Cloud.Interfaces.Repositories;
+using Symfonia.PL.Common.eArchive.API.Interfaces;
 
 namespace FK.Host
 {
@@ -39,11 +40,13 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
-            services.AddSingleton<PermissionsManager>();
-            services.AddSingleton<IPermissionsManager>(p => p.GetRequiredService<PermissionsManager>());
             services.AddSingleton<TelemetryLimitedService>();
             services.AddSingleton<ITelemetryLimitedService>(p => p.GetRequiredService<TelemetryLimitedService>());
             services.AddSingleton<IDbTransactionFactory, DbTransactionFactory>();
+            services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
+            services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.IPermissionsManager>(p => p.GetRequiredService<Sage.PL.Users.Interfaces.Services.PermissionsManager>());
         }
 
         /// <summary>
