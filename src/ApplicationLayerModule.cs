@@ -38,6 +38,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<OneTimeContractorValidationService>();
 			services.AddService<OneTimeContractorDataService>();
 			services.AddService<AccountingDocumentExportImportService>();
+			services.AddService<PdfReportLayout>();
+			services.AddService<EDPEntriesExportService>();
 			services.AddService<KSeFCardIndexCloudSynchronizationService>();
 			services.AddService<KSeFDefaultLoadParameters>();
 			services.AddService<InvoiceStatusService>();

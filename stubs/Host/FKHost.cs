@@ -4,7 +4,9 @@ using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
 using Sage.PL.App.Interfaces.Transactions;
+using Sage.PL.App.Interfaces;
 using Sage.PL.Common.Interfaces;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer;
 using Symfonia.Business.Cloud.Interfaces.Repositories;
 using Symfonia.PL.Common.eArchive.API.Interfaces;
@@ -43,6 +45,8 @@ namespace FK.Host
             services.AddSingleton<TelemetryLimitedService>();
             services.AddSingleton<ITelemetryLimitedService>(p => p.GetRequiredService<TelemetryLimitedService>());
             services.AddSingleton<IDbTransactionFactory, DbTransactionFactory>();
+            services.AddSingleton<IApplicationInfo, ApplicationInfo>();
+            services.AddSingleton<ILoginService, LoginService>();
             services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
             services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
             services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();
