@@ -9,6 +9,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
 using Sage.PL.FK.Api.Interfaces.Factories;
+using Sage.PL.FK.Api.Interfaces.Services;
 
 namespace Sage.PL.FK.Api.ApplicationLayer
 {
@@ -38,6 +39,13 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<OneTimeContractorValidationService>();
 			services.AddService<OneTimeContractorDataService>();
 			services.AddService<AccountingDocumentExportImportService>();
+			services.AddService<KSeFInvoicesExportToAmsFileService>();
+			services.AddService<AmsFileValidationService>();
+			services.AddService<KSeFBookingTemplateService>();
+			services.AddService<KSeFImportSettingsProvider>();
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV2>("KSEF_V2");
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV3>("KSEF_V3");
+			services.AddTransient<IKSeFAmsExportContext, KSeFAmsExportContext>();
 			services.AddService<PdfReportLayout>();
 			services.AddService<EDPEntriesExportService>();
 			services.AddService<KSeFCardIndexCloudSynchronizationService>();
@@ -48,6 +56,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 
 		public static void Start(IServiceProvider provider)
 		{
+			// AMS files are written and read in code page 1250.
+			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 		}
 
 		/// <summary>

@@ -45,6 +45,8 @@ namespace FK.Host
             services.AddSingleton<TelemetryLimitedService>();
             services.AddSingleton<ITelemetryLimitedService>(p => p.GetRequiredService<TelemetryLimitedService>());
             services.AddSingleton<IDbTransactionFactory, DbTransactionFactory>();
+            services.AddSingleton<Sage.PL.App.Interfaces.Services.IEventsDispatcher, Sage.PL.App.Interfaces.Services.EventsDispatcher>();
+            services.AddSingleton<Sage.PL.Common.Metadata.API.Services.IMetadataDTOFactory, Sage.PL.Common.Metadata.API.Services.MetadataDTOFactory>();
             services.AddSingleton<IApplicationInfo, ApplicationInfo>();
             services.AddSingleton<ILoginService, LoginService>();
             services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
