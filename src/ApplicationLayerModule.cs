@@ -1,9 +1,12 @@
 using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
+using Sage.PL.App.Interfaces.BasUpdate;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Factories;
 using Sage.PL.FK.Api.ApplicationLayer.Helpers;
 using Sage.PL.FK.Api.ApplicationLayer.Implementations;
+using Sage.PL.FK.Api.ApplicationLayer.Metadata.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.BusinessLayer.Services;
@@ -39,6 +42,20 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<OneTimeContractorValidationService>();
 			services.AddService<OneTimeContractorDataService>();
 			services.AddService<AccountingDocumentExportImportService>();
+			services.AddService<AccountsMarkersService>();
+			services.AddService<AccountsMarkersExtService>();
+			services.AddService<AccountsMarkersRPDService>();
+			services.AddService<JpkKrPdSettingsAndDataStateService>();
+			services.AddService<FinancialStatementsParametersService>();
+			services.AddSingleton<FKBasUpdateHandlers>();
+			// The mask check is served through its cache.
+			services.AddSingleton<AccountsMaskValidationService>();
+			services.AddSingleton<IAccountsMaskValidationService>(p => new AccountsMaskValidationServiceCache(
+				p.GetRequiredService<AccountsMaskValidationService>(), p.GetRequiredService<ILoginService>(), p.GetRequiredService<IBasUpdateSubscription>()));
+			foreach (var xpath in JPK_KR_PD_SettingsDataOperationsService.DataXPaths)
+			{
+				services.AddKeyedSingleton<IDataOperationsService, JPK_KR_PD_SettingsDataOperationsService>(xpath);
+			}
 			services.AddService<KSeFInvoicesExportToAmsFileService>();
 			services.AddService<AmsFileValidationService>();
 			services.AddService<KSeFBookingTemplateService>();
@@ -56,6 +73,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 
 		public static void Start(IServiceProvider provider)
 		{
+			provider.GetRequiredService<FKBasUpdateHandlers>();
 			// AMS files are written and read in code page 1250.
 			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 		}

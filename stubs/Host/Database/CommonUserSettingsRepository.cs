@@ -20,6 +20,12 @@ namespace FK.Host.Database
             return db.CommonUserSettings.FirstOrDefault(s => s.UserId == userId && s.App == app && s.SettingKey == settingKey && s.SettingName == settingName);
         }
 
+        public void SaveSetting(CommonUserSetting setting)
+        {
+            db.CommonUserSettings.RemoveAll(s => s.UserId == setting.UserId && s.App == setting.App && s.SettingKey == setting.SettingKey && s.SettingName == setting.SettingName);
+            db.CommonUserSettings.Add(setting);
+        }
+
         public IEnumerable<CommonUserSetting> ReadSettings(int? userId, string app, string settingName)
         {
             return db.CommonUserSettings.Where(s => s.UserId == userId && s.App == app && s.SettingName == settingName).ToList();

@@ -5,6 +5,13 @@ namespace Sage.PL.Common.Metadata.API.Services
 {
     public interface ILoginService
     {
+        LoggedUser CurrentUser { get; }
+
         event EventHandler UserLoggedOff;
+    }
+
+    public class LoggedUser
+    {
+        public string Login { get; set; }
     }
 }
