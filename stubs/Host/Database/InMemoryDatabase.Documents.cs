@@ -1,8 +1,9 @@
 // The documents' tables of the in-memory database: documents (book, buffer, patterns) with their
 // ledger entries, VAT register lines and VAT service and exchange-rate rows, document definitions
-// and numbering per year, one-time contractors and the contractor data by year.
+// and numbering per year, one-time contractors and the contractor data by year; the company data.
 using System.Collections.Generic;
 using System.Reflection;
+using Sage.PL.Company.Interfaces.DTO;
 using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Enums;
 
@@ -37,5 +38,10 @@ namespace FK.Host.Database
         {
             return (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(row, null);
         }
+
+        /// <summary>
+        /// The company's data, each version valid from its ValidFrom day.
+        /// </summary>
+        public List<CompanyDataDTO> CompanyData { get; } = new List<CompanyDataDTO>();
     }
 }
