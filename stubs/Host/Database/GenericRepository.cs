@@ -16,8 +16,7 @@ namespace FK.Host.Database
     public class GenericRepository<T> : IGenericRepository<T> where T : class
     {
         private static readonly ConcurrentDictionary<(InMemoryDatabase, Type), IList> OwnTables = new ConcurrentDictionary<(InMemoryDatabase, Type), IList>();
-        private static readonly PropertyInfo[] Keys = typeof(T).GetProperties()
-            .Where(p => p.IsDefined(typeof(KeyAttribute))).OrderBy(p => p.MetadataToken).ToArray();
+        private static readonly PropertyInfo[] Keys = KeyColumns();
         private static readonly MethodInfo Clone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance);
         private readonly List<T> table;
 
@@ -95,6 +94,15 @@ namespace FK.Host.Database
             {
                 table.RemoveAll(r => HasKey(r, keys));
             }
+        }
+
+        /// <summary>
+        /// The [Key] properties in declaration order, else the property Id.
+        /// </summary>
+        private static PropertyInfo[] KeyColumns()
+        {
+            var keys = typeof(T).GetProperties().Where(p => p.IsDefined(typeof(KeyAttribute))).OrderBy(p => p.MetadataToken).ToArray();
+            return keys.Length > 0 ? keys : typeof(T).GetProperties().Where(p => p.Name == "Id").ToArray();
         }
 
         private static object[] KeyOf(T row)

@@ -6,8 +6,8 @@ using System.Linq.Expressions;
 namespace Sage.PL.FK.Api.Interfaces.Repositories
 {
     /// <summary>
-    /// Rows of one table. The key columns are the properties marked [Key], in declaration order;
-    /// a single int key left 0 is assigned on Create.
+    /// Rows of one table. The key columns are the properties marked [Key], in declaration order
+    /// (else Id); a single int key left 0 is assigned on Create.
     /// </summary>
     public interface IGenericRepository<T> where T : class
     {
