@@ -1,12 +1,19 @@
 using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
+using Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v3;
+using Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v4;
+using Sage.PL.FK.Api.ApplicationLayer.Declarations.Interfaces;
+using Sage.PL.FK.Api.ApplicationLayer.Declarations.JPK;
+using Sage.PL.FK.Api.ApplicationLayer.Declarations.VIU_DO;
 using Sage.PL.FK.Api.ApplicationLayer.Factories;
 using Sage.PL.FK.Api.ApplicationLayer.Helpers;
 using Sage.PL.FK.Api.ApplicationLayer.Implementations;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.Interfaces.Factories;
+using Sage.PL.FK.Api.Interfaces.Services;
+using Sage.PL.JPK.ApplicationLayer.Interface;
 
 namespace Sage.PL.FK.Api.ApplicationLayer
 {
@@ -29,11 +36,47 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<JpkFinancialYearProvider>();
 			services.AddService<WorkParametersService>();
 			services.AddService<AutoPostingService>();
+			services.AddService<DeclarationsService>();
+			services.AddService<Declarations.Services.DeclarationSerializerService>();
+			services.AddService<Declarations.Services.DeclarationSerializer>();
+			services.AddService<Declarations.Services.DeclarationModelProvider>();
+			services.AddService<Declarations.Services.DataPluginForDeclarationProvider>();
+			services.AddService<Declarations.Services.DeclarationDataPluginFactory>();
+			services.AddService<Declarations.Services.DeclarationsFillOutService>();
+			services.AddService<Declarations.Services.SpecialFieldsRepository>();
+			services.AddService<CIT8ValidatorService>();
+			services.AddService<DeclarationUIMetadataService>();
+			services.AddSingleton<JpkReportsExportService>();
+			services.AddSingleton(p => new Lazy<IDeclarationsService>(() => p.GetRequiredService<IDeclarationsService>()));
+			services.AddSingleton(p => new Lazy<IJpkReportRepository>(() => p.GetRequiredService<IJpkReportRepository>()));
+			foreach (var (key, plugin, _) in DeclarationPlugins)
+				services.AddKeyedSingleton(typeof(IDeclarationDataPlugin), key, plugin);
+			services.AddKeyedSingleton<IDeclarationDataPlugin, ORDZU_3_DataPlugin>("ORD-ZU_3");
 			return services;
 		}
 
+		/// <summary>
+		/// The declaration keys with the data plugin and the XML model of each.
+		/// </summary>
+		private static readonly (string Key, Type Plugin, Type Model)[] DeclarationPlugins =
+		{
+			("CIT-8E_3", typeof(CIT8E_3_DataPlugin), typeof(CIT8E_3_Declaration)),
+			("CIT/EZ_3_3", typeof(CITEZ_3_DataPlugin), typeof(Declarations.CIT8E.v3.Zalacznik_CIT_EZ)),
+			("ORD-ZU_3_3", typeof(ORDZU_3_DataPlugin), typeof(Declarations.CIT8E.v3.Zalacznik_ORDZU)),
+			("CIT-8E_4", typeof(CIT8E_4_DataPlugin), typeof(CIT8E_4_Declaration)),
+			("CIT/EZ_3_4", typeof(CITEZ_4_DataPlugin), typeof(Declarations.CIT8E.v4.Zalacznik_CIT_EZ)),
+			("ORD-ZU_3_4", typeof(ORDZU_4_DataPlugin), typeof(Declarations.CIT8E.v4.Zalacznik_ORDZU)),
+			("VIU-DO_2", typeof(VIU_DO_DataPlugin), typeof(VIU_DO_Declaration)),
+		};
+
 		public static void Start(IServiceProvider provider)
 		{
+			var declarationModelProvider = provider.GetRequiredService<IDeclarationModelProvider>();
+			foreach (var (key, _, model) in DeclarationPlugins)
+				typeof(IDeclarationModelProvider).GetMethod(nameof(IDeclarationModelProvider.RegisterDeclarationModel)).MakeGenericMethod(model)
+					.Invoke(declarationModelProvider, new object[] { key });
+			provider.GetRequiredService<JpkReportsExportService>();
+			provider.GetRequiredService<IDeclarationsService>();
 		}
 
 		/// <summary>

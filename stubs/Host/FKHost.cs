@@ -39,6 +39,12 @@ namespace FK.Host
             services.AddSingleton<IServiceFactory, ServiceFactory>();
             services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();
             services.AddSingleton<Sage.PL.Users.Interfaces.Services.IPermissionsManager>(p => p.GetRequiredService<Sage.PL.Users.Interfaces.Services.PermissionsManager>());
+            services.AddSingleton<Sage.PL.App.Interfaces.BasUpdate.BasUpdateSubscription>();
+            services.AddSingleton<Sage.PL.App.Interfaces.BasUpdate.IBasUpdateSubscription>(p => p.GetRequiredService<Sage.PL.App.Interfaces.BasUpdate.BasUpdateSubscription>());
+            services.AddSingleton<Sage.PL.JPK.ApplicationLayer.Interface.JpkToXmlExportService>();
+            services.AddSingleton<Sage.PL.JPK.ApplicationLayer.Interface.IJpkToXmlExportService>(p => p.GetRequiredService<Sage.PL.JPK.ApplicationLayer.Interface.JpkToXmlExportService>());
+            services.AddSingleton<Sage.PL.Common.Metadata.API.Services.IDataToValuesService, Sage.PL.Common.Metadata.API.Services.DataToValuesService>();
+            services.AddSingleton<Sage.PL.Common.Metadata.API.Services.IOperationsPermissionsService, Sage.PL.Common.Metadata.API.Services.OperationsPermissionsService>();
         }
 
         /// <summary>

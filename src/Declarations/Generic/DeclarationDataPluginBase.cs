@@ -43,7 +43,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.Generic
 
             // ToList materialises the values once, so both fill steps read the same snapshot
             // instead of enumerating the repository result twice.
-            List<DeclarationFieldValueDTO> fields = this.declarationDetailsRepository.ReadDeclarationFieldsValues(declarationId).ToList();
+            List<DeclarationFieldValueDTO> fields = this.declarationDetailsRepository.ReadDeclarationFieldsValues(declarationId)?.ToList();
             if (fields == null)
             {
                 throw new PluginForEDeclarationException("Nie można pobrać danych dla podanej deklaracji");

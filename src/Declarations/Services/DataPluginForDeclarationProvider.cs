@@ -1,5 +1,5 @@
 using System;
-using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.Common.Interfaces;
 using Sage.PL.FK.Api.ApplicationLayer.Declarations.Interfaces;
 using Sage.PL.FK.Api.ApplicationLayer.Declarations.Exceptions;
 

@@ -3,7 +3,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.VIU_DO
     using System.Xml.Serialization;
 
     using ApplicationLayer.Declarations.Annotations;
-    using Interfaces.Services;
+    using Sage.PL.FK.Api.Interfaces.Services;
 
     /// <summary>
     /// Root element and namespace of the form schema; the serializer writes this namespace as the

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces.Models;
 using Sage.PL.FK.Api.Interfaces.Enums;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 

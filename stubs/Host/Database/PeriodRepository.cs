@@ -1,4 +1,5 @@
 // Stand-in for the FK period repository, over the in-memory financial years.
+using System;
 using System.Linq;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.Repositories;
@@ -17,6 +18,20 @@ namespace FK.Host.Database
         public FinancialYear ReadCurrentFinancialYear()
         {
             return db.FinancialYears.FirstOrDefault(y => y.Id == db.CurrentYearId);
+        }
+
+        public FinancialYear ReadFinancialYearByDate(DateTime date)
+        {
+            return db.FinancialYears.FirstOrDefault(y => y.BeginDate <= date.Date && date.Date <= y.EndDate);
+        }
+
+        /// <summary>
+        /// The first day of the year's first period and the last day of its last period.
+        /// </summary>
+        public (DateTime, DateTime) ReadPeriodsBordersForYear(int yearId)
+        {
+            var year = db.FinancialYears.First(y => y.Id == yearId);
+            return (year.BeginDate, year.EndDate);
         }
     }
 }

@@ -225,27 +225,27 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v3
             // comes first in the input wins. First() throws if neither field of the pair is
             // present.
             var itemField = fields.Where(f => f.FieldNumber == 1460 || f.FieldNumber == 1470).OrderByDescending(o => o.AmountValue).First();
-            pozycjeSzczegolowe.Item = itemField.AmountValue.ToString();
+            pozycjeSzczegolowe.Item = itemField.AmountValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pozycjeSzczegolowe.ItemElementName = itemField.FieldNameToEnum(ItemChoiceType.P_46);
 
             itemField = fields.Where(f => f.FieldNumber == 2170 || f.FieldNumber == 2180).OrderByDescending(o => o.AmountValue).First();
-            pozycjeSzczegolowe.Item1 = itemField.AmountValue.ToString();
+            pozycjeSzczegolowe.Item1 = itemField.AmountValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pozycjeSzczegolowe.Item1ElementName = itemField.FieldNameToEnum(Item1ChoiceType.P_117);
 
             itemField = fields.Where(f => f.FieldNumber == 2510 || f.FieldNumber == 2520).OrderByDescending(o => o.AmountValue).First();
-            pozycjeSzczegolowe.Item2 = itemField.AmountValue.ToString();
+            pozycjeSzczegolowe.Item2 = itemField.AmountValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pozycjeSzczegolowe.Item2ElementName = itemField.FieldNameToEnum(Item2ChoiceType.P_151);
 
             itemField = fields.Where(f => f.FieldNumber == 2560 || f.FieldNumber == 2570).OrderByDescending(o => o.AmountValue).First();
-            pozycjeSzczegolowe.Item3 = itemField.AmountValue.ToString();
+            pozycjeSzczegolowe.Item3 = itemField.AmountValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pozycjeSzczegolowe.Item3ElementName = itemField.FieldNameToEnum(Item3ChoiceType.P_156);
 
             itemField = fields.Where(f => f.FieldNumber == 2720 || f.FieldNumber == 2730).OrderByDescending(o => o.AmountValue).First();
-            pozycjeSzczegolowe.Item4 = itemField.AmountValue.ToString();
+            pozycjeSzczegolowe.Item4 = itemField.AmountValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pozycjeSzczegolowe.Item4ElementName = itemField.FieldNameToEnum(Item4ChoiceType.P_172);
 
             itemField = fields.Where(f => f.FieldNumber == 2780 || f.FieldNumber == 2790).OrderByDescending(o => o.AmountValue).First();
-            pozycjeSzczegolowe.Item5 = itemField.AmountValue.ToString();
+            pozycjeSzczegolowe.Item5 = itemField.AmountValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pozycjeSzczegolowe.Item5ElementName = itemField.FieldNameToEnum(Item5ChoiceType.P_178);
         }
 

@@ -155,10 +155,10 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v4
 		public void FillDeclarationModel(IDeclarationModel declarationModel, int declarationId, System.Guid dataGuid)
 		{
 			this.FillModelBase(
-				declaration: declarationModel as CIT8E_4_Declaration,
+				declarationModel: declarationModel as CIT8E_4_Declaration,
 			    declarationId: declarationId, 
-			    description: "CIT-8E", 
-			    wariantFormularza: "4");
+			    declarationType: "CIT-8E", 
+			    declarationVersion: "4");
 
 			var attachments = declarationsRepository.ReadDeclarationAttachments(declarationId);
 			// Without attachments, Zalaczniki stays null and is left out of the serialized XML.
@@ -195,19 +195,19 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v4
 			// tie, the first in input order wins. First throws if neither field of the pair is
 			// present.
 			var field = fields.Where(f => f.FieldNumber == 1460 || f.FieldNumber == 1470).OrderByDescending(o => o.AmountValue).First();
-			pozycjeSzczegolowe.Item = field.AmountValue.ToString();
+			pozycjeSzczegolowe.Item = field.AmountValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			pozycjeSzczegolowe.ItemElementName = field.FieldNameToEnum<ItemChoiceType>(ItemChoiceType.P_46);
 
 			field = fields.Where(f => f.FieldNumber == 3140 || f.FieldNumber == 3150).OrderByDescending(o => o.AmountValue).First();
-			pozycjeSzczegolowe.Item1 = field.AmountValue.ToString();
+			pozycjeSzczegolowe.Item1 = field.AmountValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			pozycjeSzczegolowe.Item1ElementName = field.FieldNameToEnum<Item1ChoiceType>(Item1ChoiceType.P_214);
 
 			field = fields.Where(f => f.FieldNumber == 3300 || f.FieldNumber == 3310).OrderByDescending(o => o.AmountValue).First();
-			pozycjeSzczegolowe.Item2 = field.AmountValue.ToString();
+			pozycjeSzczegolowe.Item2 = field.AmountValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			pozycjeSzczegolowe.Item2ElementName = field.FieldNameToEnum<Item2ChoiceType>(Item2ChoiceType.P_230);
 
 			field = fields.Where(f => f.FieldNumber == 3360 || f.FieldNumber == 3370).OrderByDescending(o => o.AmountValue).First();
-			pozycjeSzczegolowe.Item3 = field.AmountValue.ToString();
+			pozycjeSzczegolowe.Item3 = field.AmountValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			pozycjeSzczegolowe.Item3ElementName = field.FieldNameToEnum<Item3ChoiceType>(Item3ChoiceType.P_236);
 		}
 

@@ -34,9 +34,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v4 {
     }
     public XmlSerializerNamespaces GetDeclarationModelNamespaces() {
       var namespaces = new System.Xml.Serialization.XmlSerializerNamespaces();
-      namespaces.Add("czez", "http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2023/02/09/eD/CITEZ/");
+      namespaces.Add("czez", "http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2024/01/16/eD/CITEZ/");
       namespaces.Add("etd", "http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2022/09/13/eD/DefinicjeTypy/");
-      namespaces.Add("targetNamespace", "http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2023/02/09/eD/CITEZ/");
+      namespaces.Add("targetNamespace", "http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2024/01/16/eD/CITEZ/");
       return namespaces;
     }
   }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces.Models;
 using Sage.PL.FK.Api.Interfaces.Enums;
 
 namespace Sage.PL.FK.Api.Interfaces.Repositories

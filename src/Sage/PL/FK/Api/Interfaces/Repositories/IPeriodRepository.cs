@@ -1,3 +1,4 @@
+using System;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 
 namespace Sage.PL.FK.Api.Interfaces.Repositories
@@ -5,5 +6,7 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     public interface IPeriodRepository
     {
         FinancialYear ReadCurrentFinancialYear();
+        FinancialYear ReadFinancialYearByDate(DateTime date);
+        (DateTime, DateTime) ReadPeriodsBordersForYear(int yearId);
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using Sage.PL.FK.Api.Interfaces.Enums;
 
-namespace Sage.PL.FK.Api.BusinessLayer.Entities
+namespace Sage.PL.FK.Api.Interfaces.Models
 {
     /// <summary>
     /// An entry of the tax register (EDP) of a document.

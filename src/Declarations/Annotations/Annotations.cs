@@ -1,0 +1,3 @@
+namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.Annotations
+{
+}
