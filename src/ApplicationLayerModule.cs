@@ -11,6 +11,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Helpers;
 using Sage.PL.FK.Api.ApplicationLayer.Implementations;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
 using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.JPK.ApplicationLayer.Interface;
@@ -52,6 +53,18 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			foreach (var (key, plugin, _) in DeclarationPlugins)
 				services.AddKeyedSingleton(typeof(IDeclarationDataPlugin), key, plugin);
 			services.AddKeyedSingleton<IDeclarationDataPlugin, ORDZU_3_DataPlugin>("ORD-ZU_3");
+			services.AddService<KSeFInvoicesExportToAmsFileService>();
+			services.AddService<AmsFileValidationService>();
+			services.AddService<KSeFBookingTemplateService>();
+			services.AddService<KSeFImportSettingsProvider>();
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV2>("KSEF_V2");
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV3>("KSEF_V3");
+			services.AddTransient<IKSeFAmsExportContext, KSeFAmsExportContext>();
+			services.AddService<PdfReportLayout>();
+			services.AddService<EDPEntriesExportService>();
+			services.AddService<KSeFCardIndexCloudSynchronizationService>();
+			services.AddService<KSeFDefaultLoadParameters>();
+			services.AddService<InvoiceStatusService>();
 			return services;
 		}
 
@@ -77,6 +90,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 					.Invoke(declarationModelProvider, new object[] { key });
 			provider.GetRequiredService<JpkReportsExportService>();
 			provider.GetRequiredService<IDeclarationsService>();
+			// AMS files are written and read in code page 1250.
+			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 		}
 
 		/// <summary>

@@ -33,5 +33,10 @@ namespace FK.Host.Database
             var year = db.FinancialYears.First(y => y.Id == yearId);
             return (year.BeginDate, year.EndDate);
         }
+
+        public FinancialYear ReadFinancialYear(int yearId)
+        {
+            return db.FinancialYears.FirstOrDefault(y => y.Id == yearId);
+        }
     }
 }

@@ -8,5 +8,6 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         FinancialYear ReadCurrentFinancialYear();
         FinancialYear ReadFinancialYearByDate(DateTime date);
         (DateTime, DateTime) ReadPeriodsBordersForYear(int yearId);
+        FinancialYear ReadFinancialYear(int yearId);
     }
 }

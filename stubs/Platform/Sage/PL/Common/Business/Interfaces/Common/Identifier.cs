@@ -1,4 +1,4 @@
-// Stand-in for the platform's common identifier: a row number and a guid.
+// Stand-in for the platform's record identifier (number and guid).
 using System;
 using Sage.PL.Common.Business.Interfaces.Bus;
 
@@ -6,13 +6,24 @@ namespace Sage.PL.Common.Business.Interfaces.Common
 {
     public class Identifier : IIdentifier
     {
-        public Identifier(int intId, Guid guidId)
+        public Identifier()
         {
-            IntId = intId;
-            GuidId = guidId;
         }
 
-        public int IntId { get; }
-        public Guid GuidId { get; }
+        public Identifier(int id)
+        {
+            Id = id;
+        }
+
+        public Identifier(int id, Guid guid)
+        {
+            Id = id;
+            Guid = guid;
+        }
+
+        public int Id { get; set; }
+        public Guid Guid { get; set; }
+        public int IntId => Id;
+        public Guid GuidId => Guid;
     }
 }
