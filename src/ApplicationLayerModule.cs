@@ -6,9 +6,12 @@ using Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v4;
 using Sage.PL.FK.Api.ApplicationLayer.Declarations.Interfaces;
 using Sage.PL.FK.Api.ApplicationLayer.Declarations.JPK;
 using Sage.PL.FK.Api.ApplicationLayer.Declarations.VIU_DO;
+using Sage.PL.App.Interfaces.BasUpdate;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Factories;
 using Sage.PL.FK.Api.ApplicationLayer.Helpers;
 using Sage.PL.FK.Api.ApplicationLayer.Implementations;
+using Sage.PL.FK.Api.ApplicationLayer.Metadata.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
@@ -53,6 +56,20 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			foreach (var (key, plugin, _) in DeclarationPlugins)
 				services.AddKeyedSingleton(typeof(IDeclarationDataPlugin), key, plugin);
 			services.AddKeyedSingleton<IDeclarationDataPlugin, ORDZU_3_DataPlugin>("ORD-ZU_3");
+			services.AddService<AccountsMarkersService>();
+			services.AddService<AccountsMarkersExtService>();
+			services.AddService<AccountsMarkersRPDService>();
+			services.AddService<JpkKrPdSettingsAndDataStateService>();
+			services.AddService<FinancialStatementsParametersService>();
+			services.AddSingleton<FKBasUpdateHandlers>();
+			// The mask check is served through its cache.
+			services.AddSingleton<AccountsMaskValidationService>();
+			services.AddSingleton<IAccountsMaskValidationService>(p => new AccountsMaskValidationServiceCache(
+				p.GetRequiredService<AccountsMaskValidationService>(), p.GetRequiredService<ILoginService>(), p.GetRequiredService<IBasUpdateSubscription>()));
+			foreach (var xpath in JPK_KR_PD_SettingsDataOperationsService.DataXPaths)
+			{
+				services.AddKeyedSingleton<IDataOperationsService, JPK_KR_PD_SettingsDataOperationsService>(xpath);
+			}
 			services.AddService<KSeFInvoicesExportToAmsFileService>();
 			services.AddService<AmsFileValidationService>();
 			services.AddService<KSeFBookingTemplateService>();
@@ -90,6 +107,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 					.Invoke(declarationModelProvider, new object[] { key });
 			provider.GetRequiredService<JpkReportsExportService>();
 			provider.GetRequiredService<IDeclarationsService>();
+			provider.GetRequiredService<FKBasUpdateHandlers>();
 			// AMS files are written and read in code page 1250.
 			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 		}

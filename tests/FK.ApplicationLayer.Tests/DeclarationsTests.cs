@@ -88,6 +88,13 @@ namespace FK.ApplicationLayer.Tests
             return FKHost.Start(db);
         }
 
+        private static List<(string, int, OperationType)> Published(IServiceProvider provider)
+        {
+            var published = new List<(string, int, OperationType)>();
+            provider.GetRequiredService<IBasUpdateSubscription>().Subscribe("DEKLZES", e => published.Add((e.TableName, e.RecordId, e.Operation)));
+            return published;
+        }
+
         private static XDocument Serialize(IServiceProvider provider, string key, int id, Guid dataGuid = default)
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
@@ -255,6 +262,7 @@ namespace FK.ApplicationLayer.Tests
             var (provider, db) = StartWithDeletable();
             var eGuid = db.Declarations[0].EDeclarationGuid.Value;
             var progress = new List<int>();
+            var published = Published(provider);
 
             var results = provider.GetRequiredService<IDeclarationsService>().DeleteDeclarations(new[] { 1, 2, 3 }, new SyncProgress(progress), null);
 
@@ -266,7 +274,7 @@ namespace FK.ApplicationLayer.Tests
             Assert.False(provider.GetRequiredService<IDeclarationsService>().CheckEDeclarationExistsByGuid(eGuid));
             Assert.Equal(new[] { 16, 33, 50, 50, 66, 83, 100, 100 }, progress);
             Assert.Equal(new[] { ("DEKLZES", 1, OperationType.Delete), ("DEKLZES", 2, OperationType.Delete), ("DEKLZES", 3, OperationType.Delete) },
-                provider.GetRequiredService<BasUpdateSubscription>().Published);
+                published);
         }
 
         [Fact]
@@ -274,6 +282,7 @@ namespace FK.ApplicationLayer.Tests
         {
             var (provider, db) = StartWithDeletable();
             db.Declarations[0].EDeclarationGuid = Guid.NewGuid();
+            var published = Published(provider);
 
             var results = provider.GetRequiredService<IDeclarationsService>().DeleteDeclarations(new[] { 1, 2, 3 }, null, null);
 
@@ -281,7 +290,7 @@ namespace FK.ApplicationLayer.Tests
             Assert.Equal(DeclarationDeleteStatus.Unknown, results[0].DeleteStatus);
             Assert.StartsWith("Nie udało się usunąć e-Deklaracji", results[0].Message);
             Assert.Equal(3, db.Declarations.Count);
-            Assert.Empty(provider.GetRequiredService<BasUpdateSubscription>().Published);
+            Assert.Empty(published);
         }
 
         [Fact]
@@ -353,6 +362,7 @@ namespace FK.ApplicationLayer.Tests
             var provider = StartWithDeclarations(db);
             var service = provider.GetRequiredService<IDeclarationsService>();
             var jpkGuid = Guid.NewGuid();
+            var published = Published(provider);
 
             Assert.Equal(DeclarationEStatus.Sent, service.GetEDeclarationStatus(1));
             Assert.Null(service.GetDeclarationJPKStatus(1));
@@ -361,7 +371,7 @@ namespace FK.ApplicationLayer.Tests
             Assert.Equal(jpkGuid, service.GetDeclaration(1).JpkGuid);
             Assert.Equal(DeclarationEStatus.UPODownloaded, service.GetDeclarationJPKStatus(1));
             Assert.Equal(DeclarationEStatus.WaitingForDownloadUPO, service.GetEDeclarationStatus(1));
-            Assert.Equal(("DEKLZES", 1, OperationType.Add), provider.GetRequiredService<BasUpdateSubscription>().Published.Single());
+            Assert.Equal(("DEKLZES", 1, OperationType.Add), published.Single());
 
             var eGuid = Guid.NewGuid();
             ClientFacade.AddDeclaration("CIT-8 " + eGuid, new CIdentifier(eGuid));
@@ -436,11 +446,12 @@ namespace FK.ApplicationLayer.Tests
             var db = new InMemoryDatabase();
             var provider = StartWithDeclarations(db);
             var record = new JpkReportRecord { JpkReportRecordGuid = Guid.NewGuid() };
+            var published = Published(provider);
 
             provider.GetRequiredService<JpkToXmlExportService>().Export(record);
 
             Assert.Same(record, db.JpkReportRecords.Single());
-            Assert.Equal(("DEKLZES", 0, OperationType.Add), provider.GetRequiredService<BasUpdateSubscription>().Published.Single());
+            Assert.Equal(("DEKLZES", 0, OperationType.Add), published.Single());
         }
 
         [Fact]

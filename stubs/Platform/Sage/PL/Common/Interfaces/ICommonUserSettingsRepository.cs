@@ -8,5 +8,6 @@ namespace Sage.PL.Common.Interfaces
     {
         CommonUserSetting ReadSetting(int? userId, string app, string settingKey, string settingName);
         IEnumerable<CommonUserSetting> ReadSettings(int? userId, string app, string settingName);
+        void SaveSetting(CommonUserSetting setting);
     }
 }

@@ -1,17 +1,21 @@
-// Stand-in for the metadata API's XML path helpers.
+// Stand-in for the metadata module's XPath helpers.
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
+using Sage.PL.Common.Metadata.API.DTO;
 
 namespace Sage.PL.Common.Metadata.API.Extensions
 {
     public static class XPathExtensions
     {
-        public const string Root = "/Root";
-
-        public static string JoinWithRoot(string path)
+        public static string JoinWithRoot(this string name)
         {
-            return Root + "/" + path;
+            return "/" + name;
+        }
+
+        public static DataOperation GetOperationByName(this IList<DataOperation> operations, string name)
+        {
+            return operations?.FirstOrDefault(o => o.Name == name);
         }
 
         /// <summary>
