@@ -14,6 +14,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Implementations;
 using Sage.PL.FK.Api.ApplicationLayer.Metadata.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
 using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.Services;
@@ -56,6 +57,13 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			foreach (var (key, plugin, _) in DeclarationPlugins)
 				services.AddKeyedSingleton(typeof(IDeclarationDataPlugin), key, plugin);
 			services.AddKeyedSingleton<IDeclarationDataPlugin, ORDZU_3_DataPlugin>("ORD-ZU_3");
+			services.AddService<CopyDocumentToAnotherYearService>();
+			services.AddService<CopyDocumentToAnotherYearValidationService>();
+			services.AddService<YearDefinitionValidationService>();
+			services.AddService<DocumentDefinitionValidationService>();
+			services.AddService<OneTimeContractorValidationService>();
+			services.AddService<OneTimeContractorDataService>();
+			services.AddService<AccountingDocumentExportImportService>();
 			services.AddService<AccountsMarkersService>();
 			services.AddService<AccountsMarkersExtService>();
 			services.AddService<AccountsMarkersRPDService>();
