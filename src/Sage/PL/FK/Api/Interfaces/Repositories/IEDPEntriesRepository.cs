@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Sage.PL.FK.Api.Interfaces.Models;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.FK.Api.Interfaces.Enums;
