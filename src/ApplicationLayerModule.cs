@@ -91,6 +91,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<KSeFDefaultLoadParameters>();
 			services.AddService<InvoiceStatusService>();
 			services.AddService<KSeFInvoiceBookingTemplateAssignmentService>();
+			services.AddService<KSeFInvoicesImportToBufferService>();
+			services.AddService<KSeFInvoicesImportToBufferFromAmsFileService>();
 			return services;
 		}
 

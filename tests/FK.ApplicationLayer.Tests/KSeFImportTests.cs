@@ -1,10 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using FK.Host;
 using FK.Host.Database;
+using Lorvomex.Business.Cloud.Interfaces.Events;
+using Lorvomex.PL.Common.eArchive.API.DTO;
 using Lorvomex.PL.Common.eArchive.API.Interfaces;
+using Lorvomex.PL.Common.eArchive.DTO.FA3;
+using Sage.PL.App.Interfaces.Services;
+using Sage.PL.Common.Business.Interfaces.Dictionaries.DTO;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces.Args;
 using Lorvomex.PL.Common.eArchive.DTO;
 using Microsoft.Extensions.DependencyInjection;
 using Sage.PL.FK.Api.ApplicationLayer.Exceptions;
@@ -101,23 +110,166 @@ namespace FK.ApplicationLayer.Tests
             Assert.Throws<ArgumentNullException>(() => service.GetInvoicesStatusById(null));
         }
 
+        private static TemplateRecord Rec(int order, AccountSide side, int account, int level1 = 0)
+            => new TemplateRecord { Order = order, Side = side, Account = new[] { account, level1, 0, 0, 0, 0 } };
+
         private static InMemoryDatabase Data()
         {
             var db = new InMemoryDatabase { CurrentYearId = 1 };
+            db.FinancialYears.Add(new FinancialYear { Id = 1, Name = "2026", BeginDate = new DateTime(2026, 1, 1), EndDate = new DateTime(2026, 12, 31) });
+            db.Dictionaries.Add(new DictionaryDTO { Id = 7, Shortcut = "Kontrahenci" });
+            db.AccountsPlan.Add(new AccountsPlanDTO { YearId = 1, syntet = 201, typ1 = 7 });
+            db.DocumentDefinitions.Add(new DocumentDefinitionDTO { YearId = 1, DocumentShortcut = "FZ", DocumentPattern = DocumentPattern.ExpenseVatRegisterIncludedInBalance, ActiveMarker = 1 });
+            db.ImportProfiles.Add(new ImportProfileDTO { Id = 3, ProfileName = "Import z Lorvomex KSeF V2" });
             db.VatRegisterDefinitions.Add(new VatRegisterDefinitionDTO { Id = 10, Name = "Zakup", RegisterKind = RegisterKind.VAT });
             db.VatRegisterDefinitions.Add(new VatRegisterDefinitionDTO { Id = 11, Name = "Zakup pojazdy", RegisterKind = RegisterKind.VAT });
             db.BookingTemplates.Add(new BookingTemplateDTO
             {
                 Id = 5, YearId = 1, DocumentType = "FZ", Pattern = DocumentPattern.ExpenseVatRegisterIncludedInBalance,
-                VatRegisters = new List<BookingTemplateVatRegisterDTO> { new BookingTemplateVatRegisterDTO { Id = 1, RegistryDefinitionId = 10, Rate = "23" } },
-                AccountingRecords = new List<TemplateRecord>
-                {
-                    new TemplateRecord { Order = 1, Side = AccountSide.Wn, Account = new[] { 401, 0, 0, 0, 0, 0 } },
-                    new TemplateRecord { Order = 2, Side = AccountSide.Wn, Account = new[] { 221, 0, 0, 0, 0, 0 } },
-                    new TemplateRecord { Order = 3, Side = AccountSide.Ma, Account = new[] { 202, 0, 0, 0, 0, 0 } },
-                }
+                VatRegisters = new List<BookingTemplateVatRegisterDTO> { new BookingTemplateVatRegisterDTO { Id = 1, RegistryDefinitionId = 10, Rate = "23", PurchaseRegisterType = "A" } },
+                AccountingRecords = new List<TemplateRecord> { Rec(1, AccountSide.Wn, 402), Rec(2, AccountSide.Ma, 201, 1), Rec(3, AccountSide.Wn, 221) }
             });
             return db;
+        }
+
+        private static KsefInvoice Purchase(string sellerNip) => new KsefInvoice
+        {
+            eArchiveId = Guid.NewGuid(),
+            KsefNumber = sellerNip + "-20260310-ABC",
+            invoiceBound = InvoiceBoundEnumType.Purchase,
+            InvoiceType = "VAT",
+            invoiceV3 = new FakturaV3
+            {
+                Naglowek = new NaglowekV3 { RodzajFaktury = "VAT", KodWaluty = "PLN", Numer = "FZ/77", DataWystawienia = new DateTime(2026, 3, 10) },
+                PodsumowanieVat = new List<PodsumowanieVatV3> { new PodsumowanieVatV3 { StawkaPodatku = "VAT_23", WartoscNetto = 100m, KwotaVat = 23m, KwotaVatKurs = 23m } },
+                Wiersze = new List<WierszV3> { new WierszV3 { Nazwa = "Towar", StawkaPodatku = "VAT_23", WartoscNetto = 100m, WartoscVat = 23m } },
+                Sprzedawca = new PodmiotV3Base
+                {
+                    DaneIdentyfikacyjne = new PodmiotV3Base.TDaneIdentyfikacyjneV3 { NIP = sellerNip, PelnaNazwa = "Dostawca" },
+                    Adres = new Adres { KodKraju = "PL", AdresL1 = "ul. Prosta 1", AdresL2 = "00-001 Warszawa" }
+                },
+                Nabywca = new PodmiotV3Base { DaneIdentyfikacyjne = new PodmiotV3Base.TDaneIdentyfikacyjneV3 { NIP = "9999999999", PelnaNazwa = "Nasza firma" } }
+            }
+        };
+
+        private static KSeFInvoicesImportResult Import(IServiceProvider provider, KSeFInvoicesImportArgs args, params KsefInvoice[] invoices)
+            => provider.GetRequiredService<IKSeFInvoicesImportToBufferService>().ImportKSeFInvoicesToBuffer(new KsefInvoices { ksefInvoices = invoices }, args, CancellationToken.None);
+
+        private static KSeFInvoicesFkImportArgs OneTemplate(int id = 5) => new KSeFInvoicesFkImportArgs { BookingTemplateId = id };
+
+        [Fact]
+        public void KSeFInvoicesLandInTheBufferWithOneTemplate()
+        {
+            var db = Data();
+            var provider = FKHost.Start(db);
+            var invoice = Purchase("1111111111");
+
+            var result = Import(provider, OneTemplate(), invoice);
+
+            var single = Assert.Single(result.Results);
+            Assert.Equal((invoice.eArchiveId, (string)null), (single.EArchiveId, single.Error));
+            var document = Assert.Single(db.Documents);
+            Assert.Equal(((byte)DocumentSource.Buffer, (short)1, "FZ", "FZ/77", invoice.eArchiveId, invoice.KsefNumber),
+                (document.Source, document.YearId, document.Shortcut, document.ReferenceNumber, document.ExternalGuid.Value, document.KsefNumber));
+            Assert.Equal(new DateTime(2026, 3, 10), document.DocumentDate);
+            Assert.Equal(new[] { ("402", AccountSide.Wn, 100m), ("201-K", AccountSide.Ma, 123m), ("221", AccountSide.Wn, 23m) },
+                db.AccountingRecords.Where(r => r.DocumentId == document.Id).Select(r => (r.Account, r.Side, r.Amount)));
+            var vat = Assert.Single(db.VatRegisters);
+            Assert.Equal((document.Id, 10, 100m, 23m, 123m), (vat.DocumentId, vat.RegistryDefinitionId, vat.Net, vat.Vat, vat.Gross));
+            var contractor = Assert.Single(db.DocumentContractorData);
+            Assert.Equal(("1111111111", "Dostawca", contractor.Id), (contractor.Nip, contractor.Name, document.ContractorDataId));
+
+            Assert.Equal(new[] { (12, "KSeF: FZ", "FZ"), (11, "[KSeF: FZ]KSeF: Zakup", "10 Zakup") },
+                db.ImportReconciliations.Select(r => (r.Type, r.Sender, r.Receiver)));
+            var log = Assert.Single(db.ImportLogs);
+            Assert.Equal((3, "ADMIN", "Import z Lorvomex KSeF V2"), (log.ProfileId, log.User, log.Sender));
+            Assert.All(db.ImportReconciliations, r => Assert.Equal((log.Id, 3), (r.LogId, r.ProfileId)));
+            var published = ((EventsDispatcher)provider.GetRequiredService<IEventsDispatcher>()).Published.OfType<KSeFInvoicesImportErrorsEvent>();
+            Assert.Same(single, Assert.Single(Assert.Single(published).Results));
+
+            Import(provider, OneTemplate(), Purchase("1111111111"));
+            Assert.Equal(2, db.Documents.Count);
+            Assert.Equal((2, 1), (db.ImportReconciliations.Count, db.ImportLogs.Count));
+        }
+
+        [Fact]
+        public void WithTemplatesEachInvoiceTakesItsAssignedTemplate()
+        {
+            var db = Data();
+            var provider = FKHost.Start(db);
+            provider.GetRequiredService<IKSeFInvoiceBookingTemplateAssignmentService>().AssignBookingTemplate(new[] { Row("1111111111") }, 5);
+            var assigned = Purchase("1111111111");
+            var args = new KSeFInvoicesFkImportArgs { ImportInvoicesUsingTemplates = true };
+
+            var result = Import(provider, args, assigned, Purchase("2222222222"));
+
+            Assert.Equal(assigned.eArchiveId, Assert.Single(result.Results).EArchiveId);
+            Assert.Equal(assigned.eArchiveId, Assert.Single(db.Documents).ExternalGuid);
+
+            db.BookingTemplates.Clear();
+            var e = Assert.Throws<ArgumentException>(() => Import(provider, args, assigned));
+            Assert.StartsWith("Nie można wprowadzić faktur do bufora, ponieważ przypisany wzorzec nie istnieje.", e.Message);
+        }
+
+        [Fact]
+        public void TheTemplatesDocumentTypeMustBeFoundAndActiveInTheYear()
+        {
+            var db = Data();
+            var provider = FKHost.Start(db);
+            db.DocumentDefinitions[0].ActiveMarker = 0;
+            var invoices = new[] { Purchase("1111111111"), Purchase("2222222222") };
+
+            var result = Import(provider, OneTemplate(), invoices);
+
+            Assert.All(result.Results, r => Assert.StartsWith("Nie można wprowadzić faktury do bufora, ponieważ typ dokumentu wybranego wzorca jest nieaktywny", r.Error));
+            Assert.Equal(2, result.Results.Count);
+            db.DocumentDefinitions[0].DocumentPattern = DocumentPattern.Other;
+            Assert.All(Import(provider, OneTemplate(), invoices).Results, r => Assert.StartsWith("Nie można wprowadzić faktury do bufora, ponieważ typ dokumentu wybranego wzorca nie został znaleziony", r.Error));
+            Assert.Empty(db.Documents);
+            Assert.Empty(db.ImportReconciliations);
+            Assert.Equal(2, ((EventsDispatcher)provider.GetRequiredService<IEventsDispatcher>()).Published.OfType<KSeFInvoicesImportErrorsEvent>().Count());
+        }
+
+        [Fact]
+        public void AThirdPartyPayerNeedsAVatRegisterTemplate()
+        {
+            var db = Data();
+            db.BookingTemplates[0].Pattern = db.DocumentDefinitions[0].DocumentPattern = DocumentPattern.Other;
+            var payer = Purchase("1111111111");
+            payer.invoiceV3.TrzeciPodmiot = new List<Podmiot3V3> { new Podmiot3V3 { Rola = RolaPodmiotu3V3.Platnik } };
+
+            var result = Import(FKHost.Start(db), OneTemplate(), payer);
+
+            Assert.StartsWith("Wskazano wzorzec, który zawiera typ dokumentu nieobsługujący Podmiotu 3.", Assert.Single(result.Results).Error);
+            Assert.Empty(db.Documents);
+        }
+
+        [Fact]
+        public void ImportArgumentsAndTheProfileAreRequired()
+        {
+            var db = Data();
+            var provider = FKHost.Start(db);
+            Assert.Throws<ArgumentException>(() => Import(provider, new KSeFInvoicesImportArgs(), Purchase("1")));
+            Assert.Throws<ArgumentException>(() => Import(provider, OneTemplate(0), Purchase("1")));
+            db.ImportProfiles.Clear();
+            Assert.Throws<InvalidOperationException>(() => Import(provider, OneTemplate(), Purchase("1")));
+        }
+
+        [Fact]
+        public void AnAmsFileWithABrokenSectionOrAnUnknownMappingLeavesTheBufferUnchanged()
+        {
+            var db = Data();
+            var service = FKHost.Start(db).GetRequiredService<IKSeFInvoicesImportToBufferFromAmsFileService>();
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "INFO{\n\tNazwa programu = X\n}\nDokument{\n\tsymbol FK = FZ\n\twzorzec = 2\n\tDataWystawienia = 2026-03-10\n}\n");
+            Assert.False(service.ImportInvoicesFromAmsFile(path));
+            File.WriteAllText(path, "INFO{\n\tNazwa programu = X\n\nDokument{\n\tsymbol FK = FZ\n}\n");
+            Assert.False(service.ImportInvoicesFromAmsFile(path));
+            db.ImportReconciliations.Add(new ImportReconciliationDTO { ProfileId = 3, Type = 12, Sender = "KSeF: FZ", Receiver = "FZ" });
+            File.WriteAllText(path, "INFO{\n\tNazwa programu = X\n}\nDokument{\n\tsymbol FK = FZ\n\twzorzec = 2\n\tRejestr{\n\t\tNazwa = Zakup\n\t}\n}\n");
+            Assert.False(service.ImportInvoicesFromAmsFile(path));
+            Assert.Empty(db.Documents);
+            File.Delete(path);
         }
 
         private static KSeFCardIndexDTO Row(string nip, InvoiceBoundEnumType bound = InvoiceBoundEnumType.Purchase, string type = "VAT")

@@ -1,4 +1,5 @@
 using System;
+using Sage.PL.FK.Api.Interfaces.Constants;
 
 namespace Sage.PL.FK.Api.BusinessLayer.DTO
 {
@@ -10,5 +11,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.DTO
         public short YearId { get; set; }
         public int DocumentId { get; set; }
         public Guid UniqueDocumentId { get; set; }
+        public int Position { get; set; }
+        public AccountSide Side { get; set; }
+        public string Account { get; set; }
+        public decimal Amount { get; set; }
+        public decimal? CurrencyAmount { get; set; }
+        public string Currency { get; set; }
     }
 }

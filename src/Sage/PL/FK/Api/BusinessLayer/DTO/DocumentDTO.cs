@@ -36,6 +36,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.DTO
         public DateTime? PayDate { get; set; }
         public int DocumentRepositoryStatus { get; set; }
         public string ReferenceNumber { get; set; }
+        public string Description { get; set; }
         public Guid? ExternalGuid { get; set; }
     }
 }

@@ -11,5 +11,10 @@ namespace Sage.PL.FK.Api.BusinessLayer.DTO
         public int ContractorId { get; set; }
         public int ContractorDataId { get; set; }
         public int? VatRegisterBreakdownParentId { get; set; }
+        public int RegistryDefinitionId { get; set; }
+        public string Rate { get; set; }
+        public decimal Net { get; set; }
+        public decimal Vat { get; set; }
+        public decimal Gross { get; set; }
     }
 }
