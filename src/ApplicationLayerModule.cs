@@ -8,6 +8,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
 using Sage.PL.FK.Api.Interfaces.Factories;
+using Sage.PL.FK.Api.Interfaces.Services;
 
 namespace Sage.PL.FK.Api.ApplicationLayer
 {
@@ -33,6 +34,10 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<KSeFCardIndexCloudSynchronizationService>();
 			services.AddService<KSeFDefaultLoadParameters>();
 			services.AddService<InvoiceStatusService>();
+			services.AddService<FkEvidenceNumbers>();
+			services.AddService<JpkKrPdReportDataService>();
+			// One cache per export: the JPK module's working context keeps it and disposes of it.
+			services.AddTransient<IJpkKrPdDataSourceWithCache, JpkKrPdDataSourceWithCache>();
 			return services;
 		}
 

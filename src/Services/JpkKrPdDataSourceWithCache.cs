@@ -1,6 +1,7 @@
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.Repositories;
+using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.Subjects.Interfaces.Contractors.DTO;
 using Sage.PL.Subjects.Interfaces.Contractors.Repositories;

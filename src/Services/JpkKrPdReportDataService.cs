@@ -117,9 +117,10 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                     // that a change between postings can be detected.
                     FetchKodKontrahenta(dziennik, row, jpkKrPdDataSource);
                     // Once a second, different contractor code appears among the postings of one
-                    // entry, the entry gets no contractor code at all. The flag stops later
+                    // entry, the entry gets no contractor code at all; the code that an earlier posting
+                    // got with "-EX" appended is the same code. The flag stops later
                     // postings from setting one again.
-                    if (contractor != null && contractor != dziennik.KodKontrahenta)
+                    if (contractor != null && contractor != dziennik.KodKontrahenta && contractor != dziennik.KodKontrahenta + "-EX")
                     {
                         multipleContractorAccount = true;
                         dziennik.KodKontrahenta = null;
@@ -338,12 +339,17 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                     obrotyWN += (decimal)row.wnOR;
                     obrotyMA += (decimal)row.maOR;
                 }
-                // When bit 2 is clear, the cumulative values are not reset for this row. They keep
-                // the figures of the previous row.
+                // When bit 2 is clear, the cumulative values are this row's own, without
+                // opening-balance turnover.
                 if ((periodWynikajacyZDatyClauses & 2) == 2)
                 {
                     obrotyNarastajaco_WN = (decimal)(row.wnNarastajaco + row.wnOR);
                     obrotyNarastajaco_MA = (decimal)(row.maNarastajaco + row.maOR);
+                }
+                else
+                {
+                    obrotyNarastajaco_WN = (decimal)row.wnNarastajaco;
+                    obrotyNarastajaco_MA = (decimal)row.maNarastajaco;
                 }
 
                 // The balance is credit minus debit, taken over cumulative turnover plus the
@@ -705,9 +711,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                 // For example, "12-34-EX" gives "1234-EX".
                 if (nip.Count(c => c == '-') > 1)
                 {
-                    int indexOfPenultimateHyphen = nip.LastIndexOf('-', nip.Length - 1 - 3);
-                    nip = nip.Remove(indexOfPenultimateHyphen, 1).Replace("-", "");
-                    nip = nip.Insert(indexOfPenultimateHyphen, "-");
+                    nip = nip.Substring(0, nip.Length - 3).Replace("-", "") + "-EX";
                 }
             }
             else

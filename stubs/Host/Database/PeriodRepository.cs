@@ -1,4 +1,6 @@
 // Stand-in for the FK period repository, over the in-memory financial years.
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.Repositories;
@@ -17,6 +19,25 @@ namespace FK.Host.Database
         public FinancialYear ReadCurrentFinancialYear()
         {
             return db.FinancialYears.FirstOrDefault(y => y.Id == db.CurrentYearId);
+        }
+
+        public FinancialYear ReadFinancialYearByDate(DateTime date)
+        {
+            return db.FinancialYears.FirstOrDefault(y => y.BeginDate <= date.Date && date.Date <= y.EndDate);
+        }
+
+        /// <summary>
+        /// A year's periods are its months: the last day of each month from its begin to its end.
+        /// </summary>
+        public List<DateTime> ReadFinancialPeriods(int yearId)
+        {
+            var periods = new List<DateTime>();
+            var year = db.FinancialYears.FirstOrDefault(y => y.Id == yearId);
+            for (var month = year?.BeginDate ?? DateTime.MaxValue; month <= year?.EndDate; month = month.AddMonths(1))
+            {
+                periods.Add(new DateTime(month.Year, month.Month, DateTime.DaysInMonth(month.Year, month.Month)));
+            }
+            return periods;
         }
     }
 }

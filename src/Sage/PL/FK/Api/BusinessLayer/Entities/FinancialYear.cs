@@ -12,5 +12,13 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
         public DateTime BeginDate { get; set; }
         public DateTime EndDate { get; set; }
         public int Status { get; set; }
+        /// <summary>
+        /// 1: journal entries are numbered per year ("yyyy"), otherwise per month ("MM-YY").
+        /// </summary>
+        public byte AccountingJournalNumbering { get; set; }
+        /// <summary>
+        /// The number (from 1) of the period that holds the opening balance; 0 when none.
+        /// </summary>
+        public int OpeningBalancePeriod { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 
 namespace Sage.PL.FK.Api.Interfaces.Repositories
@@ -5,5 +7,10 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     public interface IPeriodRepository
     {
         FinancialYear ReadCurrentFinancialYear();
+        FinancialYear ReadFinancialYearByDate(DateTime date);
+        /// <summary>
+        /// The dates of the year's periods, in order.
+        /// </summary>
+        List<DateTime> ReadFinancialPeriods(int yearId);
     }
 }

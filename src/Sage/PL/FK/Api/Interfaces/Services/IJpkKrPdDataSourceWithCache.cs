@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Sage.PL.Common.Business.Interfaces.Dictionaries.DTO;
 using Sage.PL.Common.Business.Interfaces.Employees.DTO;
 using Sage.PL.Common.Business.Interfaces.TaxOffices.DTO;
-using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.Subjects.Interfaces.Contractors.DTO;
 
 namespace Sage.PL.FK.Api.Interfaces.Services

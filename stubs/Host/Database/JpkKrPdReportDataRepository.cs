@@ -1,0 +1,144 @@
+// Stand-in for the FK JPK_KR_PD data queries, computed from the in-memory documents, opening balances,
+// contractors, accounts plan and markers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Sage.PL.FK.Api.Interfaces.DTO;
+using Sage.PL.FK.Api.Interfaces.Models;
+using Sage.PL.FK.Api.Interfaces.Repositories;
+using Sage.PL.JPK.ApplicationLayer.Domain;
+
+namespace FK.Host.Database
+{
+    public class JpkKrPdReportDataRepository : IJpkKrPdReportDataRepository
+    {
+        private readonly InMemoryDatabase db;
+
+        public JpkKrPdReportDataRepository(InMemoryDatabase db)
+        {
+            this.db = db;
+        }
+
+        /// <summary>
+        /// The lines of the documents of the range, ordered by document, entry and split.
+        /// </summary>
+        public IEnumerable<JpkKrPd_DziennikDTO> GetDziennik(JpkExportParams exportParams)
+        {
+            return DocumentsIn(exportParams.DataOd, exportParams.DataDo)
+                .SelectMany(d => d.Lines.Select(l => new JpkKrPd_DziennikDTO
+                {
+                    Id = d.Id, Nazwa = d.Nazwa, DNazwa = d.DNazwa, Skrot = d.Skrot, Numer = d.Numer, Zrodlo = d.Zrodlo,
+                    NumerDK = d.NumerDK, OkresDK = d.OkresDK, DataOkr = d.DataOkr, DataDok = d.DataDok, DataOper = d.DataOper,
+                    DataKPKW = d.DataKPKW, DataWpr = d.DataWpr, Sygnatura = d.Sygnatura, Tresc = d.Tresc, NumerKsef = d.NumerKsef,
+                    Kontrahent = d.Kontrahent, Pozycja = l.Pozycja, Rozbicie = l.Rozbicie, Opis = l.Opis, Synt = l.Synt,
+                    Poz1 = l.Poz1, Poz2 = l.Poz2, Poz3 = l.Poz3, Poz4 = l.Poz4, Poz5 = l.Poz5, Strona = l.Strona,
+                    Kwota = l.Kwota, Wkwota = l.Wkwota, Waluta = l.Waluta
+                }))
+                .OrderBy(r => r.Id).ThenBy(r => r.Pozycja).ThenBy(r => r.Rozbicie).ToList();
+        }
+
+        /// <summary>
+        /// The contractors of the documents of the range, once each, with their tax ids.
+        /// </summary>
+        public IEnumerable<JpkKrPd_KontrahentDTO> GetKontrahent(JpkExportParams exportParams)
+        {
+            return DocumentsIn(exportParams.DataOd, exportParams.DataDo)
+                .Where(d => !string.IsNullOrEmpty(d.Kontrahent)).Select(d => d.Kontrahent).Distinct()
+                .Select(code => new JpkKrPd_KontrahentDTO
+                {
+                    Pozycja = code,
+                    Nip = db.Contractors.FirstOrDefault(c => c.Position.ToString() == (code.EndsWith("-EX") ? code.Substring(0, code.Length - 3) : code))?.Nip
+                }).OrderBy(k => k.Pozycja).ToList();
+        }
+
+        /// <summary>
+        /// Per account of the year of DataDo: its opening balance, the turnover of the opening-balance
+        /// period (OR), of the range and from the year start to DataDo (both without OR), and its markers.
+        /// </summary>
+        public IEnumerable<JpkKrPd_ZOiSDTO> GetZOiS(JpkKrPdExportParams exportParams)
+        {
+            var year = db.FinancialYears.FirstOrDefault(y => y.BeginDate <= exportParams.DataDo.Date && exportParams.DataDo.Date <= y.EndDate);
+            if (year == null)
+            {
+                return new List<JpkKrPd_ZOiSDTO>();
+            }
+            var yearDocuments = DocumentsIn(year.BeginDate, year.EndDate).ToList();
+            var lines = yearDocuments.SelectMany(d => d.Lines.Where(l => l.Synt.HasValue).Select(l => (Document: d, Line: l,
+                Account: (Synt: l.Synt.Value, l.Poz1, l.Poz2, l.Poz3, l.Poz4, l.Poz5),
+                IsOR: year.OpeningBalancePeriod != 0 && d.OkresDK == year.OpeningBalancePeriod))).ToList();
+            var balances = db.OpeningBalances.Where(b => b.YearId == year.Id).ToList();
+            var accounts = balances.Select(b => (b.Synt, b.Poz1, b.Poz2, b.Poz3, b.Poz4, b.Poz5))
+                .Concat(lines.Where(l => l.IsOR || PeriodDate(l.Document) <= exportParams.DataDo.Date).Select(l => l.Account))
+                .Distinct().OrderBy(a => a.Synt).ThenBy(a => a.Poz1).ThenBy(a => a.Poz2).ThenBy(a => a.Poz3).ThenBy(a => a.Poz4).ThenBy(a => a.Poz5);
+            var rows = new List<JpkKrPd_ZOiSDTO>();
+            foreach (var account in accounts)
+            {
+                var accountLines = lines.Where(l => l.Account == account).ToList();
+                var or = accountLines.Where(l => l.IsOR).Select(l => l.Line).ToList();
+                var period = accountLines.Where(l => !l.IsOR && PeriodDate(l.Document) >= exportParams.DataOd.Date && PeriodDate(l.Document) <= exportParams.DataDo.Date).Select(l => l.Line).ToList();
+                var cumulative = accountLines.Where(l => !l.IsOR && PeriodDate(l.Document) <= exportParams.DataDo.Date).Select(l => l.Line).ToList();
+                var balance = balances.Where(b => (b.Synt, b.Poz1, b.Poz2, b.Poz3, b.Poz4, b.Poz5) == account).ToList();
+                var (kr1, kr2, pd) = Markers(year.Id, account, exportParams.IsJpkKrMarkersOverridingEnabled);
+                rows.Add(new JpkKrPd_ZOiSDTO
+                {
+                    synt = account.Synt, poz1 = account.Poz1, poz2 = account.Poz2, poz3 = account.Poz3, poz4 = account.Poz4, poz5 = account.Poz5,
+                    wnBO = balance.Sum(b => b.Wn), maBO = balance.Sum(b => b.Ma),
+                    wnOR = Sum(or, 0), maOR = Sum(or, 1),
+                    wnOkres = Sum(period, 0), maOkres = Sum(period, 1),
+                    wnNarastajaco = Sum(cumulative, 0), maNarastajaco = Sum(cumulative, 1),
+                    znacznikJpk1 = kr1, znacznikJpk2 = kr2, znacznikJpkPD = pd
+                });
+            }
+            return rows;
+        }
+
+        public bool HasDocumentsInPeriod(JpkKrPdExportParams exportParams)
+        {
+            return DocumentsIn(exportParams.DataOd, exportParams.DataDo).Any();
+        }
+
+        /// <summary>
+        /// A document belongs to the day of its period, or of the document itself when it has no period.
+        /// </summary>
+        private static DateTime PeriodDate(InMemoryDatabase.LedgerDocument document)
+        {
+            return (document.DataOkr ?? document.DataDok).Date;
+        }
+
+        private IEnumerable<InMemoryDatabase.LedgerDocument> DocumentsIn(DateTime from, DateTime to)
+        {
+            return db.Documents.Where(d => PeriodDate(d) >= from.Date && PeriodDate(d) <= to.Date);
+        }
+
+        private static decimal Sum(IEnumerable<InMemoryDatabase.PostingLine> lines, int side)
+        {
+            return lines.Where(l => side == 0 ? l.Strona == 0 : l.Strona != 0).Sum(l => l.Kwota);
+        }
+
+        /// <summary>
+        /// The markers of the plan account the posting account belongs to (an analytic level typed by a
+        /// dictionary takes any element); KR markers from the overriding table when overriding is on
+        /// and the account has a row there. Empty markers count as none.
+        /// </summary>
+        private (string, string, string) Markers(int yearId, (int Synt, int Poz1, int Poz2, int Poz3, int Poz4, int Poz5) a, bool overriding)
+        {
+            var plan = db.AccountsPlan.Where(p => p.rok == yearId && p.syntet == a.Synt
+                && (p.wart1 == a.Poz1 || p.typ1 > 0) && (p.wart2 == a.Poz2 || p.typ2 > 0) && (p.wart3 == a.Poz3 || p.typ3 > 0)
+                && (p.wart4 == a.Poz4 || p.typ4 > 0) && (p.wart5 == a.Poz5 || p.typ5 > 0))
+                .OrderBy(p => new[] { p.typ1, p.typ2, p.typ3, p.typ4, p.typ5 }.Count(t => t > 0)).FirstOrDefault();
+            if (plan == null)
+            {
+                return (null, null, null);
+            }
+            var markers = db.AccountMarkers.FirstOrDefault(m => m.YearId == yearId && m.AccountId == plan.id);
+            var ext = overriding ? db.AccountMarkersExt.FirstOrDefault(m => m.YearId == yearId && m.AccountId == plan.id) : null;
+            return (NullIfEmpty(ext != null ? ext.JpkMarkerKR1 : markers?.JpkMarkerKR1), NullIfEmpty(ext != null ? ext.JpkMarkerKR2 : markers?.JpkMarkerKR2),
+                NullIfEmpty(markers?.JpkMarkerPD));
+        }
+
+        private static string NullIfEmpty(string marker)
+        {
+            return string.IsNullOrEmpty(marker) ? null : marker;
+        }
+    }
+}
