@@ -7,10 +7,15 @@ using Sage.PL.Common.Application;
 using Sage.PL.Common.Business.Interfaces.Dictionaries.DTO;
 using Sage.PL.Common.Business.Interfaces.Employees.DTO;
 using Sage.PL.Common.Business.Interfaces.TaxOffices.DTO;
+using Sage.PL.Company.Interfaces.DTO;
+using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.FK.Api.Interfaces.Models;
+using Sage.PL.FK.Api.Interfaces.Services;
+using Sage.PL.JPK.ApplicationLayer.Domain;
 using Sage.PL.JPK.ApplicationLayer.Interface;
+using Sage.PL.JPK.ApplicationLayer.Schema.JPK_KR_PD;
 using Xunit;
 using static FK.Host.Database.InMemoryDatabase;
 
@@ -169,6 +174,154 @@ namespace FK.ApplicationLayer.Tests
 
             Assert.True(service.HasDocumentsInPeriod(March));
             Assert.False(service.HasDocumentsInPeriod(new JpkKrPdExportParams { DataOd = new DateTime(2024, 4, 1), DataDo = new DateTime(2024, 4, 30) }));
+        }
+
+        private static IJpkKrPdReportDataService Start(InMemoryDatabase db, string unitType, bool flatRate = false, bool medicalUnit = false, bool overriding = false)
+        {
+            var provider = FKHost.Start(db);
+            var settingsService = provider.GetRequiredService<IJpkKrPdSettingsAndDataStateService>();
+            var settings = settingsService.GetJPKSettingsDTO(1);
+            settings.UnitType.Value = unitType;
+            settings.FlatRateTaxPayer.Value = flatRate;
+            settings.MedicalUnit.Value = medicalUnit;
+            settings.OverrideKRMarkers.Value = overriding;
+            settingsService.UpdateJPKSettings(1, settings, false);
+            return provider.GetRequiredService<IJpkKrPdReportDataService>();
+        }
+
+        /// <summary>
+        /// Opening balances, an opening-balance-period document (January), and documents of February and March.
+        /// </summary>
+        private static InMemoryDatabase BalanceDb()
+        {
+            var db = Db();
+            db.OpeningBalances.Add(new OpeningBalance { YearId = 1, Synt = 100, Wn = 500m });
+            db.OpeningBalances.Add(new OpeningBalance { YearId = 1, Synt = 201, Poz1 = 25, Wn = 1000m });
+            db.Documents.Add(Document(1, new DateTime(2024, 1, 31), null, Line(0, 0, 100, 0, 0, 50m), Line(0, 1, 700, 0, 1, 50m)));
+            db.Documents.Add(Document(2, new DateTime(2024, 2, 29), "25", Line(0, 0, 201, 25, 0, 200m), Line(0, 1, 700, 0, 1, 200m)));
+            db.Documents.Add(Document(3, new DateTime(2024, 3, 31), "25", Line(0, 0, 100, 0, 0, 300m), Line(0, 1, 201, 25, 1, 300m),
+                Line(1, 0, 500, 1, 0, 40m, poz2: 3), Line(1, 1, 234, 2, 1, 30m), Line(1, 2, 222, 9, 1, 10m)));
+            db.AccountMarkers.Add(new AccountMarkersDTO { YearId = 1, AccountId = 3, JpkMarkerKR1 = "A.II.2", JpkMarkerKR2 = "" });
+            db.AccountMarkers.Add(new AccountMarkersDTO { YearId = 1, AccountId = 11, JpkMarkerPD = "PD1" });
+            db.AccountMarkersExt.Add(new AccountMarkersExtDTO { YearId = 1, AccountId = 3, JpkMarkerKR1 = "B.I" });
+            return db;
+        }
+
+        [Fact]
+        public void TrialBalancePerAccount()
+        {
+            var service = Start(BalanceDb(), "Pozostale");
+            var type = service.GetZOiSType();
+
+            using var context = new WorkingContext();
+            var rows = service.GetZOiS<TZOiSBase>(March, type, context).ToDictionary(r => r.IdentyfikatorKonta);
+
+            Assert.Equal(ZOiSType.Pozostale, type);
+            Assert.Equal(new[] { "100", "201-25", "222-9", "234-2", "500-1-3", "700" }, rows.Keys);
+            var cash = rows["100"];
+            Assert.Equal((500m, 300m, 350m, 850m, 0m), (cash.BO_WN, cash.Obroty_WN, cash.ObrotyNarastajaco_WN, cash.Saldo_WN, cash.Saldo_MA));
+            var contractor = rows["201-25"];
+            Assert.Equal(("Rozrachunki z odbiorcami/Alfa", "201"), (contractor.NazwaKonta, contractor.IdentyfikatorKontaNadrzednego));
+            Assert.Equal((1000m, 300m, 200m, 300m, 900m), (contractor.BO_WN, contractor.Obroty_MA, contractor.ObrotyNarastajaco_WN, contractor.ObrotyNarastajaco_MA, contractor.Saldo_WN));
+            Assert.Equal(("A.II.2", null, null), (contractor.ZnacznikKonta, contractor.ZnacznikKontaDodatkowy, contractor.ZnacznikKontaDodatkowyPD));
+            Assert.Equal(("Sprzedaż", 0m, 250m, 250m, "INNE", "PD1"), (rows["700"].NazwaKonta, rows["700"].Obroty_MA, rows["700"].ObrotyNarastajaco_MA, rows["700"].Saldo_MA, rows["700"].ZnacznikKonta, rows["700"].ZnacznikKontaDodatkowyPD));
+            Assert.Equal("Koszty/Projekty/PRJ-3", rows["500-1-3"].NazwaKonta);
+            Assert.Equal("Pozostałe rozrachunki z pracownikami/Jan Kowalski", rows["234-2"].NazwaKonta);
+            Assert.Equal(("Rozrachunki publicznoprawne/US Kraków", ""), (rows["222-9"].NazwaKonta, rows["222-9"].ZnacznikKonta));
+        }
+
+        [Fact]
+        public void TrialBalanceOpeningBalancePeriodInRangeAndAfterIt()
+        {
+            var db = BalanceDb();
+            var service = Start(db, "Pozostale");
+            using var context = new WorkingContext();
+            var quarter = new JpkKrPdExportParams { DataOd = new DateTime(2024, 1, 1), DataDo = new DateTime(2024, 3, 31) };
+
+            var cash = service.GetZOiS<TZOiSBase>(quarter, ZOiSType.Pozostale, context).First();
+            Assert.Equal((350m, 350m), (cash.Obroty_WN, cash.ObrotyNarastajaco_WN));
+
+            // The opening-balance period after the range: cumulative turnover is the account's own.
+            db.FinancialYears[0].OpeningBalancePeriod = 4;
+            var contractor = service.GetZOiS<TZOiSBase>(March, ZOiSType.Pozostale, context).Single(r => r.IdentyfikatorKonta == "201-25");
+            Assert.Equal((200m, 300m, 900m), (contractor.ObrotyNarastajaco_WN, contractor.ObrotyNarastajaco_MA, contractor.Saldo_WN));
+        }
+
+        [Fact]
+        public void TrialBalanceMarkersOverriddenRemappedAndMssfRows()
+        {
+            var db = BalanceDb();
+            Plan(db, 12, 403, "Podatki", wart1: 103, typ1: -1);
+            db.AccountMarkers.Add(new AccountMarkersDTO { YearId = 1, AccountId = 12, JpkMarkerKR1 = "RZF" });
+            db.Documents.Add(Document(4, new DateTime(2024, 3, 31), null, Line(0, 0, 403, 103, 0, 7m), Line(0, 1, 100, 0, 1, 7m)));
+            var service = Start(db, "MSSF", medicalUnit: true, overriding: true);
+            using var context = new WorkingContext();
+
+            Assert.Equal(ZOiSType.Mssf, service.GetZOiSType());
+            var rows = service.GetZOiS<TZOiS8>(March, ZOiSType.Mssf, context).ToDictionary(r => r.IdentyfikatorKonta);
+            Assert.Equal("B.I", rows["201-25"].ZnacznikKonta);
+            Assert.Equal("RPBIV_AKC", rows["403-103"].ZnacznikKonta);
+            Assert.Null(rows["100"].ZnacznikKonta);
+        }
+
+        [Fact]
+        public void TrialBalanceTypeNeedsAUnitType()
+        {
+            var service = Start(Db(), "");
+            Assert.Equal("Nieobsługiwany UnitType: ", Assert.Throws<InvalidOperationException>(() => service.GetZOiSType()).Message);
+        }
+
+        [Fact]
+        public void SubjectFromTheCompanyDataOfTheEndDate()
+        {
+            var db = Db();
+            db.CompanyData.Add(new CompanyDataDTO
+            {
+                ValidFrom = new DateTime(2020, 1, 1), Nip = "123-45-67-890", Name = "Firma", Regon = "123456785",
+                Address = new AddressDTO { Province = "małopolskie", District = "Kraków", Commune = "Kraków", Street = "Długa", HouseNo = "1", City = "Kraków", PostCode = "31-001" }
+            });
+            db.CompanyData.Add(new CompanyDataDTO
+            {
+                ValidFrom = new DateTime(2024, 6, 1), Nip = "123-45-67-890", Name = "Firma GmbH", Regon = "123456785",
+                Address = new AddressDTO { CountryCode = "DE", Street = "Hauptstraße", HouseNo = "2", City = "Berlin", PostCode = "10115" }
+            });
+            var service = Start(db, "MSSF", flatRate: true);
+
+            var march = service.GetPodmiot(March);
+            Assert.Equal(("1234567890", "Firma", "123456785"), (march.IdentyfikatorPodmiotu.NIP, march.IdentyfikatorPodmiotu.PelnaNazwa, march.IdentyfikatorPodmiotu.REGON));
+            Assert.Equal(("PL", "małopolskie", "31-001"), (march.Adres.AdresPolski1.KodKraju, march.Adres.AdresPolski1.Wojewodztwo, march.Adres.AdresPolski1.KodPocztowy));
+            Assert.Null(march.Adres.AdresZagraniczny);
+            Assert.Equal((1, 1), ((int)march.Znacznik_EST, (int)march.Znacznik_MSSF));
+            var year = service.GetPodmiot(new JpkKrPdExportParams { DataOd = new DateTime(2024, 1, 1), DataDo = new DateTime(2024, 12, 31) });
+            Assert.Equal(("DE", "Berlin"), (year.Adres.AdresZagraniczny.KodKraju, year.Adres.AdresZagraniczny.Miejscowosc));
+            Assert.Null(Start(Db(), "Pozostale").GetPodmiot(March).Znacznik_EST);
+        }
+
+        [Fact]
+        public void RpdAtTheFiscalYearEnd()
+        {
+            var db = Db();
+            foreach (var (symbol, amount) in new[] { ("K_1", 10m), ("K_1_1", 5m), ("K_3", 30m), ("K_8", 80m) })
+            {
+                db.AccountMarkersRPD.Add(new AccountMarkersRPDDTO { Id = db.AccountMarkersRPD.Count + 1, YearId = 1, Symbol = symbol, FinalAmount = amount });
+            }
+            var yearEnd = new JpkKrPdExportParams { DataOd = new DateTime(2024, 1, 1), DataDo = new DateTime(2024, 12, 31), FiscalYearEndDate = new DateTime(2024, 12, 31) };
+
+            var rpd = Start(db, "Pozostale").GetRPD(yearEnd);
+            Assert.Equal((10m, 0m, 30m, 80m), (rpd.PrzychodyZwolZOpodat, rpd.PrzychodyNiepodlOpodat, rpd.PrzychodyPodlOpodatUjeteWKsiegach, rpd.KosztyUzyskaniaPrzychodowNieUjeteWKsiegach));
+            Assert.Equal(0m, Start(db, "Pozostale").GetRPD(March).PrzychodyZwolZOpodat);
+            Assert.Equal(0m, Start(db, "Pozostale", flatRate: true).GetRPD(yearEnd).PrzychodyZwolZOpodat);
+        }
+
+        [Fact]
+        public void PreExportChecks()
+        {
+            var yearEnd = new JpkKrPdExportParams { DataOd = new DateTime(2024, 1, 1), DataDo = new DateTime(2024, 12, 31), FiscalYearEndDate = new DateTime(2024, 12, 31) };
+            var unset = Start(Db(), "");
+
+            Assert.Equal(new[] { MessageType.Error, MessageType.Warning, MessageType.Warning }, unset.ValidateSettingsForJpkExport(yearEnd).Select(m => m.messageType));
+            Assert.Equal(2, unset.ValidateSettingsForJpkExport(March).Count);
+            Assert.Empty(Start(BalanceDb(), "Pozostale", flatRate: true).ValidateSettingsForJpkExport(yearEnd));
         }
     }
 }
