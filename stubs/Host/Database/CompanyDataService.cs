@@ -1,6 +1,5 @@
-// Stand-in for the company module's company-data service, over the in-memory company data.
+// Stand-in for the company module's company data service, over the in-memory database's one company.
 using System;
-using System.Linq;
 using Sage.PL.Company.Interfaces.DTO;
 using Sage.PL.Company.Interfaces.Services;
 
@@ -17,15 +16,12 @@ namespace FK.Host.Database
 
         public CompanyDataDTO GetCompanyData()
         {
-            return GetCompanyData(DateTime.Today);
+            return db.Company;
         }
 
-        /// <summary>
-        /// The version valid on the day: the latest one that starts on or before it.
-        /// </summary>
         public CompanyDataDTO GetCompanyData(DateTime date)
         {
-            return db.CompanyData.Where(c => c.ValidFrom <= date.Date).OrderBy(c => c.ValidFrom).LastOrDefault();
+            return db.Company;
         }
     }
 }

@@ -1,11 +1,10 @@
 // The booked and buffered documents with their posting lines, the opening balances of the accounts, the
-// contractors, employees, tax offices, dictionaries and their elements, and the company data.
+// contractors, employees, tax offices, dictionaries and their elements.
 using System;
 using System.Collections.Generic;
 using Sage.PL.Common.Business.Interfaces.Dictionaries.DTO;
 using Sage.PL.Common.Business.Interfaces.Employees.DTO;
 using Sage.PL.Common.Business.Interfaces.TaxOffices.DTO;
-using Sage.PL.Company.Interfaces.DTO;
 
 namespace FK.Host.Database
 {
@@ -30,11 +29,6 @@ namespace FK.Host.Database
         public List<DictionaryDTO> Dictionaries { get; } = new List<DictionaryDTO>();
 
         public List<DictionaryElement> DictionaryElements { get; } = new List<DictionaryElement>();
-
-        /// <summary>
-        /// The company's data, each version valid from its ValidFrom day.
-        /// </summary>
-        public List<CompanyDataDTO> CompanyData { get; } = new List<CompanyDataDTO>();
 
         /// <summary>
         /// A document: Zrodlo 0 booked, otherwise in the buffer; OkresDK the number of its period in the

@@ -21,6 +21,11 @@ namespace FK.Host.Database
             return db.FinancialYears.FirstOrDefault(y => y.Id == db.CurrentYearId);
         }
 
+        public FinancialYear ReadFinancialYear(int yearId)
+        {
+            return db.FinancialYears.FirstOrDefault(y => y.Id == yearId);
+        }
+
         public FinancialYear ReadFinancialYearByDate(DateTime date)
         {
             return db.FinancialYears.FirstOrDefault(y => y.BeginDate <= date.Date && date.Date <= y.EndDate);

@@ -7,6 +7,7 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     public interface IPeriodRepository
     {
         FinancialYear ReadCurrentFinancialYear();
+        FinancialYear ReadFinancialYear(int yearId);
         FinancialYear ReadFinancialYearByDate(DateTime date);
         /// <summary>
         /// The dates of the year's periods, in order.
