@@ -44,17 +44,16 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<Sage.PL.App.Interfaces.Services.IEventsDispatcher, Sage.PL.App.Interfaces.Services.EventsDispatcher>();
+            services.AddSingleton<Sage.PL.Common.Metadata.API.Services.IMetadataDTOFactory, Sage.PL.Common.Metadata.API.Services.MetadataDTOFactory>();
+            services.AddSingleton<IApplicationInfo, ApplicationInfo>();
             services.AddSingleton<ILoginService, LoginService>();
             services.AddSingleton<IBasUpdateSubscription, BasUpdateSubscription>();
-            services.AddSingleton<IEventsDispatcher, EventsDispatcher>();
-            services.AddSingleton<IMetadataDTOFactory, MetadataDTOFactory>();
             services.AddSingleton<IMetadataDTOGenericService, MetadataDTOGenericService>();
             services.AddSingleton<IXmlCreationService, XmlCreationService>();
-            services.AddSingleton<ICommonUserSettingsRepository, CommonUserSettingsRepository>();
             services.AddSingleton<ITelemetryLimitedService, TelemetryLimitedService>();
             services.AddSingleton<IUserOperationsHistoryService, UserOperationsHistoryService>();
             services.AddSingleton<IApplicationFolders, ApplicationFolders>();
-            services.AddSingleton<IApplicationInfo, ApplicationInfo>();
             services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
             services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
             services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();

@@ -62,7 +62,7 @@ namespace FK.ApplicationLayer.Tests
 
         private static void Plan(InMemoryDatabase db, int id, int syntet, string nazwa, int wart1 = 0, int typ1 = 0, int typ2 = 0)
         {
-            db.AccountsPlan.Add(new AccountsPlanDTO { id = id, rok = 1, syntet = syntet, nazwa = nazwa, wart1 = wart1, typ1 = typ1, typ2 = typ2 });
+            db.AccountsPlan.Add(new AccountsPlanDTO { id = id, YearId = 1, syntet = syntet, nazwa = nazwa, wart1 = wart1, typ1 = typ1, typ2 = typ2 });
         }
 
         private static LedgerDocument Document(int id, DateTime period, string contractor, params PostingLine[] lines)

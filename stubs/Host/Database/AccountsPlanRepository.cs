@@ -20,7 +20,7 @@ namespace FK.Host.Database
         public List<AccountWithArrangementsDTO> GetAccountsWithBranches(IList<int> accountsIds, int yearId,
             int balanceArrangementId, int profitAndLossArrangementId)
         {
-            var year = db.AccountsPlan.Where(a => a.rok == yearId).ToList();
+            var year = db.AccountsPlan.Where(a => a.YearId == yearId).ToList();
             var roots = year.Where(a => accountsIds.Contains(a.id)).ToList();
             return year.Where(a => roots.Any(r => a.konto == r.konto || a.konto.StartsWith(r.konto + "-")))
                 .OrderBy(a => a.konto)
@@ -57,15 +57,15 @@ namespace FK.Host.Database
                 ?.Description ?? NoDefinition;
         }
 
-        public List<AccountsPlanDTO> GetAccountsByYear(short yearId)
+        public List<AccountsPlanDTO> GetAccountsByYear(int yearId)
         {
-            return db.AccountsPlan.Where(a => a.rok == yearId).ToList();
+            return db.AccountsPlan.Where(a => a.YearId == yearId).ToList();
         }
 
         public bool CheckIfMaskTargetsAnyAccountInSpecificYear(int yearId, string accountMask)
         {
             var pattern = new Regex("^" + Regex.Escape(accountMask).Replace("\\*", ".*").Replace("\\?", ".") + "$");
-            return db.AccountsPlan.Any(a => a.rok == yearId && pattern.IsMatch(a.konto));
+            return db.AccountsPlan.Any(a => a.YearId == yearId && pattern.IsMatch(a.konto));
         }
     }
 }

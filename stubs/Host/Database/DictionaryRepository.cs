@@ -23,8 +23,7 @@ namespace FK.Host.Database
 
         public DictionaryDTO GetDictionaryById(Identifier id)
         {
-            var dictionary = db.Dictionaries.FirstOrDefault(d => d.Id == id.Id);
-            return dictionary == null ? null : new DictionaryDTO { Id = dictionary.Id, Guid = dictionary.Guid, Shortcut = dictionary.Shortcut };
+            return db.Dictionaries.FirstOrDefault(d => d.Id == id.Id);
         }
     }
 }

@@ -23,11 +23,6 @@ namespace FK.Host.Database
 
         public List<TaxOfficeShortDTO> TaxOffices { get; } = new List<TaxOfficeShortDTO>();
 
-        /// <summary>
-        /// The dictionaries (their ids are the types of the analytic levels of the accounts plan).
-        /// </summary>
-        public List<DictionaryDTO> Dictionaries { get; } = new List<DictionaryDTO>();
-
         public List<DictionaryElement> DictionaryElements { get; } = new List<DictionaryElement>();
 
         /// <summary>

@@ -1,4 +1,4 @@
-// The accounts plan, the arrangements, the JPK KR/PD markers, the RPD rows and the postings the marker balances are summed from.
+// The arrangements (the accounts plan is in the KSeFAms part), the JPK KR/PD markers, the RPD rows and the postings the marker balances are summed from.
 using System.Collections.Generic;
 using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.Interfaces;
@@ -8,11 +8,6 @@ namespace FK.Host.Database
 {
     public partial class InMemoryDatabase
     {
-        /// <summary>
-        /// The accounts of every year (AccountsPlanDTO.rok is the year id).
-        /// </summary>
-        public List<AccountsPlanDTO> AccountsPlan { get; } = new List<AccountsPlanDTO>();
-
         public List<AccountingArrangementDTO> AccountingArrangements { get; } = new List<AccountingArrangementDTO>();
 
         /// <summary>

@@ -122,7 +122,7 @@ namespace FK.Host.Database
         /// </summary>
         private (string, string, string) Markers(int yearId, (int Synt, int Poz1, int Poz2, int Poz3, int Poz4, int Poz5) a, bool overriding)
         {
-            var plan = db.AccountsPlan.Where(p => p.rok == yearId && p.syntet == a.Synt
+            var plan = db.AccountsPlan.Where(p => p.YearId == yearId && p.syntet == a.Synt
                 && (p.wart1 == a.Poz1 || p.typ1 > 0) && (p.wart2 == a.Poz2 || p.typ2 > 0) && (p.wart3 == a.Poz3 || p.typ3 > 0)
                 && (p.wart4 == a.Poz4 || p.typ4 > 0) && (p.wart5 == a.Poz5 || p.typ5 > 0))
                 .OrderBy(p => new[] { p.typ1, p.typ2, p.typ3, p.typ4, p.typ5 }.Count(t => t > 0)).FirstOrDefault();

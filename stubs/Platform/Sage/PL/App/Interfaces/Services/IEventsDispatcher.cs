@@ -1,20 +1,8 @@
-// Stand-in for the application's events dispatcher: keeps the events published to it.
-using System.Collections.Generic;
-
+// Stand-in for the application shell's events bus.
 namespace Sage.PL.App.Interfaces.Services
 {
     public interface IEventsDispatcher
     {
-        void Publish<T>(T applicationEvent);
-    }
-
-    public class EventsDispatcher : IEventsDispatcher
-    {
-        public List<object> Published { get; } = new List<object>();
-
-        public void Publish<T>(T applicationEvent)
-        {
-            Published.Add(applicationEvent);
-        }
+        void Publish<T>(T evt);
     }
 }

@@ -1,9 +1,9 @@
-// Stand-in for the platform's stored user/application setting.
+// Stand-in for the platform's stored user setting (user null = common to all users).
 namespace Sage.PL.Common.Interfaces.Entities
 {
     public class CommonUserSetting
     {
-        public string User { get; set; }
+        public int? UserId { get; set; }
         public string App { get; set; }
         public string SettingKey { get; set; }
         public string SettingName { get; set; }
