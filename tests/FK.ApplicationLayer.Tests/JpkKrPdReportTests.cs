@@ -272,26 +272,30 @@ namespace FK.ApplicationLayer.Tests
         }
 
         [Fact]
-        public void SubjectFromTheCompanyData()
+        public void SubjectFromTheCompanyDataOfTheEndDate()
         {
             var db = Db();
-            db.Company = new CompanyDataDTO
+            db.CompanyData.Add(new CompanyDataDTO
             {
-                Nip = "123-45-67-890", Name = "Firma", Regon = "123456785",
+                ValidFrom = new DateTime(2020, 1, 1), Nip = "123-45-67-890", Name = "Firma", Regon = "123456785",
                 Address = new AddressDTO { Province = "małopolskie", District = "Kraków", Commune = "Kraków", Street = "Długa", HouseNo = "1", City = "Kraków", PostCode = "31-001" }
-            };
+            });
+            db.CompanyData.Add(new CompanyDataDTO
+            {
+                ValidFrom = new DateTime(2024, 6, 1), Nip = "123-45-67-890", Name = "Firma GmbH", Regon = "123456785",
+                Address = new AddressDTO { CountryCode = "DE", Street = "Hauptstraße", HouseNo = "2", City = "Berlin", PostCode = "10115" }
+            });
+            var service = Start(db, "MSSF", flatRate: true);
 
-            var subject = Start(db, "MSSF", flatRate: true).GetPodmiot(March);
-            Assert.Equal(("1234567890", "Firma", "123456785"), (subject.IdentyfikatorPodmiotu.NIP, subject.IdentyfikatorPodmiotu.PelnaNazwa, subject.IdentyfikatorPodmiotu.REGON));
-            Assert.Equal(("PL", "małopolskie", "31-001"), (subject.Adres.AdresPolski1.KodKraju, subject.Adres.AdresPolski1.Wojewodztwo, subject.Adres.AdresPolski1.KodPocztowy));
-            Assert.Null(subject.Adres.AdresZagraniczny);
-            Assert.Equal((1, 1), ((int)subject.Znacznik_EST, (int)subject.Znacznik_MSSF));
-
-            db.Company.Address = new AddressDTO { CountryCode = "DE", Street = "Hauptstraße", HouseNo = "2", City = "Berlin", PostCode = "10115" };
-            subject = Start(db, "Pozostale").GetPodmiot(March);
-            Assert.Equal(("DE", "Berlin"), (subject.Adres.AdresZagraniczny.KodKraju, subject.Adres.AdresZagraniczny.Miejscowosc));
-            Assert.Null(subject.Adres.AdresPolski1);
-            Assert.Equal((null, null), (subject.Znacznik_EST, subject.Znacznik_MSSF));
+            var march = service.GetPodmiot(March);
+            Assert.Equal(("1234567890", "Firma", "123456785"), (march.IdentyfikatorPodmiotu.NIP, march.IdentyfikatorPodmiotu.PelnaNazwa, march.IdentyfikatorPodmiotu.REGON));
+            Assert.Equal(("PL", "małopolskie", "31-001"), (march.Adres.AdresPolski1.KodKraju, march.Adres.AdresPolski1.Wojewodztwo, march.Adres.AdresPolski1.KodPocztowy));
+            Assert.Null(march.Adres.AdresZagraniczny);
+            Assert.Equal((1, 1), ((int)march.Znacznik_EST, (int)march.Znacznik_MSSF));
+            var year = service.GetPodmiot(new JpkKrPdExportParams { DataOd = new DateTime(2024, 1, 1), DataDo = new DateTime(2024, 12, 31) });
+            Assert.Equal(("DE", "Berlin"), (year.Adres.AdresZagraniczny.KodKraju, year.Adres.AdresZagraniczny.Miejscowosc));
+            var plain = Start(Db(), "Pozostale").GetPodmiot(March);
+            Assert.Equal((null, null, null), (plain.IdentyfikatorPodmiotu, plain.Znacznik_EST, plain.Znacznik_MSSF));
         }
 
         [Fact]
