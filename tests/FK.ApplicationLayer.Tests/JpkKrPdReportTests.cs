@@ -89,8 +89,8 @@ namespace FK.ApplicationLayer.Tests
                 Line(0, 0, 201, 25, 0, 123.455m, "Faktura"), Line(0, 1, 700, 0, 1, 123.455m));
             sale.Lines[0].Waluta = "EUR";
             sale.Lines[0].Wkwota = 28.5m;
-            db.Documents.Add(sale);
-            db.Documents.Add(Document(2, new DateTime(2024, 5, 31), "25", Line(0, 0, 100, 0, 0, 1m)));
+            db.LedgerDocuments.Add(sale);
+            db.LedgerDocuments.Add(Document(2, new DateTime(2024, 5, 31), "25", Line(0, 0, 100, 0, 0, 1m)));
             var service = FKHost.Start(db).GetRequiredService<IJpkKrPdReportDataService>();
 
             using var context = new WorkingContext();
@@ -119,7 +119,7 @@ namespace FK.ApplicationLayer.Tests
             var reversed = Document(2, new DateTime(2024, 3, 31), null, Line(0, 0, 100, 0, 0, 2m));
             reversed.Zrodlo = 1;
             reversed.Numer = -4;
-            db.Documents.AddRange(new[] { buffered, reversed });
+            db.LedgerDocuments.AddRange(new[] { buffered, reversed });
             var service = FKHost.Start(db).GetRequiredService<IJpkKrPdReportDataService>();
 
             using var context = new WorkingContext();
@@ -136,7 +136,7 @@ namespace FK.ApplicationLayer.Tests
             var db = Db();
             var undated = Document(1, new DateTime(2024, 3, 31), null, Line(0, 0, 100, 0, 0, 1m));
             undated.DataOkr = null;
-            db.Documents.Add(undated);
+            db.LedgerDocuments.Add(undated);
             var service = FKHost.Start(db).GetRequiredService<IJpkKrPdReportDataService>();
             using var context = new WorkingContext();
 
@@ -154,7 +154,7 @@ namespace FK.ApplicationLayer.Tests
             db.Contractors.Add(new Contractor { Position = 42, Name = "Epsilon" });
             foreach (var (code, i) in new[] { "25", "30-EX", "40", "41", "42-EX", "25" }.Select((c, i) => (c, i)))
             {
-                db.Documents.Add(Document(i + 1, new DateTime(2024, 3, 31), code, Line(0, 0, 100, 0, 0, 1m)));
+                db.LedgerDocuments.Add(Document(i + 1, new DateTime(2024, 3, 31), code, Line(0, 0, 100, 0, 0, 1m)));
             }
             var service = FKHost.Start(db).GetRequiredService<IJpkKrPdReportDataService>();
 
@@ -169,7 +169,7 @@ namespace FK.ApplicationLayer.Tests
         public void DocumentsInPeriod()
         {
             var db = Db();
-            db.Documents.Add(Document(1, new DateTime(2024, 3, 31), null, Line(0, 0, 100, 0, 0, 1m)));
+            db.LedgerDocuments.Add(Document(1, new DateTime(2024, 3, 31), null, Line(0, 0, 100, 0, 0, 1m)));
             var service = FKHost.Start(db).GetRequiredService<IJpkKrPdReportDataService>();
 
             Assert.True(service.HasDocumentsInPeriod(March));
@@ -197,9 +197,9 @@ namespace FK.ApplicationLayer.Tests
             var db = Db();
             db.OpeningBalances.Add(new OpeningBalance { YearId = 1, Synt = 100, Wn = 500m });
             db.OpeningBalances.Add(new OpeningBalance { YearId = 1, Synt = 201, Poz1 = 25, Wn = 1000m });
-            db.Documents.Add(Document(1, new DateTime(2024, 1, 31), null, Line(0, 0, 100, 0, 0, 50m), Line(0, 1, 700, 0, 1, 50m)));
-            db.Documents.Add(Document(2, new DateTime(2024, 2, 29), "25", Line(0, 0, 201, 25, 0, 200m), Line(0, 1, 700, 0, 1, 200m)));
-            db.Documents.Add(Document(3, new DateTime(2024, 3, 31), "25", Line(0, 0, 100, 0, 0, 300m), Line(0, 1, 201, 25, 1, 300m),
+            db.LedgerDocuments.Add(Document(1, new DateTime(2024, 1, 31), null, Line(0, 0, 100, 0, 0, 50m), Line(0, 1, 700, 0, 1, 50m)));
+            db.LedgerDocuments.Add(Document(2, new DateTime(2024, 2, 29), "25", Line(0, 0, 201, 25, 0, 200m), Line(0, 1, 700, 0, 1, 200m)));
+            db.LedgerDocuments.Add(Document(3, new DateTime(2024, 3, 31), "25", Line(0, 0, 100, 0, 0, 300m), Line(0, 1, 201, 25, 1, 300m),
                 Line(1, 0, 500, 1, 0, 40m, poz2: 3), Line(1, 1, 234, 2, 1, 30m), Line(1, 2, 222, 9, 1, 10m)));
             db.AccountMarkers.Add(new AccountMarkersDTO { YearId = 1, AccountId = 3, JpkMarkerKR1 = "A.II.2", JpkMarkerKR2 = "" });
             db.AccountMarkers.Add(new AccountMarkersDTO { YearId = 1, AccountId = 11, JpkMarkerPD = "PD1" });
@@ -253,7 +253,7 @@ namespace FK.ApplicationLayer.Tests
             var db = BalanceDb();
             Plan(db, 12, 403, "Podatki", wart1: 103, typ1: -1);
             db.AccountMarkers.Add(new AccountMarkersDTO { YearId = 1, AccountId = 12, JpkMarkerKR1 = "RZF" });
-            db.Documents.Add(Document(4, new DateTime(2024, 3, 31), null, Line(0, 0, 403, 103, 0, 7m), Line(0, 1, 100, 0, 1, 7m)));
+            db.LedgerDocuments.Add(Document(4, new DateTime(2024, 3, 31), null, Line(0, 0, 403, 103, 0, 7m), Line(0, 1, 100, 0, 1, 7m)));
             var service = Start(db, "MSSF", medicalUnit: true, overriding: true);
             using var context = new WorkingContext();
 

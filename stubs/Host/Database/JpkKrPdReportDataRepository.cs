@@ -107,7 +107,7 @@ namespace FK.Host.Database
 
         private IEnumerable<InMemoryDatabase.LedgerDocument> DocumentsIn(DateTime from, DateTime to)
         {
-            return db.Documents.Where(d => PeriodDate(d) >= from.Date && PeriodDate(d) <= to.Date);
+            return db.LedgerDocuments.Where(d => PeriodDate(d) >= from.Date && PeriodDate(d) <= to.Date);
         }
 
         private static decimal Sum(IEnumerable<InMemoryDatabase.PostingLine> lines, int side)
