@@ -21,14 +21,23 @@ namespace FK.Host.Database
             return db.FinancialYears.FirstOrDefault(y => y.Id == db.CurrentYearId);
         }
 
-        public FinancialYear ReadFinancialYear(int yearId)
-        {
-            return db.FinancialYears.FirstOrDefault(y => y.Id == yearId);
-        }
-
         public FinancialYear ReadFinancialYearByDate(DateTime date)
         {
             return db.FinancialYears.FirstOrDefault(y => y.BeginDate <= date.Date && date.Date <= y.EndDate);
+        }
+
+        /// <summary>
+        /// The first day of the year's first period and the last day of its last period.
+        /// </summary>
+        public (DateTime, DateTime) ReadPeriodsBordersForYear(int yearId)
+        {
+            var year = db.FinancialYears.First(y => y.Id == yearId);
+            return (year.BeginDate, year.EndDate);
+        }
+
+        public FinancialYear ReadFinancialYear(int yearId)
+        {
+            return db.FinancialYears.FirstOrDefault(y => y.Id == yearId);
         }
 
         /// <summary>

@@ -7,8 +7,9 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     public interface IPeriodRepository
     {
         FinancialYear ReadCurrentFinancialYear();
-        FinancialYear ReadFinancialYear(int yearId);
         FinancialYear ReadFinancialYearByDate(DateTime date);
+        (DateTime, DateTime) ReadPeriodsBordersForYear(int yearId);
+        FinancialYear ReadFinancialYear(int yearId);
         /// <summary>
         /// The dates of the year's periods, in order.
         /// </summary>

@@ -1,9 +1,10 @@
 // Stand-in for the platform's record identifier (number and guid).
 using System;
+using Sage.PL.Common.Business.Interfaces.Bus;
 
 namespace Sage.PL.Common.Business.Interfaces.Common
 {
-    public class Identifier
+    public class Identifier : IIdentifier
     {
         public Identifier()
         {
@@ -22,5 +23,7 @@ namespace Sage.PL.Common.Business.Interfaces.Common
 
         public int Id { get; set; }
         public Guid Guid { get; set; }
+        public int IntId => Id;
+        public Guid GuidId => Guid;
     }
 }
