@@ -90,6 +90,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<KSeFCardIndexCloudSynchronizationService>();
 			services.AddService<KSeFDefaultLoadParameters>();
 			services.AddService<InvoiceStatusService>();
+			services.AddService<KSeFInvoiceBookingTemplateAssignmentService>();
 			return services;
 		}
 

@@ -8,6 +8,10 @@ using Lorvomex.PL.Common.eArchive.API.Interfaces;
 using Lorvomex.PL.Common.eArchive.DTO;
 using Microsoft.Extensions.DependencyInjection;
 using Sage.PL.FK.Api.ApplicationLayer.Exceptions;
+using Sage.PL.FK.Api.BusinessLayer.DTO;
+using Sage.PL.FK.Api.BusinessLayer.Enums;
+using Sage.PL.FK.Api.Interfaces.Constants;
+using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.Users.Interfaces.Services;
 using Symfonia.Business.Cloud.Interfaces.DTO;
@@ -95,6 +99,73 @@ namespace FK.ApplicationLayer.Tests
             Assert.Equal(new[] { A, B, C }, states.Select(s => s.LorvomexKsefId));
             Assert.Equal(new[] { KSeFInvoiceState.None, KSeFInvoiceState.None, (KSeFInvoiceState)3 }, states.Select(s => s.State));
             Assert.Throws<ArgumentNullException>(() => service.GetInvoicesStatusById(null));
+        }
+
+        private static InMemoryDatabase Data()
+        {
+            var db = new InMemoryDatabase { CurrentYearId = 1 };
+            db.VatRegisterDefinitions.Add(new VatRegisterDefinitionDTO { Id = 10, Name = "Zakup", RegisterKind = RegisterKind.VAT });
+            db.VatRegisterDefinitions.Add(new VatRegisterDefinitionDTO { Id = 11, Name = "Zakup pojazdy", RegisterKind = RegisterKind.VAT });
+            db.BookingTemplates.Add(new BookingTemplateDTO
+            {
+                Id = 5, YearId = 1, DocumentType = "FZ", Pattern = DocumentPattern.ExpenseVatRegisterIncludedInBalance,
+                VatRegisters = new List<BookingTemplateVatRegisterDTO> { new BookingTemplateVatRegisterDTO { Id = 1, RegistryDefinitionId = 10, Rate = "23" } },
+                AccountingRecords = new List<TemplateRecord>
+                {
+                    new TemplateRecord { Order = 1, Side = AccountSide.Wn, Account = new[] { 401, 0, 0, 0, 0, 0 } },
+                    new TemplateRecord { Order = 2, Side = AccountSide.Wn, Account = new[] { 221, 0, 0, 0, 0, 0 } },
+                    new TemplateRecord { Order = 3, Side = AccountSide.Ma, Account = new[] { 202, 0, 0, 0, 0, 0 } },
+                }
+            });
+            return db;
+        }
+
+        private static KSeFCardIndexDTO Row(string nip, InvoiceBoundEnumType bound = InvoiceBoundEnumType.Purchase, string type = "VAT")
+            => new KSeFCardIndexDTO { Guid = Guid.NewGuid(), ContractorNip = nip, InvoiceBound = bound, InvoiceType = type };
+
+        [Fact]
+        public void ATemplateIsAssignedPerContractorDirectionAndKindAndRemovedWithZero()
+        {
+            var db = Data();
+            var service = FKHost.Start(db).GetRequiredService<IKSeFInvoiceBookingTemplateAssignmentService>();
+            var invoices = new List<KSeFCardIndexDTO> { Row("5260001246"), Row("5260001246"), Row("5260001246", type: "KOR") };
+            db.KsefReconciliationTemplates.Add(new KsefReconciliationTemplateDTO { Nip = "5260001246", Kind = InvoiceBoundEnumType.Purchase, Type = RodzajFaktury.VAT, TemplateId = 9, YearId = 1 });
+
+            service.AssignBookingTemplate(invoices, 5);
+
+            Assert.Equal(new[] { (RodzajFaktury.VAT, 5), (RodzajFaktury.KOR, 5) }, db.KsefReconciliationTemplates.Select(r => (r.Type, r.TemplateId)));
+            Assert.All(db.KsefReconciliationTemplates, r => Assert.Equal((1, InvoiceBoundEnumType.Purchase), (r.YearId, r.Kind)));
+            service.AssignBookingTemplate(invoices.Take(1).ToList(), 0);
+            Assert.Equal(RodzajFaktury.KOR, Assert.Single(db.KsefReconciliationTemplates).Type);
+        }
+
+        [Fact]
+        public void InvoicesOfOneDirectionWithANipAreAccepted()
+        {
+            var service = FKHost.Start(Data()).GetRequiredService<IKSeFInvoiceBookingTemplateAssignmentService>();
+            Assert.Empty(service.ValidateInvoices(new[] { Row("1"), Row("2", type: "ZAL") }));
+            Assert.Empty(service.ValidateInvoices(new List<KSeFCardIndexDTO>()));
+            var messages = service.ValidateInvoices(new[] { Row("1"), Row(""), Row("2", InvoiceBoundEnumType.P), Row("3", InvoiceBoundEnumType.P) });
+            Assert.Equal(2, messages.Count);
+            Assert.StartsWith("Nie można przypisać wzorca jednocześnie do faktur zakupowych i sprzedażowych.", messages[0]);
+            Assert.StartsWith("Nie można przypisać wzorca do kontrahentów bez uzupełnionego numeru", messages[1]);
+        }
+
+        [Fact]
+        public void TheTemplateMustExistInTheYearAndSuitKSeF()
+        {
+            var db = Data();
+            var service = FKHost.Start(db).GetRequiredService<IKSeFInvoiceBookingTemplateAssignmentService>();
+            var invoices = new[] { Row("1") };
+            Assert.Empty(service.ValidateTemplate(5, invoices));
+            Assert.Empty(service.ValidateTemplate(null, invoices));
+            Assert.Empty(service.ValidateTemplate(0, invoices));
+            Assert.Equal("Nie znaleziono wzorca księgowania o identyfikatorze 7 dla roku obrotowego 1.", Assert.Single(service.ValidateTemplate(7, invoices)));
+
+            db.BookingTemplates[0].VatRegisters.Add(new BookingTemplateVatRegisterDTO { Id = 2, RegistryDefinitionId = 11, Rate = "23" });
+            Assert.StartsWith("Nie można przypisać wzorca.\nFaktury można wprowadzić do bufora tylko na podstawie wzorca z jednym rejestrem VAT", Assert.Single(service.ValidateTemplate(5, invoices)));
+            db.BookingTemplates[0].VatRegisters[1].RegistryDefinitionId = 12;
+            Assert.Throws<InvalidOperationException>(() => service.ValidateTemplate(5, invoices));
         }
 
         private class SyncProgress : IProgress<int>
