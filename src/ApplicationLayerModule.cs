@@ -90,6 +90,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<KSeFCardIndexCloudSynchronizationService>();
 			services.AddService<KSeFDefaultLoadParameters>();
 			services.AddService<InvoiceStatusService>();
+			services.AddService<KSeFInvoiceBookingTemplateAssignmentService>();
 			services.AddService<FkEvidenceNumbers>();
 			services.AddService<JpkKrPdReportDataService>();
 			// One cache per export: the JPK module's working context keeps it and disposes of it.

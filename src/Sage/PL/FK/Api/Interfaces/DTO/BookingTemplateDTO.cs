@@ -6,6 +6,7 @@ namespace Sage.PL.FK.Api.Interfaces.DTO
 	public class BookingTemplateDTO
 	{
 		public int Id { get; set; }
+		public short YearId { get; set; }
 		public DocumentPattern Pattern { get; set; }
 		public string DocumentType { get; set; }
 		public string Description { get; set; }
