@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 
 namespace Sage.PL.FK.Api.Interfaces.Repositories
@@ -9,5 +10,9 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         FinancialYear ReadFinancialYearByDate(DateTime date);
         (DateTime, DateTime) ReadPeriodsBordersForYear(int yearId);
         FinancialYear ReadFinancialYear(int yearId);
+        /// <summary>
+        /// The dates of the year's periods, in order.
+        /// </summary>
+        List<DateTime> ReadFinancialPeriods(int yearId);
     }
 }

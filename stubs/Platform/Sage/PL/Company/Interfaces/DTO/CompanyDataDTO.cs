@@ -11,6 +11,7 @@ namespace Sage.PL.Company.Interfaces.DTO
         public DateTime ValidFrom { get; set; }
         public string Nip { get; set; }
         public string Name { get; set; }
+        public string Regon { get; set; }
         public AddressDTO Address { get; set; }
     }
 }
