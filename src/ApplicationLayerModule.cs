@@ -1,9 +1,11 @@
 using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Factories;
 using Sage.PL.FK.Api.ApplicationLayer.Helpers;
 using Sage.PL.FK.Api.ApplicationLayer.Implementations;
+using Sage.PL.FK.Api.ApplicationLayer.Metadata.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.Interfaces.Factories;
@@ -29,11 +31,18 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<JpkFinancialYearProvider>();
 			services.AddService<WorkParametersService>();
 			services.AddService<AutoPostingService>();
+			services.AddService<FKDictionaryElementsService>();
+			services.AddService<FKDictionaryDataOperationsService>();
+			services.AddService<WorkParametersNotificationServicePlugin>();
+			services.AddService<FKFTelemetryService>();
 			return services;
 		}
 
 		public static void Start(IServiceProvider provider)
 		{
+			// The hub joins the notification plug-ins; the data-operation plug-ins register with it.
+			provider.GetRequiredService<IDataNotificationsService>();
+			provider.GetServices<IDataOperationsService>().ToList();
 		}
 
 		/// <summary>

@@ -11,6 +11,7 @@ using Sage.PL.App.Interfaces.BasUpdate;
 using Sage.PL.Common.Metadata.API;
 using Sage.PL.Common.Metadata.API.DTO;
 using Sage.PL.Common.Metadata.API.Extensions;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.Interfaces.Services;
 
 namespace Sage.PL.FK.Api.ApplicationLayer.Services
@@ -20,7 +21,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 	/// ElementChanged when their source tables change or the fiscal year changes. It must be
 	/// disposed to release the table-update subscriptions.
 	/// </summary>
-	public class FKDictionaryElementsService : IFKDictionaryElementsService, IDisposable
+	public class FKDictionaryElementsService : IFKDictionaryElementsService, IDataNotificationsServicePlugin, IDisposable
 	{
 		private readonly IGenericRepository<AccountingArrangementDTO> _accountingArrangementRepository;
 		private readonly BasUpdateHelper _basUpdateHelper;
@@ -54,9 +55,14 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 			// Report layouts and periods are read for the current year, so a year switch has to
 			// refresh them even though no table row changed.
 			dateChangedProvider.YearChanged += DateChangedProvider_YearChanged;
+
+			// Each change is also sent as an "FKDictionaryElement" data notice, which empties the
+			// dictionary's cached elements (FKDictionaryDataOperationsService).
+			ElementChanged += (s, e) => DataChanged?.Invoke(new DataNotificationEventArgs { DataName = "FKDictionaryElement", ChangeType = e.ChangeType, RelatedData = new Dictionary { Shortcut = e.DictionaryShortcut } });
 		}
 
 		public event EventHandler<FKDictionaryElementChangedEventArgs> ElementChanged;
+		public event DataNotificationHandler DataChanged;
 		/// <summary>
 		/// Every entry here needs a matching case in GetElements(string, int?).
 		/// IsDictionaryServiced answers from this list alone, so a name missing from the switch

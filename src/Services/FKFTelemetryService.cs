@@ -132,9 +132,10 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                 ResourceId = nameof(FKFTelemetryService),
                 LockMode = LockMode.Exclusive
             };
+            var locked = false;
             try
             {
-                if (!_lockService.Lock(@lock))
+                if (!(locked = _lockService.Lock(@lock)))
                 {
                     return false;
                 }
@@ -149,8 +150,11 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             }
             finally
             {
-                // Release also runs when Lock returned false or threw.
-                _lockService.Release(@lock);
+                // Only a lock taken here is released: a lock held elsewhere stays with its holder.
+                if (locked)
+                {
+                    _lockService.Release(@lock);
+                }
             }
         }
     }

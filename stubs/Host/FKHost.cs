@@ -3,7 +3,11 @@ using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
+using Sage.PL.App.Interfaces.BasUpdate;
 using Sage.PL.Common.Interfaces;
+using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.Common.Metadata.ApplicationLayer.Server.Wrappers.Interfaces;
+using Sage.PL.LockService.Interfaces;
 using Sage.PL.FK.Api.ApplicationLayer;
 
 namespace FK.Host
@@ -37,6 +41,13 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<IBasUpdateSubscription, BasUpdateSubscription>();
+            services.AddSingleton<IDataNotificationsService, DataNotificationsService>();
+            services.AddSingleton<IMetadataService, MetadataService>();
+            services.AddSingleton<ILoginService, LoginService>();
+            services.AddSingleton<IODataParseHelperWrapper, ODataParseHelperWrapper>();
+            services.AddSingleton<ITelemetryService, TelemetryService>();
+            services.AddSingleton<ILockService, Sage.PL.LockService.Interfaces.LockService>();
         }
 
         /// <summary>

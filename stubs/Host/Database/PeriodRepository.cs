@@ -1,4 +1,5 @@
 // Stand-in for the FK period repository, over the in-memory financial years.
+using System.Collections.Generic;
 using System.Linq;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.Repositories;
@@ -17,6 +18,11 @@ namespace FK.Host.Database
         public FinancialYear ReadCurrentFinancialYear()
         {
             return db.FinancialYears.FirstOrDefault(y => y.Id == db.CurrentYearId);
+        }
+
+        public IEnumerable<string> ReadAllPeriodsForDocuments(short yearId)
+        {
+            return db.DocumentPeriods.Where(p => p.YearId == yearId).OrderBy(p => p.Number).Select(p => p.Name).ToList();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 
 namespace Sage.PL.FK.Api.Interfaces.Repositories
@@ -5,5 +6,6 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     public interface IPeriodRepository
     {
         FinancialYear ReadCurrentFinancialYear();
+        IEnumerable<string> ReadAllPeriodsForDocuments(short yearId);
     }
 }

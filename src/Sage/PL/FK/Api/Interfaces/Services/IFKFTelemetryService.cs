@@ -1,0 +1,7 @@
+namespace Sage.PL.FK.Api.Interfaces.Services
+{
+	public interface IFKFTelemetryService
+	{
+		bool CollectAndSendTelemetry();
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for the metadata module's operation-list helpers.
+using System.Collections.Generic;
+using System.Linq;
+using Sage.PL.Common.Metadata.API.DTO;
+
+namespace Sage.PL.Common.Metadata.API.Extensions
+{
+    public static class DataOperationExtensions
+    {
+        public static DataOperation GetOperationByName(this IList<DataOperation> operations, string name)
+        {
+            return operations.FirstOrDefault(o => o.Name == name);
+        }
+    }
+}

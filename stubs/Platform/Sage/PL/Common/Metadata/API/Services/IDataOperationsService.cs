@@ -1,0 +1,14 @@
+// Stand-in for the metadata module's data-operation plug-in: the operations it serves on its data paths.
+using System.Collections.Generic;
+using Sage.PL.Common.Metadata.API.DTO;
+
+namespace Sage.PL.Common.Metadata.API.Services
+{
+    public interface IDataOperationsService
+    {
+        OperationResult CanExecuteOperation(ExecuteOperationArgs operationArgs);
+        OperationResult ExecuteOperation(ExecuteOperationArgs operationArgs);
+        DataOperation GetOperation(string dataXPath, string operationName);
+        IList<DataOperation> GetOperations(string dataXPath);
+    }
+}
