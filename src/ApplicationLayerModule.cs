@@ -8,6 +8,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Implementations;
 using Sage.PL.FK.Api.ApplicationLayer.Metadata.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
 using Sage.PL.FK.Api.Interfaces.Factories;
 
 namespace Sage.PL.FK.Api.ApplicationLayer
@@ -35,6 +36,11 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<FKDictionaryDataOperationsService>();
 			services.AddService<WorkParametersNotificationServicePlugin>();
 			services.AddService<FKFTelemetryService>();
+			services.AddService<PdfReportLayout>();
+			services.AddService<EDPEntriesExportService>();
+			services.AddService<KSeFCardIndexCloudSynchronizationService>();
+			services.AddService<KSeFDefaultLoadParameters>();
+			services.AddService<InvoiceStatusService>();
 			return services;
 		}
 

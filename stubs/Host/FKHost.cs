@@ -8,7 +8,10 @@ using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.Common.Metadata.ApplicationLayer.Server.Wrappers.Interfaces;
 using Sage.PL.LockService.Interfaces;
+using Sage.PL.App.Interfaces;
 using Sage.PL.FK.Api.ApplicationLayer;
+using Symfonia.Business.Cloud.Interfaces.Repositories;
+using Symfonia.PL.Common.eArchive.API.Interfaces;
 
 namespace FK.Host
 {
@@ -48,6 +51,11 @@ namespace FK.Host
             services.AddSingleton<IODataParseHelperWrapper, ODataParseHelperWrapper>();
             services.AddSingleton<ITelemetryService, TelemetryService>();
             services.AddSingleton<ILockService, Sage.PL.LockService.Interfaces.LockService>();
+            services.AddSingleton<IApplicationInfo, ApplicationInfo>();
+            services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
+            services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();
+            services.AddSingleton<Sage.PL.Users.Interfaces.Services.IPermissionsManager>(p => p.GetRequiredService<Sage.PL.Users.Interfaces.Services.PermissionsManager>());
         }
 
         /// <summary>

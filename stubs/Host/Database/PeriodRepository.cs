@@ -24,5 +24,10 @@ namespace FK.Host.Database
         {
             return db.DocumentPeriods.Where(p => p.YearId == yearId).OrderBy(p => p.Number).Select(p => p.Name).ToList();
         }
+
+        public FinancialYear ReadFinancialYear(int yearId)
+        {
+            return db.FinancialYears.FirstOrDefault(y => y.Id == yearId);
+        }
     }
 }

@@ -7,5 +7,6 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     {
         FinancialYear ReadCurrentFinancialYear();
         IEnumerable<string> ReadAllPeriodsForDocuments(short yearId);
+        FinancialYear ReadFinancialYear(int yearId);
     }
 }

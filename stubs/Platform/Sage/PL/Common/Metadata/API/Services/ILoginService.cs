@@ -1,4 +1,4 @@
-// Stand-in for the platform's sign-in service.
+// Stand-in for the users module's login service.
 using System;
 
 namespace Sage.PL.Common.Metadata.API.Services

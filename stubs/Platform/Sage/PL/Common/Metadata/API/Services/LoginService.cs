@@ -1,4 +1,4 @@
-// Stand-in for the platform's sign-in service: one logged-in user who can log off.
+// Stand-in for the users module's login service: one logged-in user.
 using System;
 
 namespace Sage.PL.Common.Metadata.API.Services
