@@ -10,6 +10,7 @@ using Sage.PL.FK.Api.ApplicationLayer.Providers;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Services.eArchive;
 using Sage.PL.FK.Api.Interfaces.Factories;
+using Sage.PL.FK.Api.Interfaces.Services;
 
 namespace Sage.PL.FK.Api.ApplicationLayer
 {
@@ -36,6 +37,13 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<FKDictionaryDataOperationsService>();
 			services.AddService<WorkParametersNotificationServicePlugin>();
 			services.AddService<FKFTelemetryService>();
+			services.AddService<KSeFInvoicesExportToAmsFileService>();
+			services.AddService<AmsFileValidationService>();
+			services.AddService<KSeFBookingTemplateService>();
+			services.AddService<KSeFImportSettingsProvider>();
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV2>("KSEF_V2");
+			services.AddKeyedSingleton<IKSeFInvoiceAmsDataProvider, KSeFInvoiceAmsDataProviderV3>("KSEF_V3");
+			services.AddTransient<IKSeFAmsExportContext, KSeFAmsExportContext>();
 			services.AddService<PdfReportLayout>();
 			services.AddService<EDPEntriesExportService>();
 			services.AddService<KSeFCardIndexCloudSynchronizationService>();
@@ -49,6 +57,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			// The hub joins the notification plug-ins; the data-operation plug-ins register with it.
 			provider.GetRequiredService<IDataNotificationsService>();
 			provider.GetServices<IDataOperationsService>().ToList();
+			// AMS files are written and read in code page 1250.
+			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 		}
 
 		/// <summary>

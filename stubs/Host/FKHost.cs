@@ -47,11 +47,13 @@ namespace FK.Host
             services.AddSingleton<IBasUpdateSubscription, BasUpdateSubscription>();
             services.AddSingleton<IDataNotificationsService, DataNotificationsService>();
             services.AddSingleton<IMetadataService, MetadataService>();
+            services.AddSingleton<Sage.PL.App.Interfaces.Services.IEventsDispatcher, Sage.PL.App.Interfaces.Services.EventsDispatcher>();
+            services.AddSingleton<Sage.PL.Common.Metadata.API.Services.IMetadataDTOFactory, Sage.PL.Common.Metadata.API.Services.MetadataDTOFactory>();
+            services.AddSingleton<IApplicationInfo, ApplicationInfo>();
             services.AddSingleton<ILoginService, LoginService>();
             services.AddSingleton<IODataParseHelperWrapper, ODataParseHelperWrapper>();
             services.AddSingleton<ITelemetryService, TelemetryService>();
             services.AddSingleton<ILockService, Sage.PL.LockService.Interfaces.LockService>();
-            services.AddSingleton<IApplicationInfo, ApplicationInfo>();
             services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
             services.AddSingleton<IKSeFCardIndexLocalDataRepository, KSeFCardIndexLocalDataRepository>();
             services.AddSingleton<Sage.PL.Users.Interfaces.Services.PermissionsManager>();

@@ -2,38 +2,40 @@ using System.ComponentModel;
 
 namespace Sage.PL.FK.Api.BusinessLayer.Enums
 {
-	/// <summary>
-	/// The pattern (character) of a document definition.
-	/// </summary>
-	public enum DocumentPattern : short
-	{
-		[Description("Zapis ogólny")]
-		ZO,
-		[Description("Rejestr zakupu")]
-		RZS,
-		[Description("Rejestr sprzedaży")]
-		RO,
-		[Description("Rejestr sprzedaży z płatnością")]
-		ROP,
-		[Description("Rejestr zakupu z płatnością")]
-		RUP,
-		[Description("Rejestr VAT zakupu nieujęty w księgach")]
-		ExpenseVatRegisterNotIncludedInBalance,
-		[Description("Rejestr VAT zakupu ujęty w księgach")]
-		ExpenseVatRegisterIncludedInBalance,
-		[Description("Rejestr VAT sprzedaży nieujęty w księgach")]
-		IncomeVatRegisterNotIncludedInBalance,
-		[Description("Rejestr VAT sprzedaży ujęty w księgach")]
-		IncomeVatRegisterIncludedInBalance,
-		[Description("Przesunięcie międzymagazynowe")]
-		MM,
-		[Description("Bilans otwarcia")]
-		BO,
-		[Description("Korekta otwarcia")]
-		KO,
-		[Description("Kontrola płatności dostawcy")]
-		KontrPD,
-		[Description("Kontrola płatności odbiorcy")]
-		KontrPP
-	}
+    /// <summary>
+    /// The pattern (kind) of a document type.
+    /// </summary>
+    public enum DocumentPattern : short
+    {
+        [Description("Inny")]
+        Other,
+        [Description("Rejestr zakupu VAT nieujęty w bilansie")]
+        ExpenseVatRegisterNotIncludedInBalance,
+        [Description("Rejestr zakupu VAT ujęty w bilansie")]
+        ExpenseVatRegisterIncludedInBalance,
+        [Description("Rejestr sprzedaży VAT nieujęty w bilansie")]
+        IncomeVatRegisterNotIncludedInBalance,
+        [Description("Rejestr sprzedaży VAT ujęty w bilansie")]
+        IncomeVatRegisterIncludedInBalance,
+        [Description("Różnice kursowe")]
+        MM,
+        [Description("Bilans otwarcia")]
+        BO,
+        [Description("Korekta otwarcia")]
+        KO,
+        [Description("Kontrola płatności - dłużnik")]
+        KontrPD,
+        [Description("Kontrola płatności - płatnik")]
+        KontrPP,
+        [Description("Zamknięcie obrotów")]
+        ZO,
+        [Description("Rozliczenie odsetek")]
+        RO,
+        [Description("Rozliczenie odsetek podatkowych")]
+        ROP,
+        [Description("Rozliczenie upustów")]
+        RUP,
+        [Description("Rozliczenie zaliczek")]
+        RZS
+    }
 }
