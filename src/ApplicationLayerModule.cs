@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
+using Sage.PL.App.Interfaces.BasUpdate;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Factories;
 using Sage.PL.FK.Api.ApplicationLayer.Helpers;
@@ -34,9 +35,26 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<WorkParametersService>();
 			services.AddService<AutoPostingService>();
 			services.AddService<FKDictionaryElementsService>();
-			services.AddService<FKDictionaryDataOperationsService>();
+			foreach (var xpath in FKDictionaryDataOperationsService.DataXPaths)
+			{
+				services.AddKeyedSingleton<IDataOperationsService, FKDictionaryDataOperationsService>(xpath);
+			}
 			services.AddService<WorkParametersNotificationServicePlugin>();
 			services.AddService<FKFTelemetryService>();
+			services.AddService<AccountsMarkersService>();
+			services.AddService<AccountsMarkersExtService>();
+			services.AddService<AccountsMarkersRPDService>();
+			services.AddService<JpkKrPdSettingsAndDataStateService>();
+			services.AddService<FinancialStatementsParametersService>();
+			services.AddSingleton<FKBasUpdateHandlers>();
+			// The mask check is served through its cache.
+			services.AddSingleton<AccountsMaskValidationService>();
+			services.AddSingleton<IAccountsMaskValidationService>(p => new AccountsMaskValidationServiceCache(
+				p.GetRequiredService<AccountsMaskValidationService>(), p.GetRequiredService<ILoginService>(), p.GetRequiredService<IBasUpdateSubscription>()));
+			foreach (var xpath in JPK_KR_PD_SettingsDataOperationsService.DataXPaths)
+			{
+				services.AddKeyedSingleton<IDataOperationsService, JPK_KR_PD_SettingsDataOperationsService>(xpath);
+			}
 			services.AddService<KSeFInvoicesExportToAmsFileService>();
 			services.AddService<AmsFileValidationService>();
 			services.AddService<KSeFBookingTemplateService>();
@@ -56,7 +74,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 		{
 			// The hub joins the notification plug-ins; the data-operation plug-ins register with it.
 			provider.GetRequiredService<IDataNotificationsService>();
-			provider.GetServices<IDataOperationsService>().ToList();
+			provider.GetKeyedServices<IDataOperationsService>(KeyedService.AnyKey).ToList();
+			provider.GetRequiredService<FKBasUpdateHandlers>();
 			// AMS files are written and read in code page 1250.
 			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 		}

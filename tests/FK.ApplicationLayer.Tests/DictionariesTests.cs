@@ -14,6 +14,7 @@ using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.Enums;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.DTO;
+using Sage.PL.FK.Api.Interfaces.Enums;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.LockService.Interfaces;
 using Sage.PL.LockService.Interfaces.DTO;
@@ -34,7 +35,7 @@ namespace FK.ApplicationLayer.Tests
             db.RegisterMarkers.Add(new MarkerDTO { Id = 1, Name = "Import", Active = true });
             db.SettlementMarkers.Add(new MarkerDTO { Id = 3, Name = "Sporne", Active = true });
             db.VatRegisterDefinitions.AddRange(new[] { new VatRegisterDefinitionDTO { Id = 1, Name = "Zakup" }, new VatRegisterDefinitionDTO { Id = 2, Name = "Zablokowany", Blocking = true }, new VatRegisterDefinitionDTO { Id = 3, Name = "Sprzedaż" } });
-            db.Table<AccountingArrangementDTO>().AddRange(new[]
+            db.AccountingArrangements.AddRange(new[]
             {
                 new AccountingArrangementDTO { Id = 1, YearId = 2, Name = "Bilans 2026", Type = (int)AccountingArrangementType.Balance },
                 new AccountingArrangementDTO { Id = 2, YearId = 2, Name = "RZiS 2026", Type = (int)AccountingArrangementType.IncomeSatement },
@@ -81,7 +82,7 @@ namespace FK.ApplicationLayer.Tests
             Assert.Null(service.GetElement("Rejestry", 2));
             Assert.Equal("Luty 2026", service.GetElement("Okresy bieżącego roku finansowego", 1).Title);
             Assert.Equal("RZiS 2026", service.GetElement("Układy RZiS", 2).Title);
-            var unit = service.GetElement("Typy jednostek JPK_KR_PD", 1);
+            var unit = service.GetElement("Typy jednostek JPK_KR_PD", (int)JPK_KR_PD_UnitType.Pozostale);
             Assert.Equal(("Pozostale", "Pozostałe jednostki"), (unit.Shortcut, unit.Title));
             Assert.Equal("BO", service.GetElement("CharakteryDokumentu", (int)DocumentPattern.BO).Shortcut);
             Assert.Null(service.GetElement("Znaczniki: kontrahenci", "Dostawca"));
@@ -108,12 +109,12 @@ namespace FK.ApplicationLayer.Tests
             service.ElementChanged += (s, e) => changes.Add(e);
             string[] Seen() { var seen = changes.Select(c => c.DictionaryShortcut + ":" + c.ChangeType).ToArray(); changes.Clear(); return seen; }
 
-            bus.Publish(new BasUpdateInfoEx { TableName = "AMXTFK", Operation = OperationType.Update, Data = new Dictionary<string, string> { ["super"] = "110" } });
+            bus.Publish("AMXTFK", 0, OperationType.Update, 0, new Dictionary<string, string> { ["super"] = "110" });
             Assert.Equal(new[] { "Znaczniki: kontrahenci:Updated", "Znaczniki: kontrahenci (z pustym):Updated" }, Seen());
-            bus.Publish(new BasUpdateInfoEx { TableName = "AMXTFK", Operation = OperationType.Insert, Data = new Dictionary<string, string> { ["super"] = "200" } });
+            bus.Publish("AMXTFK", 0, OperationType.Insert, 0, new Dictionary<string, string> { ["super"] = "200" });
             Assert.Equal(new[] { "Znaczniki: transakcje:Added" }, Seen());
-            bus.Publish(new BasUpdateInfoEx { TableName = "AMXTFK", Operation = OperationType.Insert, Data = new Dictionary<string, string> { ["super"] = "7" } });
-            bus.Publish(new BasUpdateInfoEx { TableName = "AMXTFK", Operation = OperationType.Delete });
+            bus.Publish("AMXTFK", 0, OperationType.Insert, 0, new Dictionary<string, string> { ["super"] = "7" });
+            bus.Publish("AMXTFK", 0, OperationType.Delete);
             bus.Publish("defRej", 1, OperationType.Update);
             Assert.Empty(Seen());
             bus.Publish("defRej", 1, OperationType.Delete);
@@ -132,7 +133,7 @@ namespace FK.ApplicationLayer.Tests
             var filters = new List<Filter> { new RelatedDataFilter { DataType = "Dictionary", DataName = "FKDictionaryElement", Value = $"Shortcut eq '{shortcut}'" } };
             if (active != null)
                 filters.Add(new Filter { DataName = "FKDictionaryElement", Value = "IsActive eq " + active });
-            return new ExecuteOperationArgs { DataXPath = "/FKDictionaryElement", OperationName = "Read", Parameters = { ["Filters"] = filters.ToArray() } };
+            return new ExecuteOperationArgs { DataXPath = "/FKDictionaryElement", OperationName = "Read", OperationParams = { ["Filters"] = filters.ToArray() } };
         }
 
         private static string[] Read(IMetadataService metadata, ExecuteOperationArgs args)
@@ -159,9 +160,9 @@ namespace FK.ApplicationLayer.Tests
             var metadata = provider.GetRequiredService<IMetadataService>();
 
             var update = metadata.ExecuteOperation(new ExecuteOperationArgs { DataXPath = "/FKDictionaryElement", OperationName = "Update" });
-            Assert.False(update.Success);
+            Assert.False(update.Result);
             Assert.Throws<ArgumentException>(() => metadata.ExecuteOperation(new ExecuteOperationArgs { DataXPath = "/FKDictionaryElement", OperationName = "Read" }));
-            var plugin = provider.GetServices<IDataOperationsService>().Single();
+            var plugin = provider.GetRequiredKeyedService<IDataOperationsService>("/FKDictionaryElement");
             var other = plugin.ExecuteOperation(new ExecuteOperationArgs { DataXPath = "/Inne", OperationName = "Read" });
             Assert.True(other.IsError);
             Assert.Empty(plugin.GetOperations("/Inne"));
@@ -180,7 +181,7 @@ namespace FK.ApplicationLayer.Tests
             db.VatRegisterDefinitions.Add(new VatRegisterDefinitionDTO { Id = 4, Name = "Eksport" });
             Assert.Equal(new[] { "Pilny", "Archiwalny" }, Read(metadata, ReadArgs("Znaczniki: dokumenty")));
 
-            provider.GetRequiredService<IBasUpdateSubscription>().Publish(new BasUpdateInfoEx { TableName = "AMXTFK", Operation = OperationType.Insert, Data = new Dictionary<string, string> { ["super"] = "100" } });
+            provider.GetRequiredService<IBasUpdateSubscription>().Publish("AMXTFK", 0, OperationType.Insert, 0, new Dictionary<string, string> { ["super"] = "100" });
             Assert.Equal(new[] { "Pilny", "Archiwalny", "Nowy" }, Read(metadata, ReadArgs("Znaczniki: dokumenty")));
             Assert.Equal(new[] { "Zakup", "Sprzedaż" }, Read(metadata, ReadArgs("Rejestry")));
 

@@ -1,4 +1,4 @@
-// Stand-in for the metadata module's data-operation plug-in: the operations it serves on its data paths.
+// Stand-in for the metadata module's data-operation plug-in interface.
 using System.Collections.Generic;
 using Sage.PL.Common.Metadata.API.DTO;
 
@@ -7,8 +7,11 @@ namespace Sage.PL.Common.Metadata.API.Services
     public interface IDataOperationsService
     {
         OperationResult CanExecuteOperation(ExecuteOperationArgs operationArgs);
+
         OperationResult ExecuteOperation(ExecuteOperationArgs operationArgs);
+
         DataOperation GetOperation(string dataXPath, string operationName);
+
         IList<DataOperation> GetOperations(string dataXPath);
     }
 }

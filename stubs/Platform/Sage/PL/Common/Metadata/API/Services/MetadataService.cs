@@ -1,26 +1,28 @@
-// Stand-in for the metadata module's service: routes an operation to the registered plug-in serving its data path.
+// Stand-in for the metadata module's service: runs an operation on the data-operation plug-in registered for its data path.
 using System;
-using System.Collections.Generic;
-using System.Linq;
+using Microsoft.Extensions.DependencyInjection;
 using Sage.PL.Common.Metadata.API.DTO;
 
 namespace Sage.PL.Common.Metadata.API.Services
 {
     public class MetadataService : IMetadataService
     {
-        private readonly IEnumerable<IDataOperationsService> plugins;
+        private readonly IServiceProvider provider;
 
-        public MetadataService(IEnumerable<IDataOperationsService> plugins)
+        public MetadataService(IServiceProvider provider)
         {
-            this.plugins = plugins;
+            this.provider = provider;
         }
 
         public OperationResult ExecuteOperation(ExecuteOperationArgs operationArgs)
         {
-            var plugin = plugins.FirstOrDefault(p => p.GetOperations(operationArgs.DataXPath).Any())
-                ?? throw new InvalidOperationException($"Brak obsługi danych '{operationArgs.DataXPath}'");
+            var plugin = provider.GetKeyedService<IDataOperationsService>(operationArgs.DataXPath);
+            if (plugin == null)
+            {
+                return new OperationResult(operationArgs, $"Brak obsługi danych '{operationArgs.DataXPath}'.", MessageSeverity.Error);
+            }
             var can = plugin.CanExecuteOperation(operationArgs);
-            return can.Success ? plugin.ExecuteOperation(operationArgs) : can;
+            return can.Result ? plugin.ExecuteOperation(operationArgs) : can;
         }
     }
 }
