@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using FK.Host.Database;
+using Sage.PL.App.Interfaces.Transactions;
 using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.BasUpdate;
 using Sage.PL.App.Interfaces.Services;
@@ -50,6 +51,9 @@ namespace FK.Host
             services.AddSingleton<IBasUpdateSubscription, BasUpdateSubscription>();
             services.AddSingleton<IDataNotificationsService, DataNotificationsService>();
             services.AddSingleton<IMetadataService, MetadataService>();
+            services.AddSingleton<TelemetryLimitedService>();
+            services.AddSingleton<ITelemetryLimitedService>(p => p.GetRequiredService<TelemetryLimitedService>());
+            services.AddSingleton<IDbTransactionFactory, DbTransactionFactory>();
             services.AddSingleton<Sage.PL.App.Interfaces.Services.IEventsDispatcher, Sage.PL.App.Interfaces.Services.EventsDispatcher>();
             services.AddSingleton<Sage.PL.Common.Metadata.API.Services.IMetadataDTOFactory, Sage.PL.Common.Metadata.API.Services.MetadataDTOFactory>();
             services.AddSingleton<IApplicationInfo, ApplicationInfo>();
@@ -59,7 +63,6 @@ namespace FK.Host
             services.AddSingleton<ILockService, Sage.PL.LockService.Interfaces.LockService>();
             services.AddSingleton<IMetadataDTOGenericService, MetadataDTOGenericService>();
             services.AddSingleton<IXmlCreationService, XmlCreationService>();
-            services.AddSingleton<ITelemetryLimitedService, TelemetryLimitedService>();
             services.AddSingleton<IUserOperationsHistoryService, UserOperationsHistoryService>();
             services.AddSingleton<IApplicationFolders, ApplicationFolders>();
             services.AddSingleton<IKSeFInvoicesImportService, KSeFInvoicesImportService>();
