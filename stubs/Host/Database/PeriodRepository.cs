@@ -1,4 +1,5 @@
 // Stand-in for the FK period repository, over the in-memory financial years.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
@@ -23,6 +24,20 @@ namespace FK.Host.Database
         public IEnumerable<string> ReadAllPeriodsForDocuments(short yearId)
         {
             return db.DocumentPeriods.Where(p => p.YearId == yearId).OrderBy(p => p.Number).Select(p => p.Name).ToList();
+        }
+
+        public FinancialYear ReadFinancialYearByDate(DateTime date)
+        {
+            return db.FinancialYears.FirstOrDefault(y => y.BeginDate <= date.Date && date.Date <= y.EndDate);
+        }
+
+        /// <summary>
+        /// The first day of the year's first period and the last day of its last period.
+        /// </summary>
+        public (DateTime, DateTime) ReadPeriodsBordersForYear(int yearId)
+        {
+            var year = db.FinancialYears.First(y => y.Id == yearId);
+            return (year.BeginDate, year.EndDate);
         }
 
         public FinancialYear ReadFinancialYear(int yearId)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 
@@ -7,6 +8,8 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     {
         FinancialYear ReadCurrentFinancialYear();
         IEnumerable<string> ReadAllPeriodsForDocuments(short yearId);
+        FinancialYear ReadFinancialYearByDate(DateTime date);
+        (DateTime, DateTime) ReadPeriodsBordersForYear(int yearId);
         FinancialYear ReadFinancialYear(int yearId);
     }
 }
