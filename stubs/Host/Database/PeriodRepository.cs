@@ -44,5 +44,19 @@ namespace FK.Host.Database
         {
             return db.FinancialYears.FirstOrDefault(y => y.Id == yearId);
         }
+
+        /// <summary>
+        /// A year's periods are its months: the last day of each month from its begin to its end.
+        /// </summary>
+        public List<DateTime> ReadFinancialPeriods(int yearId)
+        {
+            var periods = new List<DateTime>();
+            var year = db.FinancialYears.FirstOrDefault(y => y.Id == yearId);
+            for (var month = year?.BeginDate ?? DateTime.MaxValue; month <= year?.EndDate; month = month.AddMonths(1))
+            {
+                periods.Add(new DateTime(month.Year, month.Month, DateTime.DaysInMonth(month.Year, month.Month)));
+            }
+            return periods;
+        }
     }
 }

@@ -11,5 +11,9 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         FinancialYear ReadFinancialYearByDate(DateTime date);
         (DateTime, DateTime) ReadPeriodsBordersForYear(int yearId);
         FinancialYear ReadFinancialYear(int yearId);
+        /// <summary>
+        /// The dates of the year's periods, in order.
+        /// </summary>
+        List<DateTime> ReadFinancialPeriods(int yearId);
     }
 }
