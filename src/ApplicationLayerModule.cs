@@ -41,6 +41,13 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 			services.AddService<JpkFinancialYearProvider>();
 			services.AddService<WorkParametersService>();
 			services.AddService<AutoPostingService>();
+			services.AddService<FKDictionaryElementsService>();
+			foreach (var xpath in FKDictionaryDataOperationsService.DataXPaths)
+			{
+				services.AddKeyedSingleton<IDataOperationsService, FKDictionaryDataOperationsService>(xpath);
+			}
+			services.AddService<WorkParametersNotificationServicePlugin>();
+			services.AddService<FKFTelemetryService>();
 			services.AddService<DeclarationsService>();
 			services.AddService<Declarations.Services.DeclarationSerializerService>();
 			services.AddService<Declarations.Services.DeclarationSerializer>();
@@ -116,6 +123,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 
 		public static void Start(IServiceProvider provider)
 		{
+			// The hub joins the notification plug-ins; the data-operation plug-ins register with it.
+			provider.GetRequiredService<IDataNotificationsService>();
+			provider.GetKeyedServices<IDataOperationsService>(KeyedService.AnyKey).ToList();
 			var declarationModelProvider = provider.GetRequiredService<IDeclarationModelProvider>();
 			foreach (var (key, _, model) in DeclarationPlugins)
 				typeof(IDeclarationModelProvider).GetMethod(nameof(IDeclarationModelProvider.RegisterDeclarationModel)).MakeGenericMethod(model)

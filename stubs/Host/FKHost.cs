@@ -10,6 +10,9 @@ using Sage.PL.App.Interfaces.Services;
 using Sage.PL.Common.Application;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.Common.Metadata.ApplicationLayer.Server.Wrappers.Interfaces;
+using Sage.PL.LockService.Interfaces;
+using Sage.PL.App.Interfaces;
 using Sage.PL.FK.Api.ApplicationLayer;
 using Symfonia.Business.Cloud.Interfaces.Repositories;
 using Symfonia.PL.Common.eArchive.API.Interfaces;
@@ -45,6 +48,9 @@ namespace FK.Host
         private static void AddPlatform(IServiceCollection services)
         {
             services.AddSingleton<IServiceFactory, ServiceFactory>();
+            services.AddSingleton<IBasUpdateSubscription, BasUpdateSubscription>();
+            services.AddSingleton<IDataNotificationsService, DataNotificationsService>();
+            services.AddSingleton<IMetadataService, MetadataService>();
             services.AddSingleton<TelemetryLimitedService>();
             services.AddSingleton<ITelemetryLimitedService>(p => p.GetRequiredService<TelemetryLimitedService>());
             services.AddSingleton<IDbTransactionFactory, DbTransactionFactory>();
@@ -52,7 +58,9 @@ namespace FK.Host
             services.AddSingleton<Sage.PL.Common.Metadata.API.Services.IMetadataDTOFactory, Sage.PL.Common.Metadata.API.Services.MetadataDTOFactory>();
             services.AddSingleton<IApplicationInfo, ApplicationInfo>();
             services.AddSingleton<ILoginService, LoginService>();
-            services.AddSingleton<IBasUpdateSubscription, BasUpdateSubscription>();
+            services.AddSingleton<IODataParseHelperWrapper, ODataParseHelperWrapper>();
+            services.AddSingleton<ITelemetryService, TelemetryService>();
+            services.AddSingleton<ILockService, Sage.PL.LockService.Interfaces.LockService>();
             services.AddSingleton<IMetadataDTOGenericService, MetadataDTOGenericService>();
             services.AddSingleton<IXmlCreationService, XmlCreationService>();
             services.AddSingleton<IUserOperationsHistoryService, UserOperationsHistoryService>();

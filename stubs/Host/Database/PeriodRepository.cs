@@ -21,6 +21,11 @@ namespace FK.Host.Database
             return db.FinancialYears.FirstOrDefault(y => y.Id == db.CurrentYearId);
         }
 
+        public IEnumerable<string> ReadAllPeriodsForDocuments(short yearId)
+        {
+            return db.DocumentPeriods.Where(p => p.YearId == yearId).OrderBy(p => p.Number).Select(p => p.Name).ToList();
+        }
+
         public FinancialYear ReadFinancialYearByDate(DateTime date)
         {
             return db.FinancialYears.FirstOrDefault(y => y.BeginDate <= date.Date && date.Date <= y.EndDate);

@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace Sage.PL.FK.Api.Interfaces.Enums
 {
     public enum JpkMarkersType
@@ -8,13 +10,21 @@ namespace Sage.PL.FK.Api.Interfaces.Enums
 
     public enum JPK_KR_PD_UnitType
     {
+        [Description("Pozostałe jednostki")]
         Pozostale,
+        [Description("Jednostka stosująca MSSF")]
         MSSF,
+        [Description("Spółdzielcze kasy oszczędnościowo-kredytowe")]
         SKOK,
+        [Description("Domy maklerskie")]
         DomyMaklerskie,
+        [Description("Fundusze inwestycyjne")]
         FunduszeInwestycyjne,
+        [Description("Organizacje pożytku publicznego")]
         OPP,
+        [Description("Zakłady ubezpieczeń")]
         Ubezpieczyciele,
+        [Description("Banki")]
         Banki
     }
 

@@ -7,6 +7,7 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     public interface IPeriodRepository
     {
         FinancialYear ReadCurrentFinancialYear();
+        IEnumerable<string> ReadAllPeriodsForDocuments(short yearId);
         FinancialYear ReadFinancialYearByDate(DateTime date);
         (DateTime, DateTime) ReadPeriodsBordersForYear(int yearId);
         FinancialYear ReadFinancialYear(int yearId);

@@ -8,9 +8,11 @@ namespace Sage.PL.Common.Metadata.API.Extensions
 {
     public static class XPathExtensions
     {
+        public const string Root = "/";
+
         public static string JoinWithRoot(this string name)
         {
-            return "/" + name;
+            return Root + name;
         }
 
         public static DataOperation GetOperationByName(this IList<DataOperation> operations, string name)
