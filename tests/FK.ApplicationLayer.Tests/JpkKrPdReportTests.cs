@@ -10,6 +10,8 @@ using Sage.PL.Common.Business.Interfaces.TaxOffices.DTO;
 using Sage.PL.Company.Interfaces.DTO;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.BusinessLayer.Enums;
+using Sage.PL.FK.Api.Interfaces.Constants;
 using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.FK.Api.Interfaces.Models;
 using Sage.PL.FK.Api.Interfaces.Services;
@@ -65,32 +67,38 @@ namespace FK.ApplicationLayer.Tests
             db.AccountsPlan.Add(new AccountsPlanDTO { id = id, YearId = 1, syntet = syntet, nazwa = nazwa, wart1 = wart1, typ1 = typ1, typ2 = typ2 });
         }
 
-        private static LedgerDocument Document(int id, DateTime period, string contractor, params PostingLine[] lines)
+        /// <summary>
+        /// A booked document of 2024 with the period's month as its journal period and its entries in the database.
+        /// </summary>
+        private static JournalDocument Document(InMemoryDatabase db, int id, DateTime period, string contractor, params JournalRecord[] lines)
         {
-            var document = new LedgerDocument
+            var document = new JournalDocument
             {
-                Id = id, Nazwa = "FV " + id, DNazwa = "Faktura sprzedaży", Skrot = "FVS", Numer = id, NumerDK = id, OkresDK = period.Month,
-                DataOkr = period, DataDok = period.AddDays(-20), DataWpr = period.AddDays(5), Tresc = "Sprzedaż", Kontrahent = contractor
+                Id = id, YearId = 1, ReferenceNumber = "FV " + id, TypeName = "Faktura sprzedaży", Shortcut = "FVS", Number = id, PostingJournalNumber = id,
+                PostingJournalPeriod = period.Month, PeriodDate = period, DocumentDate = period.AddDays(-20), EntryDate = period.AddDays(5), Description = "Sprzedaż", Contractor = contractor
             };
-            document.Lines.AddRange(lines);
+            db.Documents.Add(document);
+            foreach (var line in lines)
+            {
+                (line.YearId, line.DocumentId) = (1, id);
+            }
+            db.AccountingRecords.AddRange(lines);
             return document;
         }
 
-        private static PostingLine Line(short pozycja, int rozbicie, int synt, int poz1, int strona, decimal kwota, string opis = null, int poz2 = 0)
+        private static JournalRecord Line(short pozycja, string account, AccountSide side, decimal kwota, string opis = null)
         {
-            return new PostingLine { Pozycja = pozycja, Rozbicie = rozbicie, Synt = synt, Poz1 = poz1, Poz2 = poz2, Strona = strona, Kwota = kwota, Opis = opis };
+            return new JournalRecord { Position = pozycja, Account = account, Side = side, Amount = kwota, Description = opis };
         }
 
         [Fact]
         public void JournalHasOneEntryPerDocumentEntry()
         {
             var db = Db();
-            var sale = Document(1, new DateTime(2024, 3, 31), "25",
-                Line(0, 0, 201, 25, 0, 123.455m, "Faktura"), Line(0, 1, 700, 0, 1, 123.455m));
-            sale.Lines[0].Waluta = "EUR";
-            sale.Lines[0].Wkwota = 28.5m;
-            db.LedgerDocuments.Add(sale);
-            db.LedgerDocuments.Add(Document(2, new DateTime(2024, 5, 31), "25", Line(0, 0, 100, 0, 0, 1m)));
+            var foreign = Line(0, "201-25", AccountSide.Wn, 123.455m, "Faktura");
+            (foreign.Currency, foreign.CurrencyAmount) = ("EUR", 28.5m);
+            Document(db, 1, new DateTime(2024, 3, 31), "25", foreign, Line(0, "700", AccountSide.Ma, 123.455m));
+            Document(db, 2, new DateTime(2024, 5, 31), "25", Line(0, "100", AccountSide.Wn, 1m));
             var service = FKHost.Start(db).GetRequiredService<IJpkKrPdReportDataService>();
 
             using var context = new WorkingContext();
@@ -112,14 +120,13 @@ namespace FK.ApplicationLayer.Tests
             var db = Db();
             db.FinancialYears[0].AccountingJournalNumbering = 0;
             // The same "-EX" contractor twice in one entry keeps its code; two contractors give none.
-            var buffered = Document(1, new DateTime(2024, 3, 31), "30-EX",
-                Line(0, 0, 201, 30, 0, 10m), Line(0, 1, 201, 30, 0, 5m), Line(0, 2, 700, 0, 1, 15m),
-                Line(1, 0, 201, 25, 0, 1m), Line(1, 1, 201, 30, 1, 1m));
-            buffered.Zrodlo = 1;
-            var reversed = Document(2, new DateTime(2024, 3, 31), null, Line(0, 0, 100, 0, 0, 2m));
-            reversed.Zrodlo = 1;
-            reversed.Numer = -4;
-            db.LedgerDocuments.AddRange(new[] { buffered, reversed });
+            var buffered = Document(db, 1, new DateTime(2024, 3, 31), "30-EX",
+                Line(0, "201-30", AccountSide.Wn, 10m), Line(0, "201-30", AccountSide.Wn, 5m), Line(0, "700", AccountSide.Ma, 15m),
+                Line(1, "201-25", AccountSide.Wn, 1m), Line(1, "201-30", AccountSide.Ma, 1m));
+            buffered.Source = (byte)DocumentSource.Buffer;
+            var reversed = Document(db, 2, new DateTime(2024, 3, 31), null, Line(0, "100", AccountSide.Wn, 2m));
+            reversed.Source = (byte)DocumentSource.Buffer;
+            reversed.Number = -4;
             var service = FKHost.Start(db).GetRequiredService<IJpkKrPdReportDataService>();
 
             using var context = new WorkingContext();
@@ -134,9 +141,7 @@ namespace FK.ApplicationLayer.Tests
         public void JournalNeedsAYearAndPeriodDates()
         {
             var db = Db();
-            var undated = Document(1, new DateTime(2024, 3, 31), null, Line(0, 0, 100, 0, 0, 1m));
-            undated.DataOkr = null;
-            db.LedgerDocuments.Add(undated);
+            Document(db, 1, new DateTime(2024, 3, 31), null, Line(0, "100", AccountSide.Wn, 1m)).PeriodDate = null;
             var service = FKHost.Start(db).GetRequiredService<IJpkKrPdReportDataService>();
             using var context = new WorkingContext();
 
@@ -154,7 +159,7 @@ namespace FK.ApplicationLayer.Tests
             db.Contractors.Add(new Contractor { Position = 42, Name = "Epsilon" });
             foreach (var (code, i) in new[] { "25", "30-EX", "40", "41", "42-EX", "25" }.Select((c, i) => (c, i)))
             {
-                db.LedgerDocuments.Add(Document(i + 1, new DateTime(2024, 3, 31), code, Line(0, 0, 100, 0, 0, 1m)));
+                Document(db, i + 1, new DateTime(2024, 3, 31), code, Line(0, "100", AccountSide.Wn, 1m));
             }
             var service = FKHost.Start(db).GetRequiredService<IJpkKrPdReportDataService>();
 
@@ -169,7 +174,7 @@ namespace FK.ApplicationLayer.Tests
         public void DocumentsInPeriod()
         {
             var db = Db();
-            db.LedgerDocuments.Add(Document(1, new DateTime(2024, 3, 31), null, Line(0, 0, 100, 0, 0, 1m)));
+            Document(db, 1, new DateTime(2024, 3, 31), null, Line(0, "100", AccountSide.Wn, 1m));
             var service = FKHost.Start(db).GetRequiredService<IJpkKrPdReportDataService>();
 
             Assert.True(service.HasDocumentsInPeriod(March));
@@ -197,10 +202,10 @@ namespace FK.ApplicationLayer.Tests
             var db = Db();
             db.OpeningBalances.Add(new OpeningBalance { YearId = 1, Synt = 100, Wn = 500m });
             db.OpeningBalances.Add(new OpeningBalance { YearId = 1, Synt = 201, Poz1 = 25, Wn = 1000m });
-            db.LedgerDocuments.Add(Document(1, new DateTime(2024, 1, 31), null, Line(0, 0, 100, 0, 0, 50m), Line(0, 1, 700, 0, 1, 50m)));
-            db.LedgerDocuments.Add(Document(2, new DateTime(2024, 2, 29), "25", Line(0, 0, 201, 25, 0, 200m), Line(0, 1, 700, 0, 1, 200m)));
-            db.LedgerDocuments.Add(Document(3, new DateTime(2024, 3, 31), "25", Line(0, 0, 100, 0, 0, 300m), Line(0, 1, 201, 25, 1, 300m),
-                Line(1, 0, 500, 1, 0, 40m, poz2: 3), Line(1, 1, 234, 2, 1, 30m), Line(1, 2, 222, 9, 1, 10m)));
+            Document(db, 1, new DateTime(2024, 1, 31), null, Line(0, "100", AccountSide.Wn, 50m), Line(0, "700", AccountSide.Ma, 50m));
+            Document(db, 2, new DateTime(2024, 2, 29), "25", Line(0, "201-25", AccountSide.Wn, 200m), Line(0, "700", AccountSide.Ma, 200m));
+            Document(db, 3, new DateTime(2024, 3, 31), "25", Line(0, "100", AccountSide.Wn, 300m), Line(0, "201-25", AccountSide.Ma, 300m),
+                Line(1, "500-1-3", AccountSide.Wn, 40m), Line(1, "234-2", AccountSide.Ma, 30m), Line(1, "222-9", AccountSide.Ma, 10m));
             db.AccountMarkers.Add(new AccountMarkersDTO { YearId = 1, AccountId = 3, JpkMarkerKR1 = "A.II.2", JpkMarkerKR2 = "" });
             db.AccountMarkers.Add(new AccountMarkersDTO { YearId = 1, AccountId = 11, JpkMarkerPD = "PD1" });
             db.AccountMarkersExt.Add(new AccountMarkersExtDTO { YearId = 1, AccountId = 3, JpkMarkerKR1 = "B.I" });
@@ -253,7 +258,7 @@ namespace FK.ApplicationLayer.Tests
             var db = BalanceDb();
             Plan(db, 12, 403, "Podatki", wart1: 103, typ1: -1);
             db.AccountMarkers.Add(new AccountMarkersDTO { YearId = 1, AccountId = 12, JpkMarkerKR1 = "RZF" });
-            db.LedgerDocuments.Add(Document(4, new DateTime(2024, 3, 31), null, Line(0, 0, 403, 103, 0, 7m), Line(0, 1, 100, 0, 1, 7m)));
+            Document(db, 4, new DateTime(2024, 3, 31), null, Line(0, "403-103", AccountSide.Wn, 7m), Line(0, "100", AccountSide.Ma, 7m));
             var service = Start(db, "MSSF", medicalUnit: true, overriding: true);
             using var context = new WorkingContext();
 

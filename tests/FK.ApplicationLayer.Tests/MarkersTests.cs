@@ -9,8 +9,10 @@ using Sage.PL.Common.Metadata.API.DTO;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.BusinessLayer.Enums;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.Args;
+using Sage.PL.FK.Api.Interfaces.Constants;
 using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.FK.Api.Interfaces.Enums;
 using Sage.PL.FK.Api.Interfaces.Services;
@@ -300,14 +302,13 @@ namespace FK.ApplicationLayer.Tests
             db.AccountsPlan.Add(Account(8, "700"));
             db.AccountMarkers.Add(new AccountMarkersDTO { YearId = 1, AccountId = 8, Account = "700", JpkMarkerPD = "PD1" });
             db.AccountMarkers.Add(new AccountMarkersDTO { YearId = 1, AccountId = 3, Account = "401-1-1", JpkMarkerPD = "PD4_PB" });
-            db.AccountPostings.AddRange(new[]
+            // Document 1 booked, 2 in the buffer (both of year 1), 3 booked in year 2.
+            db.Documents.AddRange(new[] { new DocumentDTO { Id = 1, YearId = 1 }, new DocumentDTO { Id = 2, YearId = 1, Source = (byte)DocumentSource.Buffer }, new DocumentDTO { Id = 3, YearId = 2 } });
+            foreach (var (document, account, side, amount) in new[] { (1, "700", AccountSide.Ma, 1000m), (1, "700", AccountSide.Wn, 100m), (2, "700", AccountSide.Ma, 50m),
+                (1, "401-1-1", AccountSide.Wn, 300m), (3, "401-1-1", AccountSide.Wn, 7m), (1, "402", AccountSide.Wn, 9m) })
             {
-                new InMemoryDatabase.AccountPosting { YearId = 1, AccountId = 8, Ma = 1000, Wn = 100 },
-                new InMemoryDatabase.AccountPosting { YearId = 1, AccountId = 8, Ma = 50, InBuffer = true },
-                new InMemoryDatabase.AccountPosting { YearId = 1, AccountId = 3, Wn = 300 },
-                new InMemoryDatabase.AccountPosting { YearId = 2, AccountId = 3, Wn = 7 },
-                new InMemoryDatabase.AccountPosting { YearId = 1, AccountId = 6, Wn = 9 }
-            });
+                db.AccountingRecords.Add(new AccountingRecordDTO { YearId = (short)(document == 3 ? 2 : 1), DocumentId = document, Account = account, Side = side, Amount = amount });
+            }
             var service = FKHost.Start(db).GetRequiredService<IAccountsMarkersRPDService>();
 
             var approved = service.GetRPDCalculatedAmounts(1, false).ToDictionary(r => r.Symbol, r => r.CalculatedAmount);

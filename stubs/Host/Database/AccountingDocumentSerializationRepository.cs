@@ -26,7 +26,8 @@ namespace FK.Host.Database
                     Header = d,
                     Records = db.AccountingRecords.Where(r => r.YearId == d.YearId && r.DocumentId == d.Id).ToList()
                 }).ToList();
-            var serializer = new XmlSerializer(typeof(List<Document>), new XmlRootAttribute("Documents"));
+            var serializer = new XmlSerializer(typeof(List<Document>), null,
+                new[] { typeof(InMemoryDatabase.JournalDocument), typeof(InMemoryDatabase.JournalRecord) }, new XmlRootAttribute("Documents"), null);
             using (var writer = new Utf8StringWriter())
             {
                 serializer.Serialize(writer, documents);

@@ -1,6 +1,7 @@
 // The documents' tables of the in-memory database: documents (book, buffer, patterns) with their
-// ledger entries, VAT register lines and VAT service and exchange-rate rows, document definitions
+// ledger entries (read by the document repositories, the JPK_KR_PD journal and the RPD balances), VAT register lines and VAT service and exchange-rate rows, document definitions
 // and numbering per year, one-time contractors and the contractor data by year; the company data.
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Sage.PL.Company.Interfaces.DTO;
@@ -20,6 +21,29 @@ namespace FK.Host.Database
         public List<DocumentNumbering> DocumentNumberings { get; } = new List<DocumentNumbering>();
         public List<OneTimeContractorDTO> OneTimeContractors { get; } = new List<OneTimeContractorDTO>();
         public List<DocumentContractorDataDTO> DocumentContractorData { get; } = new List<DocumentContractorDataDTO>();
+
+        /// <summary>
+        /// A document with the journal columns the FK header has not: the type's name, the dates of the
+        /// operation, of the cash report and of the entry, the signature and the contractor's position
+        /// (optionally "-EX").
+        /// </summary>
+        public class JournalDocument : DocumentDTO
+        {
+            public string TypeName { get; set; }
+            public DateTime? OperationDate { get; set; }
+            public DateTime? KpkwDate { get; set; }
+            public DateTime EntryDate { get; set; }
+            public string Signature { get; set; }
+            public string Contractor { get; set; }
+        }
+
+        /// <summary>
+        /// A ledger entry with its own description.
+        /// </summary>
+        public class JournalRecord : AccountingRecordDTO
+        {
+            public string Description { get; set; }
+        }
 
         /// <summary>
         /// How the documents of a type are numbered in a year.

@@ -1,4 +1,4 @@
-// The arrangements (the accounts plan is in the KSeFAms part), the JPK KR/PD markers, the RPD rows and the postings the marker balances are summed from.
+// The arrangements (the accounts plan is in the KSeFAms part), the JPK KR/PD markers and the RPD rows.
 using System.Collections.Generic;
 using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.Interfaces;
@@ -21,26 +21,12 @@ namespace FK.Host.Database
 
         public List<AccountMarkersRPDDTO> AccountMarkersRPD { get; } = new List<AccountMarkersRPDDTO>();
 
-        /// <summary>
-        /// Posted amounts per account; InBuffer marks postings of documents still in the buffer.
-        /// </summary>
-        public List<AccountPosting> AccountPostings { get; } = new List<AccountPosting>();
-
         public class ArrangementPosition
         {
             public int YearId { get; set; }
             public int ArrangementId { get; set; }
             public int AccountId { get; set; }
             public string Description { get; set; }
-        }
-
-        public class AccountPosting
-        {
-            public int YearId { get; set; }
-            public int AccountId { get; set; }
-            public decimal Wn { get; set; }
-            public decimal Ma { get; set; }
-            public bool InBuffer { get; set; }
         }
     }
 }

@@ -1,8 +1,11 @@
-// Stand-in for the FK JPK_KR_PD data queries, computed from the in-memory documents, opening balances,
+// Stand-in for the FK JPK_KR_PD data queries, computed from the in-memory documents and their ledger entries, opening balances,
 // contractors, accounts plan and markers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Sage.PL.FK.Api.BusinessLayer.DTO;
+using Sage.PL.FK.Api.BusinessLayer.Enums;
+using Sage.PL.FK.Api.Interfaces.Constants;
 using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.FK.Api.Interfaces.Models;
 using Sage.PL.FK.Api.Interfaces.Repositories;
@@ -19,22 +22,37 @@ namespace FK.Host.Database
             this.db = db;
         }
 
-        /// <summary>
-        /// The lines of the documents of the range, ordered by document, entry and split.
-        /// </summary>
         public IEnumerable<JpkKrPd_DziennikDTO> GetDziennik(JpkExportParams exportParams)
         {
-            return DocumentsIn(exportParams.DataOd, exportParams.DataDo)
-                .SelectMany(d => d.Lines.Select(l => new JpkKrPd_DziennikDTO
-                {
-                    Id = d.Id, Nazwa = d.Nazwa, DNazwa = d.DNazwa, Skrot = d.Skrot, Numer = d.Numer, Zrodlo = d.Zrodlo,
-                    NumerDK = d.NumerDK, OkresDK = d.OkresDK, DataOkr = d.DataOkr, DataDok = d.DataDok, DataOper = d.DataOper,
-                    DataKPKW = d.DataKPKW, DataWpr = d.DataWpr, Sygnatura = d.Sygnatura, Tresc = d.Tresc, NumerKsef = d.NumerKsef,
-                    Kontrahent = d.Kontrahent, Pozycja = l.Pozycja, Rozbicie = l.Rozbicie, Opis = l.Opis, Synt = l.Synt,
-                    Poz1 = l.Poz1, Poz2 = l.Poz2, Poz3 = l.Poz3, Poz4 = l.Poz4, Poz5 = l.Poz5, Strona = l.Strona,
-                    Kwota = l.Kwota, Wkwota = l.Wkwota, Waluta = l.Waluta
-                }))
+            return Journal(exportParams.DataOd, exportParams.DataDo);
+        }
+
+        /// <summary>
+        /// The ledger entries of the documents of the range, ordered by document, entry and split (a line's
+        /// place in its entry); the account levels are the parts of the account number.
+        /// </summary>
+        private List<JpkKrPd_DziennikDTO> Journal(DateTime from, DateTime to)
+        {
+            return DocumentsIn(from, to)
+                .SelectMany(d => db.AccountingRecords.Where(r => r.YearId == d.YearId && r.DocumentId == d.Id).GroupBy(r => r.Position)
+                    .SelectMany(entry => entry.Select((r, split) => Row(d, r, split))))
                 .OrderBy(r => r.Id).ThenBy(r => r.Pozycja).ThenBy(r => r.Rozbicie).ToList();
+        }
+
+        private static JpkKrPd_DziennikDTO Row(DocumentDTO d, AccountingRecordDTO r, int split)
+        {
+            var j = d as InMemoryDatabase.JournalDocument;
+            var levels = (r.Account ?? "").Split('-').Select(p => int.TryParse(p, out var level) ? level : 0).Concat(new int[5]).ToArray();
+            return new JpkKrPd_DziennikDTO
+            {
+                Id = d.Id, Nazwa = d.ReferenceNumber, DNazwa = j?.TypeName, Skrot = d.Shortcut, Numer = d.Number, Zrodlo = d.Source,
+                NumerDK = d.PostingJournalNumber, OkresDK = d.PostingJournalPeriod, DataOkr = d.PeriodDate, DataDok = d.DocumentDate.GetValueOrDefault(),
+                DataOper = j?.OperationDate, DataKPKW = j?.KpkwDate, DataWpr = j?.EntryDate ?? d.PeriodDate.GetValueOrDefault(), Sygnatura = j?.Signature,
+                Tresc = d.Description, NumerKsef = d.KsefNumber, Kontrahent = j?.Contractor, Pozycja = (short)r.Position, Rozbicie = split,
+                Opis = (r as InMemoryDatabase.JournalRecord)?.Description, Synt = string.IsNullOrEmpty(r.Account) ? (int?)null : levels[0],
+                Poz1 = levels[1], Poz2 = levels[2], Poz3 = levels[3], Poz4 = levels[4], Poz5 = levels[5],
+                Strona = r.Side == AccountSide.Wn ? 0 : 1, Kwota = r.Amount, Wkwota = r.CurrencyAmount.GetValueOrDefault(), Waluta = r.Currency
+            };
         }
 
         /// <summary>
@@ -43,7 +61,7 @@ namespace FK.Host.Database
         public IEnumerable<JpkKrPd_KontrahentDTO> GetKontrahent(JpkExportParams exportParams)
         {
             return DocumentsIn(exportParams.DataOd, exportParams.DataDo)
-                .Where(d => !string.IsNullOrEmpty(d.Kontrahent)).Select(d => d.Kontrahent).Distinct()
+                .Select(d => (d as InMemoryDatabase.JournalDocument)?.Contractor).Where(c => !string.IsNullOrEmpty(c)).Distinct()
                 .Select(code => new JpkKrPd_KontrahentDTO
                 {
                     Pozycja = code,
@@ -62,21 +80,20 @@ namespace FK.Host.Database
             {
                 return new List<JpkKrPd_ZOiSDTO>();
             }
-            var yearDocuments = DocumentsIn(year.BeginDate, year.EndDate).ToList();
-            var lines = yearDocuments.SelectMany(d => d.Lines.Where(l => l.Synt.HasValue).Select(l => (Document: d, Line: l,
+            var lines = Journal(year.BeginDate, year.EndDate).Where(l => l.Synt.HasValue).Select(l => (Line: l,
                 Account: (Synt: l.Synt.Value, l.Poz1, l.Poz2, l.Poz3, l.Poz4, l.Poz5),
-                IsOR: year.OpeningBalancePeriod != 0 && d.OkresDK == year.OpeningBalancePeriod))).ToList();
+                IsOR: year.OpeningBalancePeriod != 0 && l.OkresDK == year.OpeningBalancePeriod)).ToList();
             var balances = db.OpeningBalances.Where(b => b.YearId == year.Id).ToList();
             var accounts = balances.Select(b => (b.Synt, b.Poz1, b.Poz2, b.Poz3, b.Poz4, b.Poz5))
-                .Concat(lines.Where(l => l.IsOR || PeriodDate(l.Document) <= exportParams.DataDo.Date).Select(l => l.Account))
+                .Concat(lines.Where(l => l.IsOR || PeriodDate(l.Line) <= exportParams.DataDo.Date).Select(l => l.Account))
                 .Distinct().OrderBy(a => a.Synt).ThenBy(a => a.Poz1).ThenBy(a => a.Poz2).ThenBy(a => a.Poz3).ThenBy(a => a.Poz4).ThenBy(a => a.Poz5);
             var rows = new List<JpkKrPd_ZOiSDTO>();
             foreach (var account in accounts)
             {
                 var accountLines = lines.Where(l => l.Account == account).ToList();
                 var or = accountLines.Where(l => l.IsOR).Select(l => l.Line).ToList();
-                var period = accountLines.Where(l => !l.IsOR && PeriodDate(l.Document) >= exportParams.DataOd.Date && PeriodDate(l.Document) <= exportParams.DataDo.Date).Select(l => l.Line).ToList();
-                var cumulative = accountLines.Where(l => !l.IsOR && PeriodDate(l.Document) <= exportParams.DataDo.Date).Select(l => l.Line).ToList();
+                var period = accountLines.Where(l => !l.IsOR && PeriodDate(l.Line) >= exportParams.DataOd.Date && PeriodDate(l.Line) <= exportParams.DataDo.Date).Select(l => l.Line).ToList();
+                var cumulative = accountLines.Where(l => !l.IsOR && PeriodDate(l.Line) <= exportParams.DataDo.Date).Select(l => l.Line).ToList();
                 var balance = balances.Where(b => (b.Synt, b.Poz1, b.Poz2, b.Poz3, b.Poz4, b.Poz5) == account).ToList();
                 var (kr1, kr2, pd) = Markers(year.Id, account, exportParams.IsJpkKrMarkersOverridingEnabled);
                 rows.Add(new JpkKrPd_ZOiSDTO
@@ -100,17 +117,21 @@ namespace FK.Host.Database
         /// <summary>
         /// A document belongs to the day of its period, or of the document itself when it has no period.
         /// </summary>
-        private static DateTime PeriodDate(InMemoryDatabase.LedgerDocument document)
+        private static DateTime PeriodDate(JpkKrPd_DziennikDTO line)
         {
-            return (document.DataOkr ?? document.DataDok).Date;
+            return (line.DataOkr ?? line.DataDok).Date;
         }
 
-        private IEnumerable<InMemoryDatabase.LedgerDocument> DocumentsIn(DateTime from, DateTime to)
+        /// <summary>
+        /// The booked and buffered documents (patterns aside) of the range.
+        /// </summary>
+        private IEnumerable<DocumentDTO> DocumentsIn(DateTime from, DateTime to)
         {
-            return db.LedgerDocuments.Where(d => PeriodDate(d) >= from.Date && PeriodDate(d) <= to.Date);
+            return db.Documents.Where(d => d.Source != (byte)DocumentSource.SchemaBook
+                && (d.PeriodDate ?? d.DocumentDate)?.Date >= from.Date && (d.PeriodDate ?? d.DocumentDate)?.Date <= to.Date);
         }
 
-        private static decimal Sum(IEnumerable<InMemoryDatabase.PostingLine> lines, int side)
+        private static decimal Sum(IEnumerable<JpkKrPd_DziennikDTO> lines, int side)
         {
             return lines.Where(l => side == 0 ? l.Strona == 0 : l.Strona != 0).Sum(l => l.Kwota);
         }
