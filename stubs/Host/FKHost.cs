@@ -12,7 +12,6 @@ using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.Common.Metadata.ApplicationLayer.Server.Wrappers.Interfaces;
 using Sage.PL.LockService.Interfaces;
-using Sage.PL.App.Interfaces;
 using Sage.PL.FK.Api.ApplicationLayer;
 using Symfonia.Business.Cloud.Interfaces.Repositories;
 using Symfonia.PL.Common.eArchive.API.Interfaces;

@@ -363,11 +363,11 @@ namespace FK.ApplicationLayer.Tests
         }
 
         [Fact]
-        public void DeletingATemplatePublishesTheEvent()
+        public async System.Threading.Tasks.Task DeletingATemplatePublishesTheEvent()
         {
             var provider = FKHost.Start(Db());
 
-            provider.GetRequiredService<IKSeFBookingTemplateService>().ProcessBookingTemplateDeletedAsync(5).Wait();
+            await provider.GetRequiredService<IKSeFBookingTemplateService>().ProcessBookingTemplateDeletedAsync(5);
 
             var published = Assert.IsType<KSeFBookingTemplateDeletedEvent>(Assert.Single(((EventsDispatcher)provider.GetRequiredService<IEventsDispatcher>()).Published));
             Assert.Equal(new[] { 5 }, published.TemplateIds);
