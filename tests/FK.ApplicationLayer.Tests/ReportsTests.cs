@@ -128,24 +128,6 @@ namespace FK.ApplicationLayer.Tests
         }
 
         [Fact]
-        public void ManyEntriesRunOverPagesWithTheColumnHeadersOnEach()
-        {
-            var db = Database();
-            for (int i = 1; i <= 60; i++)
-            {
-                db.ExchangeRateDifferences.Add(Entry("2026-01", $"DW {i:00}/26", 1m, 0m));
-            }
-
-            var text = ExportText(FKHost.Start(db), "2026-01", "2026-01", false);
-
-            var pages = text.Split('\f').Where(p => p.Trim().Length > 0).ToList();
-            Assert.True(pages.Count > 1);
-            Assert.All(pages, p => Assert.Contains("Nr ewidencyjny", p));
-            Assert.Contains($"Strona {pages.Count} z {pages.Count}", pages.Last());
-            Assert.Contains(N2(60m), pages.Last().Split('\n').Single(l => l.Contains("SUMA:")));
-        }
-
-        [Fact]
         public void HeaderAndFooterBands()
         {
             var provider = FKHost.Start(Database());

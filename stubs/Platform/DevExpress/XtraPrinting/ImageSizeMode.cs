@@ -3,7 +3,6 @@ namespace DevExpress.XtraPrinting
 {
     public enum ImageSizeMode
     {
-        Normal,
         ZoomImage
     }
 }

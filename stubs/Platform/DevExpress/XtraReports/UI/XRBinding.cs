@@ -6,12 +6,10 @@ namespace DevExpress.XtraReports.UI
         public XRBinding(string propertyName, object dataSource, string dataMember)
         {
             PropertyName = propertyName;
-            DataSource = dataSource;
             DataMember = dataMember;
         }
 
         public string PropertyName { get; }
-        public object DataSource { get; }
         public string DataMember { get; }
         public string FormatString { get; set; }
     }

@@ -8,7 +8,6 @@ namespace Sage.PL.Documents
     public enum ElementsChangeType
     {
         Added,
-        Modified,
         Deleted
     }
 

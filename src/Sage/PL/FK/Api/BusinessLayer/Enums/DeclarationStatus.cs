@@ -14,8 +14,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Enums
         None,
         Sent,
         WaitingForDownloadUPO,
-        UPODownloaded,
-        Rejected
+        UPODownloaded
     }
 
     public enum DeclarationDeleteStatus

@@ -5,11 +5,9 @@ namespace Sage.PL.Common.Metadata.API.DTO
     {
         public UIOperationResult(ExecuteUIOperationArgs args, string uiMetadata)
         {
-            Args = args;
             UIMetadata = uiMetadata;
         }
 
-        public ExecuteUIOperationArgs Args { get; }
         public string UIMetadata { get; }
     }
 }
