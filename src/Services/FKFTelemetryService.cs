@@ -132,10 +132,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                 ResourceId = nameof(FKFTelemetryService),
                 LockMode = LockMode.Exclusive
             };
-            var locked = false;
             try
             {
-                if (!(locked = _lockService.Lock(@lock)))
+                if (!_lockService.Lock(@lock))
                 {
                     return false;
                 }
@@ -150,11 +149,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             }
             finally
             {
-                // Only a lock taken here is released: a lock held elsewhere stays with its holder.
-                if (locked)
-                {
-                    _lockService.Release(@lock);
-                }
+                // Release also runs when Lock returned false or threw.
+                _lockService.Release(@lock);
             }
         }
     }

@@ -130,9 +130,9 @@ namespace FK.ApplicationLayer.Tests
 
         private static ExecuteOperationArgs ReadArgs(string shortcut, string active = null)
         {
-            var filters = new List<Filter> { new RelatedDataFilter { DataType = "Dictionary", DataName = "FKDictionaryElement", Value = $"Shortcut eq '{shortcut}'" } };
+            var filters = new List<Filter> { new RelatedDataFilter { DataType = "Dictionary", Value = $"Shortcut eq '{shortcut}'" } };
             if (active != null)
-                filters.Add(new Filter { DataName = "FKDictionaryElement", Value = "IsActive eq " + active });
+                filters.Add(new Filter { Value = "IsActive eq " + active });
             return new ExecuteOperationArgs { DataXPath = "/FKDictionaryElement", OperationName = "Read", OperationParams = { ["Filters"] = filters.ToArray() } };
         }
 

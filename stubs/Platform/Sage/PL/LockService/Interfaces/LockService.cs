@@ -1,23 +1,21 @@
-// Stand-in for the lock service: keeps the held locks by resource; an exclusive lock excludes every other.
+// Stand-in for the lock service: keeps the locks it granted; a resource takes one exclusive lock, and only the request that was granted releases it.
 using System.Collections.Generic;
+using System.Linq;
 using Sage.PL.LockService.Interfaces.DTO;
-using Sage.PL.LockService.Interfaces.Enums;
 
 namespace Sage.PL.LockService.Interfaces
 {
     public class LockService : ILockService
     {
-        private readonly Dictionary<string, List<LockMode>> held = new Dictionary<string, List<LockMode>>();
+        private readonly List<Lock> held = new List<Lock>();
 
         public bool Lock(Lock @lock)
         {
             lock (held)
             {
-                if (!held.TryGetValue(@lock.ResourceId, out var modes))
-                    held[@lock.ResourceId] = modes = new List<LockMode>();
-                if (modes.Contains(LockMode.Exclusive) || (@lock.LockMode == LockMode.Exclusive && modes.Count > 0))
+                if (held.Any(l => l.ResourceId == @lock.ResourceId))
                     return false;
-                modes.Add(@lock.LockMode);
+                held.Add(@lock);
                 return true;
             }
         }
@@ -25,8 +23,7 @@ namespace Sage.PL.LockService.Interfaces
         public void Release(Lock @lock)
         {
             lock (held)
-                if (held.TryGetValue(@lock.ResourceId, out var modes))
-                    modes.Remove(@lock.LockMode);
+                held.Remove(@lock);
         }
     }
 }

@@ -3,7 +3,6 @@ namespace Sage.PL.LockService.Interfaces.Enums
 {
     public enum LockMode
     {
-        Shared,
         Exclusive
     }
 }

@@ -13,8 +13,6 @@ namespace Sage.PL.Users.Interfaces.Services
 
         public void Deny(string operation) => denied.Add(operation);
 
-        public void Allow(string operation) => denied.Remove(operation);
-
         public bool VerifyAccess(OperationId operationId) => !denied.Contains(operationId.Id);
 
         public bool SafeVerifyAccess(OperationId operationId) => operationId != null && VerifyAccess(operationId);

@@ -3,8 +3,6 @@ namespace Sage.PL.Common.Metadata.API.DTO
 {
     public class Filter
     {
-        public string DataName { get; set; }
-        public string Operator { get; set; }
         public string Value { get; set; }
     }
 

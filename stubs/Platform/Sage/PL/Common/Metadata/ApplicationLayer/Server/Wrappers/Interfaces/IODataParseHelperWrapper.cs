@@ -7,12 +7,11 @@ namespace Sage.PL.Common.Metadata.ApplicationLayer.Server.Wrappers.Interfaces
     }
 
     /// <summary>
-    /// A comparison "Field op Value", the value without its quotes.
+    /// A comparison's field and value, the value without its quotes.
     /// </summary>
     public class DataExpression
     {
         public DataField Field { get; set; }
-        public string Operator { get; set; }
         public string Value { get; set; }
     }
 

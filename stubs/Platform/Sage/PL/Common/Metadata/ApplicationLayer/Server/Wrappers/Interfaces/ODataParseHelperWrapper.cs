@@ -16,7 +16,7 @@ namespace Sage.PL.Common.Metadata.ApplicationLayer.Server.Wrappers.Interfaces
             var value = match.Groups[3].Value;
             if (value.StartsWith("'"))
                 value = value.Substring(1, value.Length - 2).Replace("''", "'");
-            dataExpression = new DataExpression { Field = new DataField { Value = match.Groups[1].Value }, Operator = comparisonOperator, Value = value };
+            dataExpression = new DataExpression { Field = new DataField { Value = match.Groups[1].Value }, Value = value };
             return true;
         }
     }
