@@ -22,7 +22,7 @@ namespace FK.Host.Database
 
         private static List<MarkerDTO> Copy(List<MarkerDTO> table)
         {
-            return table.OrderBy(m => m.Id).Select(m => new MarkerDTO { Id = m.Id, Name = m.Name, Active = m.Active }).ToList();
+            return table.OrderBy(m => m.Id).Select(InMemoryDatabase.Copy).ToList();
         }
     }
 }

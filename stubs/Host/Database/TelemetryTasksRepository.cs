@@ -21,7 +21,7 @@ namespace FK.Host.Database
             var today = DateTime.Now.Date;
             return db.TelemetryTasks
                 .Where(t => t.Active && (t.LastExecutionDate == null || t.LastExecutionDate.Value.Date.AddDays(t.ExecutionIntervalDays) <= today))
-                .Select(t => new TelemetryTaskDTO { Id = t.Id, TelemetryTrackName = t.TelemetryTrackName, ExecutionIntervalDays = t.ExecutionIntervalDays, ExecutionCount = t.ExecutionCount, LastExecutionDate = t.LastExecutionDate, Active = t.Active })
+                .Select(InMemoryDatabase.Copy)
                 .ToList();
         }
 
