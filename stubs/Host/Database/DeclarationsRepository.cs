@@ -29,12 +29,12 @@ namespace FK.Host.Database
 
         public IEnumerable<DeclarationDTO> ReadDeclarations(ICollection<int> declarationsIds)
         {
-            return db.Declarations.Where(d => declarationsIds.Contains(d.Id)).Select(d => d.Copy()).ToList();
+            return db.Declarations.Where(d => declarationsIds.Contains(d.Id)).Select(InMemoryDatabase.Copy).ToList();
         }
 
         public DeclarationDTO ReadDeclaration(int declarationId)
         {
-            return db.Declarations.FirstOrDefault(d => d.Id == declarationId)?.Copy();
+            return db.Declarations.Where(d => d.Id == declarationId).Select(InMemoryDatabase.Copy).FirstOrDefault();
         }
 
         public EDocumentDeleteResult DeleteEDeclaration(CIdentifier identifier)

@@ -34,10 +34,5 @@ namespace Sage.PL.FK.Api.BusinessLayer.DTO
         {
             return HasJpk ? JpkStatus : null;
         }
-
-        public DeclarationDTO Copy()
-        {
-            return (DeclarationDTO)MemberwiseClone();
-        }
     }
 }
