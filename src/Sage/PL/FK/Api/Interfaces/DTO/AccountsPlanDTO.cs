@@ -3,8 +3,7 @@ namespace Sage.PL.FK.Api.Interfaces.DTO
 	/// <summary>
 	/// An account of the accounts plan: the synthetic account and five levels, each with its value (wart)
 	/// and type (typ: the dictionary of an analytic level, 0 or -1 for a fixed one; wart 0 on a dictionary
-	/// level is the dictionary row itself); its number text (konto), account type ("bilansowe" or
-	/// "wynikowe") and remarks flags (bit 2: starred account).
+	/// level is the dictionary row itself); its number text (konto) and remarks flags (bit 2: starred account).
 	/// </summary>
 	public class AccountsPlanDTO
 	{
@@ -12,7 +11,6 @@ namespace Sage.PL.FK.Api.Interfaces.DTO
 		public int YearId { get; set; }
 		public string konto { get; set; }
 		public string nazwa { get; set; }
-		public string rodzaj { get; set; }
 		public int flagi { get; set; }
 		public int syntet { get; set; }
 		public int wart1 { get; set; }

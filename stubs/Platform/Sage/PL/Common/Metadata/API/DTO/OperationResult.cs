@@ -53,25 +53,21 @@ namespace Sage.PL.Common.Metadata.API.DTO
     {
         public OperationResult(ExecuteOperationArgs args, bool result)
         {
-            Args = args;
             Result = result;
         }
 
         public OperationResult(ExecuteOperationArgs args, object data)
         {
-            Args = args;
             Data = data;
             Result = true;
         }
 
         public OperationResult(ExecuteOperationArgs args, string message, MessageSeverity severity, object details = null)
         {
-            Args = args;
             Result = severity < MessageSeverity.Error;
             Messages.Add(new DataFieldMessage(message, null, severity));
         }
 
-        public ExecuteOperationArgs Args { get; }
         public bool Result { get; set; }
         public object Data { get; set; }
         public bool BreakOperationsSequence { get; set; }
@@ -84,13 +80,9 @@ namespace Sage.PL.Common.Metadata.API.DTO
     {
         public DataOperation(string dataXPath, string name, object[] details = null)
         {
-            DataXPath = dataXPath;
             Name = name;
-            Details = details;
         }
 
-        public string DataXPath { get; }
         public string Name { get; }
-        public object[] Details { get; }
     }
 }

@@ -5,19 +5,8 @@ namespace Sage.PL.Common.Metadata.ApplicationLayer.Server.Tools
 {
     public class OperationContext : IDisposable
     {
-        [ThreadStatic]
-        private static int depth;
-
-        public OperationContext()
-        {
-            depth++;
-        }
-
-        public static bool IsActive => depth > 0;
-
         public void Dispose()
         {
-            depth--;
         }
     }
 }
