@@ -17,7 +17,6 @@ namespace FK.Host.Database
     {
         private static readonly ConcurrentDictionary<(InMemoryDatabase, Type), IList> OwnTables = new ConcurrentDictionary<(InMemoryDatabase, Type), IList>();
         private static readonly PropertyInfo[] Keys = KeyColumns();
-        private static readonly MethodInfo Clone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance);
         private readonly List<T> table;
 
         public GenericRepository(InMemoryDatabase db)
@@ -35,7 +34,7 @@ namespace FK.Host.Database
                 {
                     rows = orderBy(rows.AsQueryable());
                 }
-                return rows.Select(Copy).ToList();
+                return rows.Select(InMemoryDatabase.Copy).ToList();
             }
         }
 
@@ -44,7 +43,7 @@ namespace FK.Host.Database
             lock (table)
             {
                 var row = table.FirstOrDefault(r => HasKey(r, keys));
-                return row == null ? null : Copy(row);
+                return row == null ? null : InMemoryDatabase.Copy(row);
             }
         }
 
@@ -60,8 +59,8 @@ namespace FK.Host.Database
                 {
                     throw new InvalidOperationException($"Wiersz o kluczu ({string.Join(", ", KeyOf(entity))}) już istnieje.");
                 }
-                table.Add(Copy(entity));
-                return Copy(entity);
+                table.Add(InMemoryDatabase.Copy(entity));
+                return InMemoryDatabase.Copy(entity);
             }
         }
 
@@ -79,7 +78,7 @@ namespace FK.Host.Database
                 {
                     throw new InvalidOperationException($"Brak wiersza o kluczu ({string.Join(", ", KeyOf(entity))}).");
                 }
-                table[index] = Copy(entity);
+                table[index] = InMemoryDatabase.Copy(entity);
             }
         }
 
@@ -123,11 +122,6 @@ namespace FK.Host.Database
         {
             type = Nullable.GetUnderlyingType(type) ?? type;
             return type.IsEnum ? Enum.ToObject(type, value) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
-        }
-
-        private static T Copy(T row)
-        {
-            return (T)Clone.Invoke(row, null);
         }
     }
 }
