@@ -23,7 +23,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
     using Sage.PL.Users.Interfaces.DTO;
     using Sage.PL.Users.Interfaces.Services;
 
-    using Symfonia.Common.Defs;
+    using Lorvomex.Common.Defs;
 
     public class DeclarationsService : IDeclarationsService
     {
@@ -430,8 +430,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         {
             this.declarationsRepository.UpdateDeclarationJPKGuid(declarationId, uid);
 
-            // Publishes the change as Add, not Update, after the guid is stored.
-            basUpdateSubscription.Publish("DEKLZES", declarationId, Sage.PL.App.Interfaces.BasUpdate.OperationType.Add);
+            // Publishes the change as Insert, not Update, after the guid is stored.
+            basUpdateSubscription.Publish("DEKLZES", declarationId, Sage.PL.App.Interfaces.BasUpdate.OperationType.Insert);
         }
 
         public DeclarationEStatus? GetDeclarationJPKStatus(int declarationId)

@@ -371,7 +371,7 @@ namespace FK.ApplicationLayer.Tests
             Assert.Equal(jpkGuid, service.GetDeclaration(1).JpkGuid);
             Assert.Equal(DeclarationEStatus.UPODownloaded, service.GetDeclarationJPKStatus(1));
             Assert.Equal(DeclarationEStatus.WaitingForDownloadUPO, service.GetEDeclarationStatus(1));
-            Assert.Equal(("DEKLZES", 1, OperationType.Add), published.Single());
+            Assert.Equal(("DEKLZES", 1, OperationType.Insert), published.Single());
 
             var eGuid = Guid.NewGuid();
             ClientFacade.AddDeclaration("CIT-8 " + eGuid, new CIdentifier(eGuid));
@@ -451,7 +451,7 @@ namespace FK.ApplicationLayer.Tests
             provider.GetRequiredService<JpkToXmlExportService>().Export(record);
 
             Assert.Same(record, db.JpkReportRecords.Single());
-            Assert.Equal(("DEKLZES", 0, OperationType.Add), published.Single());
+            Assert.Equal(("DEKLZES", 0, OperationType.Insert), published.Single());
         }
 
         [Fact]

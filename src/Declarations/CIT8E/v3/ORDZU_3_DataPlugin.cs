@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Symfonia.Common.Defs;
+using Lorvomex.Common.Defs;
 using Sage.PL.Common.Interfaces.Validation;
 using Sage.PL.FK.Api.ApplicationLayer.Declarations.DTO;
 using Sage.PL.FK.Api.ApplicationLayer.Declarations.Generic;

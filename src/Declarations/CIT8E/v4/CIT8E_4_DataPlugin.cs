@@ -12,7 +12,7 @@ using Sage.PL.FK.Api.BusinessLayer.Enums;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Repositories.Contractors;
 using Sage.PL.FK.Api.Interfaces.Services;
-using Symfonia.Common.Defs;
+using Lorvomex.Common.Defs;
 
 namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v4
 {

@@ -10,8 +10,7 @@ namespace Sage.PL.App.Interfaces.BasUpdate
         Unknown,
         Insert,
         Update,
-        Delete,
-        Add = Insert
+        Delete
     }
 
     public class BasUpdateInfoEx

@@ -3,7 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Reflection;
 
-namespace Symfonia.Common.Defs
+namespace Lorvomex.Common.Defs
 {
     public static class EnumExtensions
     {
