@@ -9,6 +9,7 @@ using Sage.PL.Common.Business.Interfaces.Employees.DTO;
 using Sage.PL.Common.Business.Interfaces.TaxOffices.DTO;
 using Sage.PL.Company.Interfaces.DTO;
 using Sage.PL.FK.Api.Interfaces;
+using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.Enums;
 using Sage.PL.FK.Api.Interfaces.Constants;
@@ -40,6 +41,7 @@ namespace FK.ApplicationLayer.Tests
         {
             var db = new InMemoryDatabase { CurrentYearId = 1 };
             db.FinancialYears.Add(new FinancialYear { Id = 1, Name = "2024", BeginDate = new DateTime(2024, 1, 1), EndDate = new DateTime(2024, 12, 31), AccountingJournalNumbering = 1, OpeningBalancePeriod = 1 });
+            db.DocumentDefinitions.Add(new DocumentDefinitionDTO { YearId = 1, DocumentShortcut = "FVS", Name = "Faktura sprzedaży" });
             db.Dictionaries.Add(new DictionaryDTO { Id = ContractorsDictionary, Shortcut = "Kontrahenci" });
             db.Dictionaries.Add(new DictionaryDTO { Id = EmployeesDictionary, Shortcut = "Pracownicy" });
             db.Dictionaries.Add(new DictionaryDTO { Id = ProjectsDictionary, Shortcut = "Projekty" });
@@ -74,8 +76,9 @@ namespace FK.ApplicationLayer.Tests
         {
             var document = new JournalDocument
             {
-                Id = id, YearId = 1, ReferenceNumber = "FV " + id, TypeName = "Faktura sprzedaży", Shortcut = "FVS", Number = id, PostingJournalNumber = id,
-                PostingJournalPeriod = period.Month, PeriodDate = period, DocumentDate = period.AddDays(-20), EntryDate = period.AddDays(5), Description = "Sprzedaż", Contractor = contractor
+                Id = id, YearId = 1, ReferenceNumber = "FV " + id, Shortcut = "FVS", Number = id, PostingJournalNumber = id, PostingJournalPeriod = period.Month,
+                PeriodDate = period, DocumentDate = period.AddDays(-20), EntryDate = period.AddDays(5), Description = "Sprzedaż",
+                ContractorId = contractor == null ? 0 : int.Parse(contractor.Replace("-EX", "")), ExContractor = contractor?.EndsWith("-EX") == true
             };
             db.Documents.Add(document);
             foreach (var line in lines)
@@ -106,7 +109,7 @@ namespace FK.ApplicationLayer.Tests
 
             Assert.Equal("1/2024/Lp.1", entry.NumerZapisu);
             Assert.Equal(new DateTime(2024, 3, 31), entry.DataKsiegowania);
-            Assert.Equal("25", entry.KodKontrahenta);
+            Assert.Equal(("25", "Faktura sprzedaży"), (entry.KodKontrahenta, entry.RodzajDokumentu));
             Assert.Equal(123.46m, entry.KwotaOperacji);
             Assert.Equal(new[] { "201-25", "700" }, entry.KontoZapis.Select(z => z.NumerKonta));
             Assert.Equal(new[] { "Faktura", "Faktura" }, entry.KontoZapis.Select(z => z.OpisLiniiZapisu));
@@ -157,17 +160,19 @@ namespace FK.ApplicationLayer.Tests
             db.Contractors.Add(new Contractor { Position = 40, Name = "Gamma", Nip = "EL-123456789" });
             db.Contractors.Add(new Contractor { Position = 41, Name = "Delta", Nip = "BRAK" });
             db.Contractors.Add(new Contractor { Position = 42, Name = "Epsilon" });
-            foreach (var (code, i) in new[] { "25", "30-EX", "40", "41", "42-EX", "25" }.Select((c, i) => (c, i)))
+            db.Contractors.Add(new Contractor { Position = 43, Name = "Zeta", Nip = "PL1112223344" });
+            // 30-EX is also named by its posting, 43 only by a posting of a document with no contractor.
+            foreach (var (code, i) in new[] { "25", "30-EX", "40", "41", "42-EX", "25", null }.Select((c, i) => (c, i)))
             {
-                Document(db, i + 1, new DateTime(2024, 3, 31), code, Line(0, "100", AccountSide.Wn, 1m));
+                Document(db, i + 1, new DateTime(2024, 3, 31), code, Line(0, code == "30-EX" ? "201-30" : code == null ? "201-43" : "100", AccountSide.Wn, 1m));
             }
             var service = FKHost.Start(db).GetRequiredService<IJpkKrPdReportDataService>();
 
             var contractors = service.GetKontrahent(March).ToList();
 
-            Assert.Equal(new[] { "25", "30-EX", "40", "41", "42" }, contractors.Select(c => c.KodKontrahenta));
-            Assert.Equal(new[] { "1234567890", "1234-EX", "123456789", null, null }, contractors.Select(c => c.Nip));
-            Assert.Equal(new[] { "PL", null, "GR", null, null }, contractors.Select(c => c.KodKraju));
+            Assert.Equal(new[] { "25", "30-EX", "40", "41", "42", "43" }, contractors.Select(c => c.KodKontrahenta));
+            Assert.Equal(new[] { "1234567890", "1234-EX", "123456789", null, null, "1112223344" }, contractors.Select(c => c.Nip));
+            Assert.Equal(new[] { "PL", null, "GR", null, null, "PL" }, contractors.Select(c => c.KodKraju));
         }
 
         [Fact]

@@ -23,18 +23,17 @@ namespace FK.Host.Database
         public List<DocumentContractorDataDTO> DocumentContractorData { get; } = new List<DocumentContractorDataDTO>();
 
         /// <summary>
-        /// A document with the journal columns the FK header has not: the type's name, the dates of the
-        /// operation, of the cash report and of the entry, the signature and the contractor's position
-        /// (optionally "-EX").
+        /// A document with the journal columns no table holds: the dates of the operation, of the cash
+        /// report and of the entry, the signature and whether the header names its contractor in the
+        /// "-EX" form.
         /// </summary>
         public class JournalDocument : DocumentDTO
         {
-            public string TypeName { get; set; }
             public DateTime? OperationDate { get; set; }
             public DateTime? KpkwDate { get; set; }
             public DateTime EntryDate { get; set; }
             public string Signature { get; set; }
-            public string Contractor { get; set; }
+            public bool ExContractor { get; set; }
         }
 
         /// <summary>

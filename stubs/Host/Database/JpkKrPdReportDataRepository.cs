@@ -29,7 +29,9 @@ namespace FK.Host.Database
 
         /// <summary>
         /// The ledger entries of the documents of the range, ordered by document, entry and split (a line's
-        /// place in its entry); the account levels are the parts of the account number.
+        /// place in its entry); the account levels are the parts of the account number, the document kind
+        /// name that of the definition of the document's year and shortcut, the header contractor its
+        /// ContractorId (with "-EX" where the journal document says so).
         /// </summary>
         private List<JpkKrPd_DziennikDTO> Journal(DateTime from, DateTime to)
         {
@@ -39,16 +41,16 @@ namespace FK.Host.Database
                 .OrderBy(r => r.Id).ThenBy(r => r.Pozycja).ThenBy(r => r.Rozbicie).ToList();
         }
 
-        private static JpkKrPd_DziennikDTO Row(DocumentDTO d, AccountingRecordDTO r, int split)
+        private JpkKrPd_DziennikDTO Row(DocumentDTO d, AccountingRecordDTO r, int split)
         {
             var j = d as InMemoryDatabase.JournalDocument;
             var levels = (r.Account ?? "").Split('-').Select(p => int.TryParse(p, out var level) ? level : 0).Concat(new int[5]).ToArray();
             return new JpkKrPd_DziennikDTO
             {
-                Id = d.Id, Nazwa = d.ReferenceNumber, DNazwa = j?.TypeName, Skrot = d.Shortcut, Numer = d.Number, Zrodlo = d.Source,
+                Id = d.Id, Nazwa = d.ReferenceNumber, DNazwa = db.DocumentDefinitions.FirstOrDefault(x => x.YearId == d.YearId && x.DocumentShortcut == d.Shortcut)?.Name, Skrot = d.Shortcut, Numer = d.Number, Zrodlo = d.Source,
                 NumerDK = d.PostingJournalNumber, OkresDK = d.PostingJournalPeriod, DataOkr = d.PeriodDate, DataDok = d.DocumentDate.GetValueOrDefault(),
                 DataOper = j?.OperationDate, DataKPKW = j?.KpkwDate, DataWpr = j?.EntryDate ?? d.PeriodDate.GetValueOrDefault(), Sygnatura = j?.Signature,
-                Tresc = d.Description, NumerKsef = d.KsefNumber, Kontrahent = j?.Contractor, Pozycja = (short)r.Position, Rozbicie = split,
+                Tresc = d.Description, NumerKsef = d.KsefNumber, Kontrahent = d.ContractorId > 0 ? d.ContractorId + (j?.ExContractor == true ? "-EX" : "") : null, Pozycja = (short)r.Position, Rozbicie = split,
                 Opis = (r as InMemoryDatabase.JournalRecord)?.Description, Synt = string.IsNullOrEmpty(r.Account) ? (int?)null : levels[0],
                 Poz1 = levels[1], Poz2 = levels[2], Poz3 = levels[3], Poz4 = levels[4], Poz5 = levels[5],
                 Strona = r.Side == AccountSide.Wn ? 0 : 1, Kwota = r.Amount, Wkwota = r.CurrencyAmount.GetValueOrDefault(), Waluta = r.Currency
@@ -56,17 +58,38 @@ namespace FK.Host.Database
         }
 
         /// <summary>
-        /// The contractors of the documents of the range, once each, with their tax ids.
+        /// The contractors the journal of the range names, once each, with their tax ids: the header
+        /// contractors and those of the postings.
         /// </summary>
         public IEnumerable<JpkKrPd_KontrahentDTO> GetKontrahent(JpkExportParams exportParams)
         {
+            var contractorsDictionary = db.Dictionaries.FirstOrDefault(d => d.Shortcut == "Kontrahenci")?.Id;
             return DocumentsIn(exportParams.DataOd, exportParams.DataDo)
-                .Select(d => (d as InMemoryDatabase.JournalDocument)?.Contractor).Where(c => !string.IsNullOrEmpty(c)).Distinct()
+                .SelectMany(d => db.AccountingRecords.Where(r => r.YearId == d.YearId && r.DocumentId == d.Id).Select(r => Row(d, r, 0))
+                    .SelectMany(line => new[] { line.Kontrahent, PostingContractor(d.YearId, line, contractorsDictionary) }))
+                .Where(c => !string.IsNullOrEmpty(c)).Distinct()
                 .Select(code => new JpkKrPd_KontrahentDTO
                 {
                     Pozycja = code,
                     Nip = db.Contractors.FirstOrDefault(c => c.Position.ToString() == (code.EndsWith("-EX") ? code.Substring(0, code.Length - 3) : code))?.Nip
                 }).OrderBy(k => k.Pozycja).ToList();
+        }
+
+        /// <summary>
+        /// The contractor code the journal gives a posting: on an account whose plan account has a level
+        /// typed by the contractors dictionary, its deepest non-zero level, in the "-EX" form when the
+        /// header names that contractor so.
+        /// </summary>
+        private string PostingContractor(short yearId, JpkKrPd_DziennikDTO line, int? contractorsDictionary)
+        {
+            if (!line.Synt.HasValue || !contractorsDictionary.HasValue || !db.AccountsPlan.Any(p => p.YearId == yearId
+                && new[] { p.typ1, p.typ2, p.typ3, p.typ4, p.typ5 }.Contains(contractorsDictionary.Value)
+                && IsPlanAccountOf(p, (line.Synt.Value, line.Poz1, line.Poz2, line.Poz3, line.Poz4, line.Poz5))))
+            {
+                return null;
+            }
+            var code = new[] { line.Poz5, line.Poz4, line.Poz3, line.Poz2, line.Poz1 }.FirstOrDefault(level => level > 0);
+            return code == 0 ? null : line.Kontrahent == code + "-EX" ? line.Kontrahent : code.ToString();
         }
 
         /// <summary>
@@ -137,15 +160,23 @@ namespace FK.Host.Database
         }
 
         /// <summary>
-        /// The markers of the plan account the posting account belongs to (an analytic level typed by a
-        /// dictionary takes any element); KR markers from the overriding table when overriding is on
-        /// and the account has a row there. Empty markers count as none.
+        /// Whether the posting account belongs to the plan account: an analytic level typed by a
+        /// dictionary takes any element.
+        /// </summary>
+        private static bool IsPlanAccountOf(AccountsPlanDTO p, (int Synt, int Poz1, int Poz2, int Poz3, int Poz4, int Poz5) a)
+        {
+            return p.syntet == a.Synt && (p.wart1 == a.Poz1 || p.typ1 > 0) && (p.wart2 == a.Poz2 || p.typ2 > 0) && (p.wart3 == a.Poz3 || p.typ3 > 0)
+                && (p.wart4 == a.Poz4 || p.typ4 > 0) && (p.wart5 == a.Poz5 || p.typ5 > 0);
+        }
+
+        /// <summary>
+        /// The markers of the plan account the posting account belongs to; KR markers from the
+        /// overriding table when overriding is on and the account has a row there. Empty markers
+        /// count as none.
         /// </summary>
         private (string, string, string) Markers(int yearId, (int Synt, int Poz1, int Poz2, int Poz3, int Poz4, int Poz5) a, bool overriding)
         {
-            var plan = db.AccountsPlan.Where(p => p.YearId == yearId && p.syntet == a.Synt
-                && (p.wart1 == a.Poz1 || p.typ1 > 0) && (p.wart2 == a.Poz2 || p.typ2 > 0) && (p.wart3 == a.Poz3 || p.typ3 > 0)
-                && (p.wart4 == a.Poz4 || p.typ4 > 0) && (p.wart5 == a.Poz5 || p.typ5 > 0))
+            var plan = db.AccountsPlan.Where(p => p.YearId == yearId && IsPlanAccountOf(p, a))
                 .OrderBy(p => new[] { p.typ1, p.typ2, p.typ3, p.typ4, p.typ5 }.Count(t => t > 0)).FirstOrDefault();
             if (plan == null)
             {

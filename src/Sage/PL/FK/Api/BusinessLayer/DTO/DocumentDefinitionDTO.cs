@@ -9,6 +9,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.DTO
     {
         public short YearId { get; set; }
         public string DocumentShortcut { get; set; }
+        public string Name { get; set; }
         public DocumentPattern DocumentPattern { get; set; }
         public int ActiveMarker { get; set; }
         public int AllowZeroMarker { get; set; }
