@@ -65,6 +65,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer
 				services.AddKeyedSingleton(typeof(IDeclarationDataPlugin), key, plugin);
 			services.AddKeyedSingleton<IDeclarationDataPlugin, ORDZU_3_DataPlugin>("ORD-ZU_3");
 			services.AddService<CopyDocumentToAnotherYearService>();
+			services.AddService<RegistrationNumberService>();
 			services.AddService<CopyDocumentToAnotherYearValidationService>();
 			services.AddService<YearDefinitionValidationService>();
 			services.AddService<DocumentDefinitionValidationService>();

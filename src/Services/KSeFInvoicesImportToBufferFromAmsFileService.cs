@@ -5,20 +5,26 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Microsoft.Extensions.Logging;
+using Sage.PL.Common.Application;
 using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Enums;
+using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.Constants;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
+using Sage.PL.Subjects.Interfaces.Contractors.DTO;
+using Sage.PL.Subjects.Interfaces.Contractors.Repositories;
 
 namespace Sage.PL.FK.Api.ApplicationLayer.Services
 {
     /// <summary>
     /// Loads the "Dokument" sections of an AMS file written by the KSeF export into the buffer of the
     /// current year: the document type and the VAT registers are translated through the mappings of
-    /// the KSeF import profile, then each document is stored with its records, VAT register lines
-    /// and contractor data.
+    /// the KSeF import profile, then each document is numbered in its period and stored with its
+    /// records, VAT register lines (a line with "Dekretacja" is a breakdown of the line before it
+    /// that has none) and contractor data. The contractor level "K" of an account becomes the
+    /// position of the contractor with the file's NIP, "X" the id of the one-time contractor.
     /// </summary>
     public class KSeFInvoicesImportToBufferFromAmsFileService : IKSeFInvoicesImportToBufferFromAmsFileService
     {
@@ -34,6 +40,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         private readonly IAccountingRecordsRepository _accountingRecordsRepository;
         private readonly IVatRegisterRepository _vatRegisterRepository;
         private readonly IDocumentContractorDataRepository _documentContractorDataRepository;
+        private readonly IContractorsRepository _contractorsRepository;
+        private readonly IOneTimeContractorDataService _oneTimeContractorDataService;
+        private readonly RegistrationNumberService _registrationNumberService;
         private readonly ILogger<KSeFInvoicesImportToBufferFromAmsFileService> _logger;
 
         public KSeFInvoicesImportToBufferFromAmsFileService(
@@ -45,6 +54,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             IAccountingRecordsRepository accountingRecordsRepository,
             IVatRegisterRepository vatRegisterRepository,
             IDocumentContractorDataRepository documentContractorDataRepository,
+            IContractorsRepository contractorsRepository,
+            IOneTimeContractorDataService oneTimeContractorDataService,
+            RegistrationNumberService registrationNumberService,
             ILogger<KSeFInvoicesImportToBufferFromAmsFileService> logger)
         {
             _amsFileValidationService = amsFileValidationService;
@@ -55,6 +67,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             _accountingRecordsRepository = accountingRecordsRepository;
             _vatRegisterRepository = vatRegisterRepository;
             _documentContractorDataRepository = documentContractorDataRepository;
+            _contractorsRepository = contractorsRepository;
+            _oneTimeContractorDataService = oneTimeContractorDataService;
+            _registrationNumberService = registrationNumberService;
             _logger = logger;
         }
 
@@ -79,10 +94,13 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                     ?? throw new InvalidOperationException($"Nie znaleziono profilu '{ProfileName}'.");
                 var mappings = _importReconciliationRepository.Read(r => r.ProfileId == profile.Id).ToList();
                 var yearId = _dateProvider.GetCurrentYearId();
+                List<ContractorShortDTO> contractors;
+                using (var context = new WorkingContext())
+                    contractors = _contractorsRepository.GetContractorShortDTOs(context).ToList();
 
                 // Every document is translated before any is stored, so a file with one unknown
                 // mapping leaves the buffer unchanged.
-                var documents = file.Children.Where(s => s.Name == "Dokument").Select(s => Translate(s, mappings, yearId)).ToList();
+                var documents = file.Children.Where(s => s.Name == "Dokument").Select(s => Translate(s, mappings, contractors, yearId)).ToList();
                 foreach (var document in documents)
                     Store(document);
                 return documents.Any();
@@ -94,7 +112,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             }
         }
 
-        private BufferDocument Translate(Section section, IList<ImportReconciliationDTO> mappings, short yearId)
+        private BufferDocument Translate(Section section, IList<ImportReconciliationDTO> mappings, IList<ContractorShortDTO> contractors, short yearId)
         {
             var senderDocumentType = "KSeF: " + section["symbol FK"];
             var shortcut = mappings.FirstOrDefault(m => m.Type == DocumentTypeMapping && m.Sender == senderDocumentType)?.Receiver
@@ -117,26 +135,34 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                     ExternalGuid = Guid.TryParse(section["eArchiveId"], out var eArchiveId) ? eArchiveId : (Guid?)null,
                     KsefNumber = section["KSeFNumber"],
                     KsefDate = ParseDate(section["KSeFDate"]),
+                    KsefStatus = int.TryParse(section["KSeFStatus"], out var status) ? status : 0,
                     Flag = int.TryParse(section["FlagiDokumentu"], out var flags) ? flags : 0,
                     PaymentTerm = ParseDate(section.Child("Transakcja")?["termin"])
                 }
             };
 
+            VatRegisterDTO parent = null;
             foreach (var register in section.Children.Where(s => s.Name == "Rejestr"))
             {
                 var senderRegister = "[" + senderDocumentType + "]KSeF: " + register["Nazwa"];
                 var receiver = mappings.FirstOrDefault(m => m.Type == VatRegisterMapping && m.Sender == senderRegister)?.Receiver
                     ?? throw new InvalidOperationException($"Brak powiązania rejestru VAT '{senderRegister}' w profilu importu.");
                 var separator = receiver.IndexOf(' ');
-                document.VatRegisters.Add(new VatRegisterDTO
+                var line = new VatRegisterDTO
                 {
                     DocumentYearId = yearId,
                     RegistryDefinitionId = int.Parse(separator < 0 ? receiver : receiver.Substring(0, separator), CultureInfo.InvariantCulture),
+                    VatRegisterBreakdownType = register["Dekretacja"] == null ? (RegisterBreakdownType?)null : (RegisterBreakdownType)int.Parse(register["Dekretacja"], CultureInfo.InvariantCulture),
                     Rate = register["StawkaPodatku"],
                     Net = ParseDecimal(register["Netto"]),
                     Vat = ParseDecimal(register["Vat"]),
                     Gross = ParseDecimal(register["Brutto"])
-                });
+                };
+                document.VatRegisters.Add(line);
+                if (line.VatRegisterBreakdownType == null)
+                    parent = line;
+                else if (parent != null)
+                    document.Parents[line] = parent;
             }
 
             foreach (var record in section.Children.Where(s => s.Name == "Zapis"))
@@ -153,10 +179,16 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                 });
             }
 
+            document.IsIncidentalContractor = section.Child("Incydentalny") != null;
             var contractor = section.Child("Kontrahent") ?? section.Child("Incydentalny");
             if (contractor != null)
             {
                 document.Header.Nip = contractor["NIP"];
+            }
+            if (contractor != null && !document.IsIncidentalContractor)
+            {
+                document.Header.ContractorId = contractors.FirstOrDefault(c => c.Nip != null && c.Nip.Replace("-", "").Replace(" ", "") == contractor["NIP"])?.Position
+                    ?? throw new InvalidOperationException($"Brak kontrahenta o numerze NIP '{contractor["NIP"]}' na liście kontrahentów.");
                 document.Contractor = new DocumentContractorDataDTO
                 {
                     Name = contractor["PelnaNazwa"],
@@ -164,7 +196,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                     CoutryCode = contractor["KodKraju"],
                     Street = contractor["AdresL1"],
                     Place = contractor["AdresL2"],
-                    BaseCode = (short)(yearId + 10)
+                    BaseCode = (short)(yearId + OneTimeContractorDataService._oneTimeContractorBaseCodeIterator)
                 };
             }
             return document;
@@ -172,22 +204,44 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 
         private void Store(BufferDocument document)
         {
-            if (document.Contractor != null)
-                document.Header.ContractorDataId = _documentContractorDataRepository.CreateContractorData(document.Contractor);
+            var header = document.Header;
+            if (document.IsIncidentalContractor)
+            {
+                if (!_oneTimeContractorDataService.CheckOneTimeContractorDataExists(header, out var contractorDataId, out var contractorId))
+                    contractorDataId = _oneTimeContractorDataService.CreateOneTimeContractorData(header, out contractorId);
+                (header.ContractorDataId, header.ContractorId) = (contractorDataId, contractorId);
+            }
+            else if (document.Contractor != null)
+                header.ContractorDataId = _documentContractorDataRepository.CreateContractorData(document.Contractor);
 
-            document.Header.Id = _documentRepository.CreateDocument(document.Header);
+            _registrationNumberService.SetPeriodNumberingTemplateType(header);
+            header.Number = _registrationNumberService.GetMaxRegistrationNumber(header.Source, header.YearId, header.Shortcut, header.PeriodNumberingTemplateType);
+            header.Id = _documentRepository.CreateDocument(header);
             foreach (var register in document.VatRegisters)
             {
-                register.DocumentId = document.Header.Id;
-                register.ContractorDataId = document.Header.ContractorDataId;
+                register.DocumentId = header.Id;
+                register.ContractorId = header.ContractorId;
+                register.ContractorDataId = header.ContractorDataId;
+                register.VatRegisterBreakdownParentId = document.Parents.TryGetValue(register, out var parent) ? parent.Id : (int?)null;
                 register.Id = _vatRegisterRepository.CreateVatRegister(register);
             }
             foreach (var record in document.Records)
             {
-                record.DocumentId = document.Header.Id;
-                record.UniqueDocumentId = document.Header.UniqueDocumentId;
+                record.DocumentId = header.Id;
+                record.UniqueDocumentId = header.UniqueDocumentId;
+                record.Account = ContractorAccount(record.Account, header.ContractorId);
                 _accountingRecordsRepository.CreateAccountingRecord(record);
             }
+        }
+
+        /// <summary>
+        /// The account with its contractor level "K" or "X" replaced by the contractor's id.
+        /// </summary>
+        private static string ContractorAccount(string account, int contractorId)
+        {
+            var separator = account?.LastIndexOf('-') ?? -1;
+            var lastLevel = separator < 0 ? null : account.Substring(separator + 1);
+            return lastLevel == "K" || lastLevel == "X" ? account.Substring(0, separator + 1) + contractorId : account;
         }
 
         private static DateTime? ParseDate(string value)
@@ -249,6 +303,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         {
             public DocumentDTO Header { get; set; }
             public DocumentContractorDataDTO Contractor { get; set; }
+            public bool IsIncidentalContractor { get; set; }
+            public Dictionary<VatRegisterDTO, VatRegisterDTO> Parents { get; } = new Dictionary<VatRegisterDTO, VatRegisterDTO>();
             public List<VatRegisterDTO> VatRegisters { get; } = new List<VatRegisterDTO>();
             public List<AccountingRecordDTO> Records { get; } = new List<AccountingRecordDTO>();
         }

@@ -11,7 +11,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         readonly IOneTimeContractorRepository _oneTimeContractorRepository;
         readonly IDocumentContractorDataRepository _documentContractorDataRepository;
 
-        const short _oneTimeContractorBaseCodeIterator = 10;
+        internal const short _oneTimeContractorBaseCodeIterator = 10;
 
         /// <summary>
         /// Konstruktor klasy <see cref="OneTimeContractorDataService"/>.

@@ -98,9 +98,10 @@ namespace FK.ApplicationLayer.Tests
         public void InvoiceStatusesComeFromTheStoredRows()
         {
             var db = new InMemoryDatabase();
-            db.KsefDocumentElements.Add(new KsefInvoiceStatusDTO { guidEarch = A, statusKsef = null });
-            db.KsefDocumentElements.Add(new KsefInvoiceStatusDTO { guidEarch = B, statusKsef = 0 });
-            db.KsefDocumentElements.Add(new KsefInvoiceStatusDTO { guidEarch = C, statusKsef = 3 });
+            db.Documents.Add(new DocumentDTO { Id = 1, ExternalGuid = A });
+            db.Documents.Add(new DocumentDTO { Id = 2 });
+            db.Documents.Add(new DocumentDTO { Id = 3, ExternalGuid = B, KsefStatus = 0 });
+            db.Documents.Add(new DocumentDTO { Id = 4, ExternalGuid = C, KsefStatus = 3 });
             var service = FKHost.Start(db).GetRequiredService<IInvoiceStatusService>();
 
             var states = service.GetInvoicesStatusById(new[] { A, B, C, Guid.NewGuid() }).ToList();
@@ -120,6 +121,8 @@ namespace FK.ApplicationLayer.Tests
             db.Dictionaries.Add(new DictionaryDTO { Id = 7, Shortcut = "Kontrahenci" });
             db.AccountsPlan.Add(new AccountsPlanDTO { YearId = 1, syntet = 201, typ1 = 7 });
             db.DocumentDefinitions.Add(new DocumentDefinitionDTO { YearId = 1, DocumentShortcut = "FZ", DocumentPattern = DocumentPattern.ExpenseVatRegisterIncludedInBalance, ActiveMarker = 1 });
+            db.DocumentNumberings.Add(new InMemoryDatabase.DocumentNumbering { YearId = 1, Shortcut = "FZ", Type = NumberingTemplateType.Monthly });
+            db.Contractors.Add(new InMemoryDatabase.Contractor { Position = 15, Name = "Dostawca", Nip = "111-111-11-11" });
             db.ImportProfiles.Add(new ImportProfileDTO { Id = 3, ProfileName = "Import z Lorvomex KSeF V2" });
             db.VatRegisterDefinitions.Add(new VatRegisterDefinitionDTO { Id = 10, Name = "Zakup", RegisterKind = RegisterKind.VAT });
             db.VatRegisterDefinitions.Add(new VatRegisterDefinitionDTO { Id = 11, Name = "Zakup pojazdy", RegisterKind = RegisterKind.VAT });
@@ -171,11 +174,11 @@ namespace FK.ApplicationLayer.Tests
             var document = Assert.Single(db.Documents);
             Assert.Equal(((byte)DocumentSource.Buffer, (short)1, "FZ", "FZ/77", invoice.eArchiveId, invoice.KsefNumber),
                 (document.Source, document.YearId, document.Shortcut, document.ReferenceNumber, document.ExternalGuid.Value, document.KsefNumber));
-            Assert.Equal(new DateTime(2026, 3, 10), document.DocumentDate);
-            Assert.Equal(new[] { ("402", AccountSide.Wn, 100m), ("201-K", AccountSide.Ma, 123m), ("221", AccountSide.Wn, 23m) },
+            Assert.Equal((new DateTime(2026, 3, 10), 1, (short?)13, 15), (document.DocumentDate, document.Number, document.PeriodNumberingTemplateType, document.ContractorId));
+            Assert.Equal(new[] { ("402", AccountSide.Wn, 100m), ("201-15", AccountSide.Ma, 123m), ("221", AccountSide.Wn, 23m) },
                 db.AccountingRecords.Where(r => r.DocumentId == document.Id).Select(r => (r.Account, r.Side, r.Amount)));
             var vat = Assert.Single(db.VatRegisters);
-            Assert.Equal((document.Id, 10, 100m, 23m, 123m), (vat.DocumentId, vat.RegistryDefinitionId, vat.Net, vat.Vat, vat.Gross));
+            Assert.Equal((document.Id, 10, 100m, 23m, 123m, 15), (vat.DocumentId, vat.RegistryDefinitionId, vat.Net, vat.Vat, vat.Gross, vat.ContractorId));
             var contractor = Assert.Single(db.DocumentContractorData);
             Assert.Equal(("1111111111", "Dostawca", contractor.Id), (contractor.Nip, contractor.Name, document.ContractorDataId));
 
@@ -186,10 +189,27 @@ namespace FK.ApplicationLayer.Tests
             Assert.All(db.ImportReconciliations, r => Assert.Equal((log.Id, 3), (r.LogId, r.ProfileId)));
             var published = ((EventsDispatcher)provider.GetRequiredService<IEventsDispatcher>()).Published.OfType<KSeFInvoicesImportErrorsEvent>();
             Assert.Same(single, Assert.Single(Assert.Single(published).Results));
+            Assert.Single(provider.GetRequiredService<IInvoiceStatusService>().GetInvoicesStatusById(new[] { invoice.eArchiveId }));
 
-            Import(provider, OneTemplate(), Purchase("1111111111"));
-            Assert.Equal(2, db.Documents.Count);
-            Assert.Equal((2, 1), (db.ImportReconciliations.Count, db.ImportLogs.Count));
+            // A second invoice of March through a template with a 50 % breakdown register.
+            db.BookingTemplates.Add(new BookingTemplateDTO
+            {
+                Id = 6, YearId = 1, DocumentType = "FZ", Pattern = DocumentPattern.ExpenseVatRegisterIncludedInBalance,
+                VatRegisters = new List<BookingTemplateVatRegisterDTO> { db.BookingTemplates[0].VatRegisters[0],
+                    new BookingTemplateVatRegisterDTO { Id = 2, RegistryDefinitionId = 11, Rate = "23", PurchaseRegisterType = "A", VatRegisterBreakdownParentId = 1, VatRegisterBreakdownType = RegisterBreakdownType.FixedAssets50 } },
+                AccountingRecords = new List<TemplateRecord> { Rec(1, AccountSide.Wn, 402), Rec(2, AccountSide.Ma, 201, 1), Rec(3, AccountSide.Wn, 403), Rec(4, AccountSide.Wn, 221) }
+            });
+            Import(provider, OneTemplate(6), Purchase("1111111111"));
+            Assert.Equal(2, db.Documents[1].Number);
+            var lines = db.VatRegisters.Where(v => v.DocumentId == db.Documents[1].Id).ToList();
+            Assert.Equal(((int?)null, (int?)lines[0].Id, RegisterBreakdownType.FixedAssets50), (lines[0].VatRegisterBreakdownParentId, lines[1].VatRegisterBreakdownParentId, lines[1].VatRegisterBreakdownType.Value));
+            Assert.Equal((3, 2), (db.ImportReconciliations.Count, db.ImportLogs.Count));
+
+            // An incidental contractor is the one-time contractor of the NIP.
+            db.OneTimeContractors.Add(new OneTimeContractorDTO { Id = 1000001, YearId = 1, Nip = "3333333333" });
+            Import(provider, new KSeFInvoicesFkImportArgs { BookingTemplateId = 5, IsIncidentalContractor = true }, Purchase("3333333333"));
+            Assert.Equal(1000001, db.Documents[2].ContractorId);
+            Assert.Contains(db.AccountingRecords, r => r.DocumentId == db.Documents[2].Id && r.Account == "201-1000001");
         }
 
         [Fact]
@@ -267,6 +287,9 @@ namespace FK.ApplicationLayer.Tests
             Assert.False(service.ImportInvoicesFromAmsFile(path));
             db.ImportReconciliations.Add(new ImportReconciliationDTO { ProfileId = 3, Type = 12, Sender = "KSeF: FZ", Receiver = "FZ" });
             File.WriteAllText(path, "INFO{\n\tNazwa programu = X\n}\nDokument{\n\tsymbol FK = FZ\n\twzorzec = 2\n\tRejestr{\n\t\tNazwa = Zakup\n\t}\n}\n");
+            Assert.False(service.ImportInvoicesFromAmsFile(path));
+            // A contractor NIP that no contractor has.
+            File.WriteAllText(path, "INFO{\n\tNazwa programu = X\n}\nDokument{\n\tsymbol FK = FZ\n\twzorzec = 2\n\tKontrahent{\n\t\tNIP = 2222222222\n\t}\n}\n");
             Assert.False(service.ImportInvoicesFromAmsFile(path));
             Assert.Empty(db.Documents);
             File.Delete(path);

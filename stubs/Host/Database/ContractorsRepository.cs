@@ -18,7 +18,7 @@ namespace FK.Host.Database
 
         public IEnumerable<ContractorShortDTO> GetContractorShortDTOs(WorkingContext context)
         {
-            return db.Contractors.Select(c => new ContractorShortDTO { Position = c.Position, Name = c.Name }).ToList();
+            return db.Contractors.Select(c => new ContractorShortDTO { Position = c.Position, Name = c.Name, Nip = c.Nip }).ToList();
         }
     }
 }

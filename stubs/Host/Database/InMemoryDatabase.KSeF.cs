@@ -1,4 +1,4 @@
-// The KSeF tables of the in-memory database: the KSeF elements of documents, the booking templates,
+// The KSeF tables of the in-memory database: the booking templates,
 // the templates assigned to KSeF invoices, the import profiles with their logs and mappings, and the
 // VAT settlement settings.
 using System.Collections.Generic;
@@ -9,7 +9,6 @@ namespace FK.Host.Database
 {
     public partial class InMemoryDatabase
     {
-        public List<KsefInvoiceStatusDTO> KsefDocumentElements { get; } = new List<KsefInvoiceStatusDTO>();
         public List<BookingTemplateDTO> BookingTemplates { get; } = new List<BookingTemplateDTO>();
         public List<KsefReconciliationTemplateDTO> KsefReconciliationTemplates { get; } = new List<KsefReconciliationTemplateDTO>();
         public List<ImportProfileDTO> ImportProfiles { get; } = new List<ImportProfileDTO>();

@@ -1,4 +1,4 @@
-// Stand-in for the FK repository of the documents' KSeF elements, over the in-memory table.
+// Stand-in for the FK repository of the documents' KSeF elements: the KSeF columns of the in-memory documents.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,8 +19,8 @@ namespace FK.Host.Database
         public IEnumerable<KsefInvoiceStatusDTO> ReadInvoicesStatusById(IEnumerable<Guid> ids)
         {
             var set = new HashSet<Guid>(ids);
-            return db.KsefDocumentElements.Where(e => set.Contains(e.guidEarch))
-                .Select(e => new KsefInvoiceStatusDTO { guidEarch = e.guidEarch, statusKsef = e.statusKsef }).ToList();
+            return db.Documents.Where(d => d.ExternalGuid.HasValue && set.Contains(d.ExternalGuid.Value))
+                .Select(d => new KsefInvoiceStatusDTO { guidEarch = d.ExternalGuid.Value, statusKsef = d.KsefStatus }).ToList();
         }
     }
 }

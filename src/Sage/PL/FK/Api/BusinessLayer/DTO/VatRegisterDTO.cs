@@ -1,3 +1,5 @@
+using Sage.PL.FK.Api.BusinessLayer.Enums;
+
 namespace Sage.PL.FK.Api.BusinessLayer.DTO
 {
     /// <summary>
@@ -11,6 +13,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.DTO
         public int ContractorId { get; set; }
         public int ContractorDataId { get; set; }
         public int? VatRegisterBreakdownParentId { get; set; }
+        public RegisterBreakdownType? VatRegisterBreakdownType { get; set; }
         public int RegistryDefinitionId { get; set; }
         public string Rate { get; set; }
         public decimal Net { get; set; }

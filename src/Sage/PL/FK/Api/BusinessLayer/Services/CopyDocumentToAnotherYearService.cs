@@ -31,11 +31,10 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
         private readonly IPeriodRepository _periodRepository;
         private readonly IVatRegisterServiceAndExchangeRateRepository _vatRegisterServiceAndExchangeRateRepository;
         private readonly IOneTimeContractorDataService _oneTimedocumentContractorDataService;
-        private readonly IFilterParametersOrTaxRateAndThresholdDataRepository _filterParametersOrTaxRateAndThresholdDataRepository;
+        private readonly RegistrationNumberService _registrationNumberService;
         private readonly ITelemetryLimitedService _telemetryService;
         private readonly ILogger _logger;
 
-        private const int _registrationNumberKind = 1;
         /// <summary>
         /// Error flags set on every non-pattern copy so the new document is marked as needing
         /// verification.
@@ -46,15 +45,6 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
         /// year and must be found or recreated in the target year.
         /// </summary>
         private const int _minOneTimeContractorId = 1000000;
-        //Ustalenie podstaw do wyliczeń okresów dla typu numeracji ewidencji VAT
-        //dla numeracji miesięcznej
-        private const short _monthlyNumberingBase = 10;
-        //dla numeracji kwartalnej
-        private const short _quarterlyNumberingBase = 41;
-        //dla numeracji rocznej
-        private const short _yearlyNumberingBase = 0;
-        private const short _monthsPerQuarter = 3;
-        private const short _quartererPerYear = 4;
 
         public CopyDocumentToAnotherYearService(
           IPermissionsManager permissionsManager,
@@ -68,7 +58,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
           IPeriodRepository periodRepository,
           IVatRegisterServiceAndExchangeRateRepository vatRegisterServiceAndExchangeRateRepository,
           IOneTimeContractorDataService oneTimedocumentContractorDataService,
-          IFilterParametersOrTaxRateAndThresholdDataRepository filterParametersOrTaxRateAndThresholdDataRepository,
+          RegistrationNumberService registrationNumberService,
           ITelemetryLimitedService telemetryService,
           ILogger<CopyDocumentToAnotherYearService> logger)
         {
@@ -83,7 +73,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
             _periodRepository = periodRepository;
             _vatRegisterServiceAndExchangeRateRepository = vatRegisterServiceAndExchangeRateRepository;
             _oneTimedocumentContractorDataService = oneTimedocumentContractorDataService;
-            _filterParametersOrTaxRateAndThresholdDataRepository = filterParametersOrTaxRateAndThresholdDataRepository;
+            _registrationNumberService = registrationNumberService;
             _telemetryService = telemetryService;
             _logger = logger;
         }
@@ -129,7 +119,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
                         // Source and period number set here.
                         SetNewDocumentParameters(oldDocument, iterator);
 
-                        int newMaxNumber = GetMaxRegistrationNumber(oldDocument.Source, oldDocument.YearId, oldDocument.Shortcut, oldDocument.PeriodNumberingTemplateType);
+                        int newMaxNumber = _registrationNumberService.GetMaxRegistrationNumber(oldDocument.Source, oldDocument.YearId, oldDocument.Shortcut, oldDocument.PeriodNumberingTemplateType);
                         SetMaxRegistrationNumber(oldDocument, newMaxNumber);
 
                         // The child rows can only be re-pointed after the copy has its new id.
@@ -225,7 +215,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
             documentToCopy.ExternalGuid = null;
             // These steps read the target YearId and PeriodDate set above, so they must stay after
             // those assignments.
-            SetPeriodNumberingTemplateType(documentToCopy);
+            _registrationNumberService.SetPeriodNumberingTemplateType(documentToCopy);
             SetOneTimeContractorIdAndContractorDataId(documentToCopy);
             SetOneTimeContractorSellerOrBuyerIdAndContractorSellerOrBuyerDataId(documentToCopy);
             SetFlagField(documentToCopy);
@@ -419,18 +409,6 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
             }
         }
 
-        private int GetMaxRegistrationNumber(byte source, short yearId, string shortcut, short? period)
-        {
-            if (source != (byte)DocumentSource.SchemaBook)
-            {
-                // Next free number in the target year and period; a null period throws here for
-                // non-pattern documents.
-                return _documentRepository.GetMaxRegistrationNumber(yearId, shortcut, period.Value, _registrationNumberKind) + 1;
-            }
-            // Patterns are not numbered.
-            return 0;
-        }
-
         private void SaveVatRegisterServicesAndExchangeRates(IList<VatRegisterServiceAndExchangeRateDTO> vatRegisterServicesAndExchangeRates)
         {
             foreach (VatRegisterServiceAndExchangeRateDTO vatRegisterServicesAndExchangeRatesItem in vatRegisterServicesAndExchangeRates)
@@ -446,49 +424,6 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
                 vatRegisterServicesAndExchangeRateDTOItem.DocumentId = documentToCopy.Id;
                 vatRegisterServicesAndExchangeRateDTOItem.YearId = documentToCopy.YearId;
             }
-        }
-
-        private void SetPeriodNumberingTemplateType(DocumentDTO documentToCopy)
-        {
-            var numberingTemplateType = _filterParametersOrTaxRateAndThresholdDataRepository.ReadNumberingTemplateType(documentToCopy.YearId, documentToCopy.Shortcut);
-            var fiscalYearBeginDate = _periodRepository.ReadFinancialYear(documentToCopy.YearId).BeginDate;
-            DateTime periodDate = documentToCopy.PeriodDate.Value;
-            var periodNumber =
-                numberingTemplateType switch
-                {
-                    NumberingTemplateType.Monthly => GetMonthlyPeriodNumber(periodDate, fiscalYearBeginDate),
-                    NumberingTemplateType.Quarterly => GetQuarterlyPeriodNumber(periodDate, fiscalYearBeginDate),
-                    NumberingTemplateType.AnnualCalendar => GetAnnualCalendarPeriodNumber(periodDate, fiscalYearBeginDate),
-                    _ => 0,
-                };
-            documentToCopy.PeriodNumberingTemplateType = (short)periodNumber;
-        }
-
-        private int GetMonthlyPeriodNumber(DateTime periodDate, DateTime yearBeginDate)
-        {
-            return GetFiscalPeriodNumber(periodDate, yearBeginDate) + _monthlyNumberingBase;
-        }
-
-        private int GetQuarterlyPeriodNumber(DateTime periodDate, DateTime yearBeginDate)
-        {
-            // Quarters counted from the fiscal year start plus base 41, e.g. begin January 2024,
-            // period May 2024: 0 + 1 - 0 + 41 = 42.
-            return (_quartererPerYear * (periodDate.Year - yearBeginDate.Year))
-                + ((periodDate.Month - 1) / _monthsPerQuarter)
-                - ((yearBeginDate.Month - 1) / _monthsPerQuarter)
-                + _quarterlyNumberingBase;
-        }
-
-        private int GetAnnualCalendarPeriodNumber(DateTime periodDate, DateTime yearBeginDate)
-        {
-            return periodDate.Year - yearBeginDate.Year + _yearlyNumberingBase;
-        }
-
-        private int GetFiscalPeriodNumber(DateTime periodDate, DateTime yearBeginDate)
-        {
-            // Month offset from the year start, one-based; years are counted, so a fiscal year that
-            // does not start in January goes on numbering into the next calendar year.
-            return (periodDate.Year - yearBeginDate.Year) * 12 + periodDate.Month - yearBeginDate.Month + 1;
         }
     }
 }

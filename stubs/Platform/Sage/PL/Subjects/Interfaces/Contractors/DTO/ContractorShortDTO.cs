@@ -5,5 +5,6 @@ namespace Sage.PL.Subjects.Interfaces.Contractors.DTO
     {
         public int Position { get; set; }
         public string Name { get; set; }
+        public string Nip { get; set; }
     }
 }
