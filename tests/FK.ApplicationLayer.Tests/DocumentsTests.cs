@@ -104,11 +104,12 @@ namespace FK.ApplicationLayer.Tests
             year.EndDate = new DateTime(2027, 6, 30);
             year.ClosedPeriod = 8;
             db.DocumentNumberings[2].Type = type;
+            db.Documents[0].DocumentDate = new DateTime(2027, 3, 15);
 
             FKHost.Start(db).GetRequiredService<ICopyDocumentToAnotherYearService>().CopyDocumentToAnotherYear(10, 2, 1);
 
             var copy = CopyOf(db, 3);
-            Assert.Equal(new DateTime(2027, 3, 1), copy.PeriodDate);
+            Assert.Equal(new DateTime(2027, 3, 15), copy.PeriodDate);
             Assert.Equal(period, copy.PeriodNumberingTemplateType);
             Assert.Equal(1, copy.Number);
         }

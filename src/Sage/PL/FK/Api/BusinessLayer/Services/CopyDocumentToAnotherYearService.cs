@@ -304,9 +304,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
             var yearEndDate = year.EndDate;
             if (documentDate.HasValue)
             {
-                // Also requires the same calendar year as the year's begin date, so a fiscal year
-                // spanning two calendar years accepts only dates in its first calendar year.
-                if (documentDate.Value.Year == year.BeginDate.Year && documentDate.Value >= yearStartDate && documentDate.Value <= yearEndDate)
+                if (documentDate.Value >= yearStartDate && documentDate.Value <= yearEndDate)
                 {
                     return true;
                 }
