@@ -168,7 +168,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 						{
 							Id = dto.Id,
 							Shortcut = dto.Name,
-							Title = dto.Name
+							Title = dto.Name,
+							IsActive = true
 						})
 					.ToList();
 

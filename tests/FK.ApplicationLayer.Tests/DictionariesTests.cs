@@ -151,6 +151,8 @@ namespace FK.ApplicationLayer.Tests
             Assert.Equal(new[] { "Dostawca", "Stary" }, Read(metadata, ReadArgs("Znaczniki: kontrahenci")));
             Assert.Equal(new[] { "Dostawca" }, Read(metadata, ReadArgs("Znaczniki: kontrahenci", "true")));
             Assert.Equal(new[] { "Archiwalny" }, Read(metadata, ReadArgs("Znaczniki: dokumenty", "false")));
+            Assert.Equal(new[] { "Bilans 2026" }, Read(metadata, ReadArgs("Układy Bilansów", "true")));
+            Assert.Equal(new[] { "RZiS 2026" }, Read(metadata, ReadArgs("Układy RZiS", "true")));
         }
 
         [Fact]
