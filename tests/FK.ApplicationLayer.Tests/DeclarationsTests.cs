@@ -73,7 +73,7 @@ namespace FK.ApplicationLayer.Tests
             Field(db, id, 1040, date: new DateTime(2025, 1, 1));
             Field(db, id, 1050, date: new DateTime(2025, 12, 31));
             Field(db, id, 1060, "Urząd Skarbowy");
-            Field(db, id, 1061, "1471");
+            Field(db, id, 1061, "2206");
             Field(db, id, 1070, check: 2);
             Field(db, id, 1080, check: 1);
             Field(db, id, 1100, "Polska");
@@ -129,7 +129,7 @@ namespace FK.ApplicationLayer.Tests
             var root = xml.Root;
             Assert.Equal(ns + "Deklaracja", root.Name);
             Assert.Equal("CIT-8E", root.Element(ns + "Naglowek").Element(ns + "KodFormularza").Value);
-            Assert.Equal("1471", root.Element(ns + "Naglowek").Element(ns + "KodUrzedu").Value);
+            Assert.Equal("2206", root.Element(ns + "Naglowek").Element(ns + "KodUrzedu").Value);
             Assert.Equal("2025-01-01", root.Element(ns + "Naglowek").Element(ns + "OkresOd").Value);
             var subject = root.Element(ns + "Podmiot1");
             Assert.Equal("1234563218", subject.Element((XNamespace)Etd + "OsobaNiefizyczna").Element((XNamespace)Etd + "NIP").Value);
@@ -163,6 +163,7 @@ namespace FK.ApplicationLayer.Tests
 
             XNamespace ns = "http://crd.gov.pl/wzor/2024/02/23/13325/";
             Assert.Equal("4", xml.Root.Element(ns + "Naglowek").Element(ns + "WariantFormularza").Value);
+            Assert.Equal("2206", xml.Root.Element(ns + "Naglowek").Element(ns + "KodUrzedu").Value);
             Assert.Equal("12.5", xml.Root.Element(ns + "PozycjeSzczegolowe").Element(ns + "P_237").Value);
             Assert.Equal("P_240", xml.Root.Element(ns + "PozycjeSzczegolowe").Elements().Last().Name.LocalName);
             XNamespace ez = "http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2024/01/16/eD/CITEZ/";
