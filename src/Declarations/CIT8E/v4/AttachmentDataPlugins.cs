@@ -21,7 +21,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v4
 		{ }
 
 		/// <summary>
-		/// The attachment has no rules of its own; its fields are checked with the return.
+		/// The attachment's fields are not checked: the result is always empty, and the return checks only its own fields.
 		/// </summary>
 		public ValidationResult ValidateData(int declarationId, int declarationType, int declarationTypeNumber)
 		{
@@ -60,7 +60,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v4
 		{ }
 
 		/// <summary>
-		/// The attachment has no rules of its own; its fields are checked with the return.
+		/// The attachment's fields are not checked: the result is always empty, and the return checks only its own fields.
 		/// </summary>
 		public ValidationResult ValidateData(int declarationId, int declarationType, int declarationTypeNumber)
 		{
