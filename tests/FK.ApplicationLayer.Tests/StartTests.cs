@@ -17,6 +17,7 @@ using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.Providers;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.JPK.ApplicationLayer.Interface;
+using Symfonia.Business.Cloud.Interfaces.Services;
 using Xunit;
 
 namespace FK.ApplicationLayer.Tests
