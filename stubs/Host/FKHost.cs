@@ -75,12 +75,12 @@ namespace FK.Host
         }
 
         /// <summary>
-        /// Every class of the database folder, once, under each interface it implements.
+        /// Every repository of the database folder (not the row classes), once, under each interface it implements.
         /// </summary>
         private static void AddDatabase(IServiceCollection services)
         {
             var types = typeof(InMemoryDatabase).Assembly.GetTypes()
-                .Where(t => t.Namespace == typeof(InMemoryDatabase).Namespace && t.IsClass && !t.IsAbstract && t.IsPublic && t != typeof(InMemoryDatabase));
+                .Where(t => t.Namespace == typeof(InMemoryDatabase).Namespace && t.IsClass && !t.IsAbstract && t.IsPublic && t != typeof(InMemoryDatabase) && t.GetInterfaces().Length > 0);
             foreach (var type in types)
             {
                 if (type.IsGenericTypeDefinition)
