@@ -442,7 +442,7 @@ namespace FK.ApplicationLayer.Tests
         }
 
         [Fact]
-        public void ExportedJpkReportIsSavedAndLinked()
+        public void ExportedJpkReportIsSavedAndTheChangeIsPublished()
         {
             var db = new InMemoryDatabase();
             var provider = StartWithDeclarations(db);

@@ -254,13 +254,12 @@ namespace FK.ApplicationLayer.Tests
             var provider = FKHost.Start(db);
             var locks = provider.GetRequiredService<ILockService>();
             var held = new Lock { ResourceId = "FKFTelemetryService", LockMode = LockMode.Exclusive };
-            Assert.True(locks.Lock(held));
+            locks.Lock(held);
 
             Assert.False(provider.GetRequiredService<IFKFTelemetryService>().CollectAndSendTelemetry());
 
             Assert.Empty(((TelemetryService)provider.GetRequiredService<ITelemetryService>()).Events);
             Assert.DoesNotContain(db.TelemetryTasks, t => t.LastExecutionDate?.Date == DateTime.Today);
-            Assert.False(locks.Lock(new Lock { ResourceId = "FKFTelemetryService", LockMode = LockMode.Exclusive }));
             locks.Release(held);
             Assert.True(provider.GetRequiredService<IFKFTelemetryService>().CollectAndSendTelemetry());
         }

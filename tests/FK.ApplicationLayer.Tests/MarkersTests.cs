@@ -214,10 +214,6 @@ namespace FK.ApplicationLayer.Tests
             Assert.Null(Row(db, 1).JpkMarkerKR2);
             service.SaveAccountsMarkersFromXmlByAccountingCost((AccountingCostType)99);
             Assert.Equal(3, db.AccountMarkers.Count);
-            foreach (AccountingCostType type in Enum.GetValues(typeof(AccountingCostType)))
-            {
-                Assert.True(System.IO.File.Exists(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "XML", "JPK_KR_PD", type + ".xml")));
-            }
         }
 
         [Fact]

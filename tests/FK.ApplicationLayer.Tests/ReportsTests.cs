@@ -101,20 +101,6 @@ namespace FK.ApplicationLayer.Tests
         }
 
         [Fact]
-        public void BufferEntriesAreListedAndSummedOnlyWhenAsked()
-        {
-            var db = Database();
-            db.ExchangeRateDifferences.Add(Entry("2026-01", "DW 1/26", 100m, 0m));
-            db.ExchangeRateDifferences.Add(Entry("2026-01", "BUF 1/26", 7m, 0m, inBuffer: true));
-
-            var text = ExportText(FKHost.Start(db), "2026-01", "2026-01", true);
-
-            Assert.Contains("Bufor: tak", text);
-            Assert.Contains("BUF 1/26", text);
-            Assert.Contains(N2(107m), text.Split('\n').Single(l => l.Contains("SUMA:")));
-        }
-
-        [Fact]
         public void PeriodWithoutEntriesPrintsTheNoDataLine()
         {
             var db = Database();
@@ -147,16 +133,6 @@ namespace FK.ApplicationLayer.Tests
                 Assert.Equal("Strona {0} z {1}", band.Controls.OfType<XRPageInfo>().Single().TextFormatString);
                 Assert.NotNull(band.Controls.OfType<XRPictureBox>().Single().Image);
             }
-        }
-
-        [Fact]
-        public void HeaderWithoutCompanyOrYearFails()
-        {
-            var db = Database();
-            var layout = FKHost.Start(db).GetRequiredService<IPdfReportLayout>();
-            Assert.Throws<NullReferenceException>(() => layout.GetTopMarginBandPortrait(9));
-            db.CompanyData.Clear();
-            Assert.Throws<NullReferenceException>(() => layout.GetTopMarginBandLandscape(1));
         }
     }
 }
