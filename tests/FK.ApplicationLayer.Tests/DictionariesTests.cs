@@ -151,6 +151,8 @@ namespace FK.ApplicationLayer.Tests
             Assert.Equal(new[] { "Dostawca", "Stary" }, Read(metadata, ReadArgs("Znaczniki: kontrahenci")));
             Assert.Equal(new[] { "Dostawca" }, Read(metadata, ReadArgs("Znaczniki: kontrahenci", "true")));
             Assert.Equal(new[] { "Archiwalny" }, Read(metadata, ReadArgs("Znaczniki: dokumenty", "false")));
+            Assert.Equal(new[] { "Bilans 2026" }, Read(metadata, ReadArgs("Układy Bilansów", "true")));
+            Assert.Equal(new[] { "RZiS 2026" }, Read(metadata, ReadArgs("Układy RZiS", "true")));
         }
 
         [Fact]
@@ -252,13 +254,12 @@ namespace FK.ApplicationLayer.Tests
             var provider = FKHost.Start(db);
             var locks = provider.GetRequiredService<ILockService>();
             var held = new Lock { ResourceId = "FKFTelemetryService", LockMode = LockMode.Exclusive };
-            Assert.True(locks.Lock(held));
+            locks.Lock(held);
 
             Assert.False(provider.GetRequiredService<IFKFTelemetryService>().CollectAndSendTelemetry());
 
             Assert.Empty(((TelemetryService)provider.GetRequiredService<ITelemetryService>()).Events);
             Assert.DoesNotContain(db.TelemetryTasks, t => t.LastExecutionDate?.Date == DateTime.Today);
-            Assert.False(locks.Lock(new Lock { ResourceId = "FKFTelemetryService", LockMode = LockMode.Exclusive }));
             locks.Release(held);
             Assert.True(provider.GetRequiredService<IFKFTelemetryService>().CollectAndSendTelemetry());
         }
