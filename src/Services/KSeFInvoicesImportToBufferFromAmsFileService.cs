@@ -24,7 +24,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
     /// the KSeF import profile, then each document is numbered in its period and stored with its
     /// records, VAT register lines (a line with "Dekretacja" is a breakdown of the line before it
     /// that has none) and contractor data. The contractor level "K" of an account becomes the
-    /// position of the contractor with the file's NIP, "X" the id of the one-time contractor.
+    /// position of the contractor with the file's NIP (its data is stored with that id), "X" the id of the
+    /// one-time contractor of the year with that NIP.
     /// </summary>
     public class KSeFInvoicesImportToBufferFromAmsFileService : IKSeFInvoicesImportToBufferFromAmsFileService
     {
@@ -42,6 +43,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         private readonly IDocumentContractorDataRepository _documentContractorDataRepository;
         private readonly IContractorsRepository _contractorsRepository;
         private readonly IOneTimeContractorDataService _oneTimeContractorDataService;
+        private readonly IOneTimeContractorRepository _oneTimeContractorRepository;
         private readonly RegistrationNumberService _registrationNumberService;
         private readonly ILogger<KSeFInvoicesImportToBufferFromAmsFileService> _logger;
 
@@ -56,6 +58,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             IDocumentContractorDataRepository documentContractorDataRepository,
             IContractorsRepository contractorsRepository,
             IOneTimeContractorDataService oneTimeContractorDataService,
+            IOneTimeContractorRepository oneTimeContractorRepository,
             RegistrationNumberService registrationNumberService,
             ILogger<KSeFInvoicesImportToBufferFromAmsFileService> logger)
         {
@@ -69,6 +72,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             _documentContractorDataRepository = documentContractorDataRepository;
             _contractorsRepository = contractorsRepository;
             _oneTimeContractorDataService = oneTimeContractorDataService;
+            _oneTimeContractorRepository = oneTimeContractorRepository;
             _registrationNumberService = registrationNumberService;
             _logger = logger;
         }
@@ -196,9 +200,11 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                     CoutryCode = contractor["KodKraju"],
                     Street = contractor["AdresL1"],
                     Place = contractor["AdresL2"],
-                    BaseCode = (short)(yearId + OneTimeContractorDataService._oneTimeContractorBaseCodeIterator)
+                    ContractorId = document.Header.ContractorId
                 };
             }
+            else if (contractor != null && _oneTimeContractorRepository.ReadOneTimeContractor(contractor["NIP"], yearId) == null)
+                throw new InvalidOperationException($"Brak kontrahenta incydentalnego o numerze NIP '{contractor["NIP"]}' w roku obrachunkowym.");
             return document;
         }
 

@@ -11,7 +11,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         readonly IOneTimeContractorRepository _oneTimeContractorRepository;
         readonly IDocumentContractorDataRepository _documentContractorDataRepository;
 
-        internal const short _oneTimeContractorBaseCodeIterator = 10;
+        const short _oneTimeContractorBaseCodeIterator = 10;
 
         /// <summary>
         /// Konstruktor klasy <see cref="OneTimeContractorDataService"/>.

@@ -180,7 +180,7 @@ namespace FK.ApplicationLayer.Tests
             var vat = Assert.Single(db.VatRegisters);
             Assert.Equal((document.Id, 10, 100m, 23m, 123m, 15), (vat.DocumentId, vat.RegistryDefinitionId, vat.Net, vat.Vat, vat.Gross, vat.ContractorId));
             var contractor = Assert.Single(db.DocumentContractorData);
-            Assert.Equal(("1111111111", "Dostawca", contractor.Id), (contractor.Nip, contractor.Name, document.ContractorDataId));
+            Assert.Equal(("1111111111", "Dostawca", contractor.Id, 15, (short)0), (contractor.Nip, contractor.Name, document.ContractorDataId, contractor.ContractorId.Value, contractor.BaseCode));
 
             Assert.Equal(new[] { (12, "KSeF: FZ", "FZ"), (11, "[KSeF: FZ]KSeF: Zakup", "10 Zakup") },
                 db.ImportReconciliations.Select(r => (r.Type, r.Sender, r.Receiver)));
@@ -205,9 +205,9 @@ namespace FK.ApplicationLayer.Tests
             Assert.Equal(((int?)null, (int?)lines[0].Id, RegisterBreakdownType.FixedAssets50), (lines[0].VatRegisterBreakdownParentId, lines[1].VatRegisterBreakdownParentId, lines[1].VatRegisterBreakdownType.Value));
             Assert.Equal((3, 2), (db.ImportReconciliations.Count, db.ImportLogs.Count));
 
-            // An incidental contractor is the one-time contractor of the NIP.
-            db.OneTimeContractors.Add(new OneTimeContractorDTO { Id = 1000001, YearId = 1, Nip = "3333333333" });
-            Import(provider, new KSeFInvoicesFkImportArgs { BookingTemplateId = 5, IsIncidentalContractor = true }, Purchase("3333333333"));
+            // An incidental contractor is the one-time contractor of the NIP, not the regular one's data.
+            db.OneTimeContractors.Add(new OneTimeContractorDTO { Id = 1000001, YearId = 1, Nip = "1111111111" });
+            Import(provider, new KSeFInvoicesFkImportArgs { BookingTemplateId = 5, IsIncidentalContractor = true }, Purchase("1111111111"));
             Assert.Equal(1000001, db.Documents[2].ContractorId);
             Assert.Contains(db.AccountingRecords, r => r.DocumentId == db.Documents[2].Id && r.Account == "201-1000001");
         }
@@ -290,6 +290,9 @@ namespace FK.ApplicationLayer.Tests
             Assert.False(service.ImportInvoicesFromAmsFile(path));
             // A contractor NIP that no contractor has.
             File.WriteAllText(path, "INFO{\n\tNazwa programu = X\n}\nDokument{\n\tsymbol FK = FZ\n\twzorzec = 2\n\tKontrahent{\n\t\tNIP = 2222222222\n\t}\n}\n");
+            Assert.False(service.ImportInvoicesFromAmsFile(path));
+            // An incidental NIP with no one-time contractor in the year, after a good document.
+            File.WriteAllText(path, "INFO{\n\tNazwa programu = X\n}\nDokument{\n\tsymbol FK = FZ\n\twzorzec = 2\n\tDataWystawienia = 2026-03-10\n}\nDokument{\n\tsymbol FK = FZ\n\twzorzec = 2\n\tIncydentalny{\n\t\tNIP = 6340001122\n\t}\n}\n");
             Assert.False(service.ImportInvoicesFromAmsFile(path));
             Assert.Empty(db.Documents);
             File.Delete(path);

@@ -1,7 +1,8 @@
 namespace Sage.PL.FK.Api.BusinessLayer.DTO
 {
     /// <summary>
-    /// The contractor data stored with documents; BaseCode tells the year (year id plus 10).
+    /// The contractor data stored with documents; a BaseCode of the year id plus 10
+    /// marks the data of a one-time contractor of that year.
     /// </summary>
     public class DocumentContractorDataDTO
     {
