@@ -188,23 +188,26 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             if (contractor != null)
             {
                 document.Header.Nip = contractor["NIP"];
-            }
-            if (contractor != null && !document.IsIncidentalContractor)
-            {
-                document.Header.ContractorId = contractors.FirstOrDefault(c => c.Nip != null && c.Nip.Replace("-", "").Replace(" ", "") == contractor["NIP"])?.Position
-                    ?? throw new InvalidOperationException($"Brak kontrahenta o numerze NIP '{contractor["NIP"]}' na liście kontrahentów.");
-                document.Contractor = new DocumentContractorDataDTO
+                if (document.IsIncidentalContractor)
                 {
-                    Name = contractor["PelnaNazwa"],
-                    Nip = contractor["NIP"],
-                    CoutryCode = contractor["KodKraju"],
-                    Street = contractor["AdresL1"],
-                    Place = contractor["AdresL2"],
-                    ContractorId = document.Header.ContractorId
-                };
+                    if (_oneTimeContractorRepository.ReadOneTimeContractor(contractor["NIP"], yearId) == null)
+                        throw new InvalidOperationException($"Brak kontrahenta incydentalnego o numerze NIP '{contractor["NIP"]}' w roku obrachunkowym.");
+                }
+                else
+                {
+                    document.Header.ContractorId = contractors.FirstOrDefault(c => c.Nip != null && c.Nip.Replace("-", "").Replace(" ", "") == contractor["NIP"])?.Position
+                        ?? throw new InvalidOperationException($"Brak kontrahenta o numerze NIP '{contractor["NIP"]}' na liście kontrahentów.");
+                    document.Contractor = new DocumentContractorDataDTO
+                    {
+                        Name = contractor["PelnaNazwa"],
+                        Nip = contractor["NIP"],
+                        CoutryCode = contractor["KodKraju"],
+                        Street = contractor["AdresL1"],
+                        Place = contractor["AdresL2"],
+                        ContractorId = document.Header.ContractorId
+                    };
+                }
             }
-            else if (contractor != null && _oneTimeContractorRepository.ReadOneTimeContractor(contractor["NIP"], yearId) == null)
-                throw new InvalidOperationException($"Brak kontrahenta incydentalnego o numerze NIP '{contractor["NIP"]}' w roku obrachunkowym.");
             return document;
         }
 
