@@ -46,10 +46,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         /// </summary>
         public bool IsJpkKRMarkersOverridingEnabled(int yearId)
         {
-            // When no settings exist for the year, overriding counts as off. A settings object
-            // with an unset OverrideKRMarkers still throws, because .Value is read before the null
-            // fallback.
-            return GetJpkKrPdSettings(yearId)?.OverrideKRMarkers.Value ?? false;
+            // When no settings exist for the year, or they hold no OverrideKRMarkers field,
+            // overriding counts as off.
+            return GetJpkKrPdSettings(yearId)?.OverrideKRMarkers?.Value ?? false;
         }
 
         private JPK_KR_PD_Settings GetJpkKrPdSettings(int yearId)

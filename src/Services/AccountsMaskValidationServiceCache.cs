@@ -52,9 +52,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 
 		private void OnBasUpdate(BasUpdateInfoEx infoEx)
 		{
-			// Only inserts and updates to the chart-of-accounts table invalidate; delete and
-			// unknown operations leave cached answers in place.
-			if (infoEx.TableName != Plankont || infoEx.Operation == OperationType.Delete || infoEx.Operation == OperationType.Unknown)
+			// Inserts, updates and deletes in the chart-of-accounts table invalidate; unknown
+			// operations leave cached answers in place.
+			if (infoEx.TableName != Plankont || infoEx.Operation == OperationType.Unknown)
 			{
 				return;
 			}

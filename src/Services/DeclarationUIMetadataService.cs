@@ -57,7 +57,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 
 			// The navigation style is touched only for these operations. For the others the grid
 			// keeps whatever style its metadata already has.
-			if (new List<string> { "Undo", "Edit", "Update" }.Exists(x => x.Contains(args.OperationName)))
+			if (new List<string> { "Undo", "Edit", "Update" }.Contains(args.OperationName))
 			{
 				SetFGridNavigationStyle(uiMetadata, isEdited);
 			}

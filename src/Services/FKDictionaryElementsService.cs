@@ -27,6 +27,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 		private readonly BasUpdateHelper _basUpdateHelper;
 		private readonly IBasUpdateSubscription _basUpdateSubscription;
 		private readonly IDateProvider _dateProvider;
+		private readonly IDateChangedProvider _dateChangedProvider;
 		private readonly IPeriodRepository _periodRepository;
 		private readonly IMarkerRepository _markerRepository;
 		private readonly IVatRegisterDefinitionRepository _vatRegisterDefinitionRepository;
@@ -51,6 +52,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 			_accountingArrangementRepository = accountingArrangementRepository;
 			_dateProvider = dateProvider;
 			_periodRepository = periodRepository;
+			_dateChangedProvider = dateChangedProvider;
 
 			// Report layouts and periods are read for the current year, so a year switch has to
 			// refresh them even though no table row changed.
@@ -462,8 +464,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 		#region dispose pattern
 
 		/// <summary>
-		/// Only the update helper is released here. A second call does nothing because of
-		/// disposedValue.
+		/// Releases the update helper and the year-change handler. A second call does nothing
+		/// because of disposedValue.
 		/// </summary>
 		protected virtual void Dispose(bool disposing)
 		{
@@ -472,6 +474,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
 				if (disposing)
 				{
 					_basUpdateHelper.Dispose();
+					_dateChangedProvider.YearChanged -= DateChangedProvider_YearChanged;
 				}
 
 				disposedValue = true;

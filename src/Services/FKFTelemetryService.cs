@@ -11,6 +11,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Globalization;
     using System.Linq;
     using Microsoft.Extensions.Logging;
 
@@ -64,17 +65,18 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                     {
                         // Merges values per key across tasks. If both values parse as doubles,
                         // they are summed, so "2" and "3.5" give "5.5". Otherwise they are joined
-                        // with a comma, so "a" and "b" give "a,b".
+                        // with a comma, so "a" and "b" give "a,b". Numbers are read and written
+                        // with the invariant culture, whatever the server's culture is.
                         data = data.Concat(taskData)
                             .GroupBy(pair => pair.Key)
                             .ToDictionary(group => group.Key, group => group
                                 .Select(g => g.Value)
                                 .Aggregate((value, next) =>
                                 {
-                                    var isNextDouble = double.TryParse(next, out var nextValue);
-                                    if (double.TryParse(value, out var v) && isNextDouble)
+                                    var isNextDouble = double.TryParse(next, NumberStyles.Float, CultureInfo.InvariantCulture, out var nextValue);
+                                    if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) && isNextDouble)
                                     {
-                                        return (nextValue + v).ToString();
+                                        return (nextValue + v).ToString(CultureInfo.InvariantCulture);
                                     }
 
                                     return string.Join(",", value, next);

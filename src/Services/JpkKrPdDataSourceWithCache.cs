@@ -65,29 +65,23 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         }
 
         /// <summary>
-        /// Leaves every cache null, not empty, so any later lookup on this instance throws
-        /// NullReferenceException; only GetContractorAccountPlanByAccountNumber rebuilds its own
-        /// list, and that still needs the main accounts list.
+        /// Leaves every cache empty, so a later lookup on this instance reads its list again;
+        /// the contractor accounts subset is dropped and rebuilt from the accounts list on its
+        /// next lookup. Calling it again, or Dispose after it, does nothing more.
         /// </summary>
         public void ClearCache()
         {
             _accountsPlanCache.Clear();
-            _accountsPlanCache = null;
             if (_accountsPlanContractorsCache != null)
             {
                 _accountsPlanContractorsCache.Clear();
                 _accountsPlanContractorsCache = null;
             }
             _contractorsCache.Clear();
-            _contractorsCache = null;
             _employeesCache.Clear();
-            _employeesCache = null;
             _taxOfficesCache.Clear();
-            _taxOfficesCache = null;
             _dictionaryElementsCache.Clear();
-            _dictionaryElementsCache = null;
             _dictionaryKindsCache.Clear();
-            _dictionaryKindsCache = null;
         }
 
         public AccountsPlanDTO GetContractorAccountPlanByAccountNumber((int syntet, int wart1, int wart2, int wart3, int wart4, int wart5) accountNumber)

@@ -79,11 +79,12 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
     public void CopyJPKSettings(int sourceYearId, int destYearId)
     {
       var sourceSettings = GetJPKSettingsDTO(sourceYearId);
-      // Copying is skipped entirely when the source year has no unit type, leaving the destination
-      // year untouched.
-      if (sourceSettings.UnitType.Value == null)
+      // Copying is skipped entirely when the source year has no settings or no unit type, leaving
+      // the destination year untouched.
+      if (sourceSettings?.UnitType.Value == null)
         return;
-      var destSettings = GetJPKSettingsDTO(destYearId);
+      // A destination year whose read gives no settings object gets new settings.
+      var destSettings = GetJPKSettingsDTO(destYearId) ?? new JPK_KR_PD_Settings();
 
       // Arrangement ids are per year, so the source id is mapped to the destination arrangement
       // with the same name and type; 0 means no match.

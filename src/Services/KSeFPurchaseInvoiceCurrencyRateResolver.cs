@@ -166,10 +166,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                 return null;
             }
 
-            // The KSeF-date method has its own error when the date is absent. The receipt-date
-            // method reads the same value, but with no date it falls through below and returns no
-            // error and a null rate.
-            if (method == CurrencyRateByKsefDateMethod && !invoice.KSeFDate.HasValue)
+            // The KSeF-date and receipt-date methods both read the KSeF date and have their own
+            // error when it is absent.
+            if ((method == CurrencyRateByKsefDateMethod || method == CurrencyRateByReceiptDateMethod) && !invoice.KSeFDate.HasValue)
             {
                 return ApplicationLayerResources.MissingKsefDateForCurrencyRateErrorMessage;
             }

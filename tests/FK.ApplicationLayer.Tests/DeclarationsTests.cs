@@ -199,6 +199,7 @@ namespace FK.ApplicationLayer.Tests
             var all = xml.Root.Descendants().ToList();
             Assert.Equal("Deklaracja", xml.Root.Name.LocalName);
             Assert.Equal("2025", all.First(e => e.Name.LocalName == "Rok").Value);
+            Assert.Equal("2", all.First(e => e.Name.LocalName == "CelZlozenia").Value);
             Assert.Equal("Firma", all.First(e => e.Name.LocalName == "PelnaNazwa").Value);
             Assert.Equal(new[] { "DE", "FR" }, all.Where(e => e.Name.LocalName == "MSCONCountryCode").Select(e => e.Value));
             Assert.Equal(new[] { "GOODS", "SERVICES" }, all.Where(e => e.Name.LocalName == "SupplyType").Select(e => e.Value));
@@ -233,6 +234,14 @@ namespace FK.ApplicationLayer.Tests
             Assert.Equal(new[] { "CIT-8E: Nie wypełniono pola wymaganego 1.", "CIT-8E: Nie wypełniono pola wymaganego 4.", "CIT-8E: Nie wypełniono pola wymaganego 119.", "CIT-8E: Nieprawidłowa wartość w polu nr 7 lub polu nr 8." },
                 service.ValidateData(1, (int)DeclarationType.CIT8E, 3, null).Errors);
             Assert.Equal(new[] { "ORD-ZU: Nie wypełniono pola wymaganego 1.", "ORD-ZU: Nie wypełniono pola wymaganego 5." }, service.ValidateData(1, (int)DeclarationType.ORD_ZU, 3, null).Errors);
+
+            // An empty sequence position whose next positions are zero or not stored is no error.
+            Field(db, 2, 2190, integer: 0);
+            Field(db, 2, 2200, amount: 0);
+            Field(db, 2, 2630, integer: 0);
+            Field(db, 2, 2640, amount: 0);
+            Assert.Empty(service.ValidateData(2, (int)DeclarationType.CIT8E, 3, null).Errors);
+            Assert.Empty(service.ValidateData(2, (int)DeclarationType.CIT8E, 4, null).Errors);
         }
 
         [Fact]

@@ -164,6 +164,9 @@ namespace FK.ApplicationLayer.Tests
             var update = metadata.ExecuteOperation(new ExecuteOperationArgs { DataXPath = "/FKDictionaryElement", OperationName = "Update" });
             Assert.False(update.Result);
             Assert.Throws<ArgumentException>(() => metadata.ExecuteOperation(new ExecuteOperationArgs { DataXPath = "/FKDictionaryElement", OperationName = "Read" }));
+            // The dictionaries are named by shortcut; a Guid alone finds none.
+            var byGuid = new RelatedDataFilter { DataType = "Dictionary", Value = $"Guid eq '{Guid.NewGuid()}'" };
+            Assert.True(metadata.ExecuteOperation(new ExecuteOperationArgs { DataXPath = "/FKDictionaryElement", OperationName = "Read", OperationParams = { ["Filters"] = new Filter[] { byGuid } } }).IsError);
             var plugin = provider.GetRequiredKeyedService<IDataOperationsService>("/FKDictionaryElement");
             var other = plugin.ExecuteOperation(new ExecuteOperationArgs { DataXPath = "/Inne", OperationName = "Read" });
             Assert.True(other.IsError);

@@ -141,6 +141,21 @@ namespace FK.ApplicationLayer.Tests
         }
 
         [Fact]
+        public void DataSourceReadsItsListsAgainAfterClearCache()
+        {
+            var db = Db();
+            var source = FKHost.Start(db).GetRequiredService<IJpkKrPdDataSourceWithCache>();
+            Assert.Equal("Alfa", source.GetElementNameFromCache(ContractorsDictionary, 25));
+
+            source.ClearCache();
+            db.Contractors.Add(new Contractor { Position = 26, Name = "Delta" });
+            Assert.Equal(("Delta", "PRJ-3", "Kasa"), (source.GetElementNameFromCache(ContractorsDictionary, 26), source.GetElementNameFromCache(ProjectsDictionary, 3), source.GetAccountByAccountNumber("100").nazwa));
+            source.ClearCache();
+            ((IDisposable)source).Dispose();
+            ((IDisposable)source).Dispose();
+        }
+
+        [Fact]
         public void JournalNeedsAYearAndPeriodDates()
         {
             var db = Db();

@@ -122,6 +122,9 @@ namespace FK.ApplicationLayer.Tests
         {
             var provider = FKHost.Start(Data());
             var service = provider.GetRequiredService<IJpkKrPdSettingsAndDataStateService>();
+            // An update without data stores none, so year 2 reads no settings object.
+            provider.GetRequiredService<IMetadataService>().ExecuteOperation(new ExecuteOperationArgs { DataXPath = "/JPK_KR_PD_Settings", OperationName = "Update", OperationParams = { ["ModuleCode"] = "FKF", ["Id"] = 2 } });
+            Assert.Null(service.GetJPKSettingsDTO(2));
             service.CopyJPKSettings(2, 1);
             Assert.Null(service.GetJPKSettingsDTO(1).UnitType.Value);
 

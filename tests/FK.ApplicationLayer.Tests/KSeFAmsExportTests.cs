@@ -257,6 +257,12 @@ namespace FK.ApplicationLayer.Tests
             Assert.Contains("jednym rejestrem VAT", results[5].Error);
             Assert.Null(results[6].Error);
             Assert.Equal(ok.eArchiveId.ToString(), Assert.Single(Named(text, "Dokument"))["eArchiveId"]);
+
+            // The receipt date is the KSeF date: an invoice without one has no rate to take.
+            var byReceipt = Db();
+            StoreImportSettings(byReceipt, new KSeFImportSettings { VatCurrencyRateMethod = { Value = "wg daty wpływu" }, CurrencyRateVatEqualsCitPit = { Value = true } });
+            var (noKsefDate, _, _) = Export(byReceipt, (PurchaseV3("EUR", 4.2m, new DateTime(2026, 3, 10)), PurchaseArgs()));
+            Assert.StartsWith("Faktura nie ma daty KSeF", Assert.Single(noKsefDate).Error);
         }
 
         [Fact]

@@ -328,14 +328,15 @@ namespace FK.ApplicationLayer.Tests
             db.AccountsPlan.Add(Account(20, "501"));
             Assert.False(service.CheckIfMaskTargetsAnyAccountInSpecificYear(1, "5*"));
             var bus = provider.GetRequiredService<IBasUpdateSubscription>();
-            bus.Publish("plankont", 20, OperationType.Delete, 1);
-            Assert.False(service.CheckIfMaskTargetsAnyAccountInSpecificYear(1, "5*"));
             bus.Publish("plankont", 20, OperationType.Insert, 1);
             Assert.True(service.CheckIfMaskTargetsAnyAccountInSpecificYear(1, "5*"));
-
             db.AccountsPlan.RemoveAll(a => a.id == 20);
-            ((LoginService)provider.GetRequiredService<ILoginService>()).LogOff();
+            bus.Publish("plankont", 20, OperationType.Delete, 1);
             Assert.False(service.CheckIfMaskTargetsAnyAccountInSpecificYear(1, "5*"));
+
+            db.AccountsPlan.Add(Account(20, "501"));
+            ((LoginService)provider.GetRequiredService<ILoginService>()).LogOff();
+            Assert.True(service.CheckIfMaskTargetsAnyAccountInSpecificYear(1, "5*"));
         }
     }
 }

@@ -51,9 +51,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.VIU_DO
 
         private void FillDeclarationHeader(VIU_DO_Declaration declaration, IEnumerable<DeclarationDataFieldDTO> fields)
         {
-            // CheckValue is written as its numeric text, so the correction flag reaches
-            // CelZlozenia as a digit string rather than a word.
-            declaration.Naglowek.CelZlozenia = fields.FirstOrDefault(x => x.FieldNumber == (int)VIU_DO_DeclarationFieldsEnum.FORMULARZ_KOREKTA).CheckValue.ToString();
+            // ZŁOŻENIE is purpose 1 and KOREKTA purpose 2, so a ticked correction box (CheckValue 1)
+            // gives "2" and any other value "1".
+            declaration.Naglowek.CelZlozenia = fields.FirstOrDefault(x => x.FieldNumber == (int)VIU_DO_DeclarationFieldsEnum.FORMULARZ_KOREKTA).CheckValue == 1 ? "2" : "1";
             declaration.Naglowek.Rok = fields.FirstOrDefault(x => x.FieldNumber == (int)VIU_DO_DeclarationFieldsEnum.ROK).IntegerValue.ToString();
             declaration.Naglowek.Kwartal = fields.FirstOrDefault(x => x.FieldNumber == (int)VIU_DO_DeclarationFieldsEnum.KWARTAL).IntegerValue.ToString();
             declaration.Naglowek.KodUrzedu = fields.FirstOrDefault(x => x.FieldNumber == (int)VIU_DO_DeclarationFieldsEnum.KODURZEDU).StringValue;

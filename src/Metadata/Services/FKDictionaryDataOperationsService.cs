@@ -229,15 +229,12 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Metadata.Services
             lock (readCache)
             {
                 // When neither a shortcut nor a non-empty Guid was found, the key is the empty
-                // string. All such reads then share one cache entry, and
-                // RemoveDictionaryElementsFromCache never removes it, because it ignores empty
-                // keys.
+                // string.
                 string cacheKey = GetDictElemsCacheKey(operationArgs.DataXPath, dictShortcut, dictGuid);
-                if (!GetDictionaryElementsFromCache(cacheKey, out result))
+                // The dictionaries are read by shortcut only, so a filter without one (a Guid
+                // alone, or neither) reads and caches nothing and gets the no-results error below.
+                if (!GetDictionaryElementsFromCache(cacheKey, out result) && !string.IsNullOrEmpty(dictShortcut))
                 {
-                    // Only the shortcut is passed to the repository, even when the cache key was
-                    // built from a Guid. A Guid-only filter is cached under its own key but is
-                    // read by shortcut, which is null in that case.
                     result = dictionaryElementsRepository.GetElements(dictShortcut);
                     // The result is materialized so that the cached instance holds fixed data
                     // rather than a deferred query that would hit the repository again on every
@@ -248,8 +245,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Metadata.Services
             }
 
             // The repository may return null. In that case ToList above would already have thrown,
-            // so this branch only covers an override of GetDictionaryElementsFromCache that yields
-            // null.
+            // so this branch covers a filter without a shortcut and an override of
+            // GetDictionaryElementsFromCache that yields null.
             if (result == null)
             {
                 return new OperationResult(operationArgs, $"Operacja '{operationArgs.OperationName}' dla danych '{operationArgs.DataXPath}' nie zwróciła wyników", MessageSeverity.Error);

@@ -147,7 +147,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v3
                         {
                             nextFieldNumber += 10;
                             var nextField = declarationFields.FirstOrDefault(x => x.FieldNumber == nextFieldNumber);
-                            if (!Equals(nextField?.AmountValue, 0.0d))
+                            if ((nextField?.AmountValue ?? 0) != 0)
                             {
                                 validationResult.Errors.Add($"{declarationType_EN_Name}: Nie wypełniono pola wymaganego {number}.");
                                 break;

@@ -128,7 +128,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Declarations.CIT8E.v4
 						{
 							nextFieldNumber += 10;
 							var checkAmount = declarationDetails.FirstOrDefault(x => x.FieldNumber == nextFieldNumber)?.AmountValue;
-							if (!checkAmount.Equals(0.0))
+							if ((checkAmount ?? 0) != 0)
 							{
 								result.Errors.Add(string.Format("{0}: Nie wypełniono pola wymaganego {1}.",
 									declarationType_description, fieldNumber));
